@@ -1,0 +1,51 @@
+namespace Core.Schema.Get
+{
+    using Newtonsoft.Json;
+    using Core.JSON.Schema.Get;
+
+    /// <summary>
+    /// This is the request body sent to the server. Only Id_User is filled in.
+    /// </summary>
+    class ServerRequest 
+    {
+        public User_Data User_Data = new User_Data();
+    }
+
+    public class ServerResp
+    {
+        public Home_Data Home_Data = new Home_Data();
+    }
+
+    public class JGet
+    {
+        public Remote_Data DevData;
+        public string zip(int Id_User)
+        {
+            try
+            {
+                ServerRequest user = new ServerRequest();
+                user.User_Data.Id_User = Id_User;
+                return JsonConvert.SerializeObject(user);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+        /// <summary>
+        /// Only the first string in DataClient is parsed. A null array, an empty array or bad JSON
+        /// returns null.
+        /// </summary>
+        public ServerResp unzip(string[] DataClient)
+        {
+            try
+            {
+                ServerResp device_get = JsonConvert.DeserializeObject<ServerResp>(DataClient[0]);
+                return device_get;
+            }catch
+            {
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Core.Services.JSON.Remote.Sensor.Areas
+{
+    /// <summary>
+    /// Operation code sent to the remote server.
+    /// </summary>
+    public class Operation_Data
+    {
+        public int Op;
+    }
+}

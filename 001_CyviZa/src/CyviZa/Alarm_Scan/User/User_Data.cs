@@ -1,0 +1,9 @@
+using System;
+
+namespace CyviZa.Alarm_Scan.User
+{
+    public class User_Data
+    {
+        public Int32 Id_User = 0;
+    }
+}

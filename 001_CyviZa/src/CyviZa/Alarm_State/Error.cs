@@ -1,0 +1,10 @@
+using System;
+
+namespace CyviZa.Alarm_State
+{
+    public class Error
+    {
+        public Int32 Code = 0;
+        public String Error_Message = null;
+    }
+}

@@ -1,0 +1,8 @@
+namespace CyviZa.Alarm_State
+{
+    public class RequestAlarmState
+    {
+        public User_Data User_Data = new User_Data();
+        public Operation_Data Operation_Data = new Operation_Data();
+    }
+}

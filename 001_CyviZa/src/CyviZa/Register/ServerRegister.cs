@@ -1,0 +1,7 @@
+namespace CyviZa.Register
+{
+    public class ServerRegister
+    {
+        public Remote_Data Remote_Data;
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyviZa.Temporally_Token
+{
+    public class ServerTToken
+    {
+        public Remote_Data Remote_Data;
+    }
+}

@@ -1,0 +1,9 @@
+using AndroidX.Fragment.App;
+
+/// <summary>
+/// For screens that handle the hardware back press themselves.
+/// </summary>
+public interface IBackButtonListener
+{
+    void OnBackPressed();
+}

@@ -1,0 +1,85 @@
+using SQLite;
+using System;
+using System.IO;
+using System.Linq;
+
+namespace Modelo.ServicesAvailable
+{
+    public class ServicesAvailableDatabase
+    {
+        private static object Lock = new object();
+        private static ServicesAvailableDatabase instance;
+        private SQLiteConnection connection;
+
+        public ServicesAvailableDatabase()
+        {
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "brirelin.db3");
+            connection = new SQLiteConnection(path, SQLiteOpenFlags.Create | SQLiteOpenFlags.SharedCache | SQLiteOpenFlags.ReadWrite, true);
+            connection.CreateTable<ServiceAvailableTable>();
+        }
+
+        public static ServicesAvailableDatabase GetDatabase()
+        {
+            try
+            {
+                if (instance == null)
+                    instance = new ServicesAvailableDatabase();
+                return instance;
+            }
+            catch { return GetDatabase(); }
+        }
+
+        public TableQuery<ServiceAvailableTable> GetAll()
+        {
+            try { return connection.Table<ServiceAvailableTable>().OrderBy(s => s.Name); }
+            catch { return null; }
+        }
+
+        public ServiceAvailableTable Get(string Id_Service)
+        {
+            try { return connection.Get<ServiceAvailableTable>(Id_Service); }
+            catch { return null; }
+        }
+
+        public bool Existe(string Id_Service)
+        {
+            try
+            {
+                return connection.Table<ServiceAvailableTable>().Where(s => s.Id_Service == Id_Service).Count() > 0;
+            }
+            catch { return false; }
+        }
+
+        public bool Insertar(ServiceAvailableTable ServiceAvailable)
+        {
+            try { return connection.Insert(ServiceAvailable) > 0; }
+            catch { return false; }
+        }
+
+        public bool Actualizar(ServiceAvailableTable ServiceAvailable)
+        {
+            try
+            {
+                connection.Update(ServiceAvailable);
+                return true;
+            }
+            catch { return false; }
+        }
+
+        public bool Eliminar(ServiceAvailableTable ServiceAvailable)
+        {
+            try { return connection.Delete(ServiceAvailable) > 0; }
+            catch { return false; }
+        }
+    }
+
+    public class ServiceAvailableTable
+    {
+        public string Id_Service { get; set; }
+        public string Img_Service { get; set; }
+        public string Name { get; set; }
+        public string Details { get; set; }
+
+        public bool Active = false;
+    }
+}

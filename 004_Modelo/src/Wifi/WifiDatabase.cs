@@ -1,0 +1,271 @@
+namespace Modelo.Wifi
+{
+    using SQLite;
+    using System;
+    using System.IO;
+    using System.Linq;
+
+    /// <summary>
+    /// Data access for the WifiTable rows, one SQLiteConnection per instance on the shared
+    /// brirelin.db3 file.
+    /// </summary>
+    public class WifiDatabase
+    {
+        private static object Lock = new object();
+        static WifiDatabase instance;
+        SQLiteConnection connection;
+
+        public WifiDatabase()
+        {
+            var fileName = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "brirelin.db3");
+            // The same file is opened by the home, room and service stores, so all four tables
+            // live in one database. The final true stores DateTime values as ticks.
+            connection = new SQLiteConnection(fileName, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.SharedCache, true);
+            // CreateTable adds the table or missing columns and leaves existing rows untouched, so
+            // running it on every construction keeps the schema in step with WifiTable.
+            connection.CreateTable<WifiTable>();
+        }
+
+        /// <summary>
+        /// The static instance field is never assigned here, so each call returns a fresh
+        /// WifiDatabase with its own connection.
+        /// </summary>
+        public static WifiDatabase GetDatabase()
+        {
+            try
+            {
+                if (instance == null)
+                {
+                    return new WifiDatabase();
+                }
+                else
+                {
+                    return instance;
+                }
+            }
+            catch (Exception e)
+            {
+                return GetDatabase();
+            }
+        }
+
+        /// <summary>
+        /// The returned TableQuery is deferred and runs only when enumerated, so errors in SQL
+        /// execution surface at the caller rather than in this catch.
+        /// </summary>
+        public TableQuery<WifiTable> GetAll()
+        {
+            try
+            {
+                return connection.Table<WifiTable>().OrderBy(v => v.SSID);
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Get looks up by primary key and throws when no row matches, which turns into null here.
+        /// WifiTable declares no [PrimaryKey].
+        /// </summary>
+        public WifiTable Get(int Id_Home)
+        {
+            try
+            {
+                return connection.Get<WifiTable>(Id_Home);
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public TableQuery<WifiTable> getList(int id_home)
+        {
+            try
+            {
+                // Returns every network stored for the home, in table order, possibly empty.
+                return connection.Table<WifiTable>().Where(v => v.Id_Home == id_home);
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public string getSsidByHome(int Id_Home)
+        {
+            try
+            {
+                // With no matching row FirstOrDefault gives null, the .SSID access throws, and the
+                // catch returns null. Null therefore means either "no row" or "query failed".
+                return connection.Table<WifiTable>().Where(v => v.Id_Home == Id_Home).FirstOrDefault().SSID;
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public string getPskByHome(int Id_Home)
+        {
+            try
+            {
+                // Same lookup as getSsidByHome, returning the stored password of the first network
+                // for the home.
+                return connection.Table<WifiTable>().Where(v => v.Id_Home == Id_Home).FirstOrDefault().Pass;
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public string GetssidByNombre(string nombre)
+        {
+            try
+            {
+                return connection.Table<WifiTable>().Where(v => v.Name == nombre).FirstOrDefault().SSID;
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public string getBssid(string ssid, int id_home)
+        {
+            try
+            {
+                // Matches on both SSID and home, so one SSID can carry a different BSSID per home.
+                return connection.Table<WifiTable>().Where(v => v.SSID == ssid && v.Id_Home == id_home).FirstOrDefault().BSSID;
+            }
+            catch (Exception e)
+            {
+                return null;
+            }
+        }
+
+        public bool ExisteByPrimary(string Nombre)
+        {
+            try
+            {
+                // Checks by Name, not by any key, since the table declares none.
+                return connection.Table<WifiTable>().Where(v => v.Name == Nombre).Count() > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool Existe(string SSID, int Id_Home)
+        {
+            try
+            {
+                return connection.Table<WifiTable>().Where(v => v.SSID == SSID && v.Id_Home == Id_Home).Count() > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool Existe(string SSID, string BSSID, int Id_Home)
+        {
+            try
+            {
+                return connection.Table<WifiTable>().Where(v => v.SSID == SSID && v.Id_Home == Id_Home && v.BSSID == BSSID).Count() > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool ExisteByHome(int Id_Home)
+        {
+            try
+            {
+                return connection.Table<WifiTable>().Where(v => v.Id_Home == Id_Home).Count() > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// True when the SSID is stored for any home; it does not read any state column.
+        /// </summary>
+        public bool isActive(string SSID)
+        {
+            try
+            {
+                return connection.Table<WifiTable>().Where(v => v.SSID == SSID).Count() > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool Insertar(WifiTable wifi)
+        {
+            try
+            {
+                // Insert returns the number of rows added, so true means exactly one row was
+                // written.
+                return connection.Insert(wifi) > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool Actualizar(WifiTable wifi)
+        {
+            try
+            {
+                // Update needs a primary key to build its WHERE clause, so on this table it throws
+                // and the method returns false.
+                return connection.Update(wifi) > 0;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool clearStates()
+        {
+            try
+            {
+                // Resets State on every row. WifiTable has no State property, so this depends on
+                // the column already existing in the file.
+                connection.Execute("UPDATE WifiTable SET State=?",false);
+                return true;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+
+        public bool Eliminar(WifiTable wifi)
+        {
+            try
+            {
+                // Deletes every row with this SSID across all homes, not only the one passed in.
+                connection.Execute("DELETE FROM WifiTable WHERE SSID=?", wifi.SSID);
+                return true;
+            }
+            catch (Exception e)
+            {
+                return false;
+            }
+        }
+    }
+}
