@@ -1,8 +1,6 @@
 using Core.Controls;
 using Core.Errors;
 using Core.Operations;
-using Core.Services.History;
-using Core.Services.Drivers;
 using Core.Services.Types;
 using Modelo.Request;
 using Modelo.Ventanas;
@@ -11,8 +9,7 @@ using System;
 namespace Core.Services
 {
     /// <summary>
-    /// Sends the operation held in Code for one window, either locally or remotely depending on
-    /// Local.
+    /// Sends the close command for one window, either locally or remotely depending on Local.
     /// </summary>
     public class Close : Actuator, IDisposable
     {
@@ -21,7 +18,7 @@ namespace Core.Services
         /// it keeps the home and room ids from the first call.
         /// </summary>
         private static Close instance;
-        private int Code = clsOperations.OP_WINDOW_OPEN;
+        private int Code = clsOperations.OP_WINDOW_CLOSE;
         private bool Local = false;
         private int Type = clsTypes.TYPE_ACTUATOR;
         public int Error_Code = 0;

@@ -1,10 +1,7 @@
 using Core.Controls;
 using Core.Errors;
 using Core.Operations;
-using Core.Services.Drivers;
-using Core.Services.States;
 using Core.Services.Types;
-using Core.Services.History;
 using Modelo.Request;
 using Modelo.Ventanas;
 using System;

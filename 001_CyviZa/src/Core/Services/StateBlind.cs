@@ -1,8 +1,5 @@
 using Core.Controls;
 using Core.Operations;
-using Core.Services.History;
-using Core.Services.Drivers;
-using Core.Services.States;
 using Core.Services.Types;
 using Modelo.Request;
 using Modelo.Ventanas;

@@ -1,8 +1,6 @@
 using Core.Controls;
 using Core.Errors;
 using Core.Operations;
-using Core.Services.History;
-using Core.Services.Drivers;
 using Core.Services.Types;
 using Modelo.Request;
 using Modelo.Ventanas;

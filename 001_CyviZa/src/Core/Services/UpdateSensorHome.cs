@@ -68,8 +68,7 @@ namespace Core.Services
                 {
                     Services.Clear();
 
-                    // The services are read for the environment Home, not the Id_Home argument.
-                    List<ServicioTable> ListServices = ServicioDatabase.GetDatabase().getServiceFragmentHome(Home);
+                    List<ServicioTable> ListServices = ServicioDatabase.GetDatabase().getServiceFragmentHome(Id_Home);
 
                     foreach (ServicioTable ST in ListServices)
                     {

@@ -2,9 +2,6 @@ using Core.Connection.P_802_11.Ssl.AP_Esp32;
 using Core.Environment;
 using Core.Errors;
 using Core.Administration.Union.Esp32.AP;
-using Core.Building.Structures.Home;
-using Modelo.Connections;
-using Modelo.UnionDevice;
 using Modelo.Wifi;
 using System;
 using System.Collections.Generic;
@@ -186,7 +183,7 @@ namespace Core.Communications.Vinculation
         {
             try
             {
-                ip = "192.168.4.1";
+                ip = clsEnvironment.Ip_Ap_Esp32;
 
                 clsConnection Connection = new clsConnection();
                 Connection.Connect(new Addresing(ip, 443));

@@ -1,7 +1,8 @@
 namespace Core.Schema.Get
 {
     using Newtonsoft.Json;
-    using Core.JSON.Schema.Get;
+    using CyviZa.Get_Buildings;
+    using Home_Data = CyviZa.Get_Buildings.Home;
 
     /// <summary>
     /// This is the request body sent to the server. Only Id_User is filled in.

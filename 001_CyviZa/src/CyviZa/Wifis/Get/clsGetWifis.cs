@@ -18,18 +18,13 @@ namespace CyviZa.Wifis.Get
         bool Reafirmation = false;
         public Remote_Data Data = new Remote_Data();
 
-        /// <summary>
-        /// Id_Home is only passed through to the retry; the path uses clsEnvironment.Home instead.
-        /// </summary>
         public Remote_Data get(string Bearer, int Id_Home)
         {
             try
             {
 
-                // The home in the path comes from the environment, so calls for different homes
-                // hit the same URL.
                 string url = "https://api.service.example:" + clsEnvironment.Port + 
-                    "/hope/" + clsEnvironment.Version +"/homes/" + clsEnvironment.Home.ToString()+ "/wifis";
+                    "/hope/" + clsEnvironment.Version +"/homes/" + Id_Home.ToString()+ "/wifis";
 
                 HttpWebRequest _HttpWebRequest = WebRequest.Create(url) as HttpWebRequest;
 

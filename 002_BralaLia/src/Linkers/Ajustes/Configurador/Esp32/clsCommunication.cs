@@ -60,7 +60,7 @@ namespace Bralalia.Linkers.Ajustes.Configurador.Esp32
                 {
                     this.Connection.Connect(new Addresing(ip, 443));
 
-                    var union = new JUnionAP();
+                    var union = new Core.Administration.Union.Esp32.AP.JUnion();
                     var json = union.zip(home_token, ssid, psk);
                     json = json + "\r\n";
                     this.Connection.send(Encoding.UTF8.GetBytes(json));

@@ -1,6 +1,4 @@
 using System.Net.Sockets;
-using Core.Connection.P_802_11.Free.v1;
-using Core.Connection.P_802_11.Free.v2;
 using Newtonsoft.Json;
 
 

@@ -1,17 +1,14 @@
 using System.Net.Sockets;
-using Core.Connection.P_802_11.Free.v1;
-using Core.Connection.P_802_11.Free.v2;
-using Core.Linkers.Ajustes.Configurador.Esp32;
 using Newtonsoft.Json;
 
-namespace Core.Linkers.Ajustes.Configurador.Esp32
+namespace Core.Administration.Union.Esp32.AP
 {
     /// <summary>
     /// Builds the JSON request that sends the access-point details and the home token to a device.
     /// </summary>
-    public class JUnionAP
+    public class JUnion
     {
-        public JUnionAP()
+        public JUnion()
         {
         }
 

@@ -1,7 +1,7 @@
-namespace Core.Linkers.Ajustes.Configurador.Esp32
+namespace Core.Administration.Union.Esp32.AP
 {
     /// <summary>
-    /// Access-point setup request serialized to JSON by JUnionAP.
+    /// Access-point setup request serialized to JSON by JUnion.
     /// </summary>
     class AppRequestAP
     {

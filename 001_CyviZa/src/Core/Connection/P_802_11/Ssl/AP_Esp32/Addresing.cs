@@ -1,0 +1,7 @@
+namespace Core.Connection.P_802_11.Ssl.AP_Esp32
+{
+    public class Addresing : P_802_11.Addresing
+    {
+        public Addresing(string ip, int port) : base(ip, port) { }
+    }
+}
