@@ -616,7 +616,7 @@ namespace Bralalia
 
         private async void InternetStatus_Click(object sender, EventArgs e)
         {
-            if (await ComunicacionesClase.TestPingAsync("8.8.8.8"))
+            if (await ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet))
             {
                 ImgInternetStatus.SetImageResource(Resource.Drawable.OnlineUx);
                 Toast.MakeText(this, GetString(Resource.String.ConInternet), ToastLength.Short).Show();
@@ -775,7 +775,7 @@ namespace Bralalia
             if (ComunicacionesClase.isConexion())
             {
                 // Realizar la Tarea 1er Plano:
-                if (await ComunicacionesClase.TestPingAsync("8.8.8.8") &&
+                if (await ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet) &&
                     ComunicacionesClase.CONEXION_ACTUAL != 0) //Detecta si hay comunicaciones con el servidor cloud
                 {
                     UpdateService service = new UpdateService(this, this, true);
@@ -805,7 +805,7 @@ namespace Bralalia
             // Without any connection both icons go off without a ping.
             if (ComunicacionesClase.isConexion())
             {
-                bool NetworkConnection = await ComunicacionesClase.TestPingAsync("8.8.8.8");
+                bool NetworkConnection = await ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet);
                 ToggleInternetStatusItem(NetworkConnection);
                 bool LocalConnection = ComunicacionesClase.isLocalStatus();
                 ToggleLocalStatusItem(LocalConnection);

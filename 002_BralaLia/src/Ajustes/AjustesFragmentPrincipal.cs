@@ -17,7 +17,6 @@ using Modelo.Wifi;
 using Modelo.Associates;
 using Java.Lang;
 using Android.Graphics;
-using Modelo.Scene;
 
 namespace Bralalia.Ajustes
 {

@@ -557,7 +557,7 @@ namespace Bralalia.Comunicaciones
 
             if (isConexion())
             {
-                ns["InternetStatus"] = TestPing("8.8.8.8");
+                ns["InternetStatus"] = TestPing(clsEnvironment.Ip_Internet);
                 ns["LocalStatus"] = isLocalStatus();
 
             }

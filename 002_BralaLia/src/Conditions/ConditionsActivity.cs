@@ -7,12 +7,8 @@ using Android.Widget;
 using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using Bralalia.Principal.Utils;
-using Core.Environment;
 using Modelo.Conditions;
-using Modelo.Devices;
-using Modelo.WIFI;
 using System;
-using static Modelo.WIFI.WifiNetworksDatabase;
 
 namespace Bralalia.Conditions
 {

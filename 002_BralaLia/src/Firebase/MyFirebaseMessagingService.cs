@@ -10,7 +10,6 @@ using Bralalia.Linkers.Ifjj;
 using Bralalia.Linkers.Sensor;
 using Core.Communications.Vinculation;
 using Core.Environment;
-using Core.Errors;
 using Firebase.Messaging;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,6 @@ using AndroidX.AppCompat.Widget;
 using Core.Errors;
 
 using Android.Views.Animations;
-using Core.Environment;
 using Newtonsoft.Json;
 
 using AlertDialog = Android.App.AlertDialog;

@@ -46,7 +46,7 @@ namespace Bralalia.Habitaciones
                 Dm = new DialogManager(_context);
                 // If creating the dialog throws, the catch uses _progressDialog. That field is
                 // never assigned, so the catch throws too.
-                DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.material_dialog_login, cancela: true);
+                DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.material_dialog_login, cancelable: true);
                 Dm.SetDialogProgressBar(true, DialogProgressBar);
             }
             catch

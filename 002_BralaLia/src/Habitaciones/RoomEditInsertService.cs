@@ -41,7 +41,7 @@ namespace Bralalia.Habitaciones
             try
             {
                 Dm = new DialogManager(_context);
-                DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.material_dialog_login, cancela: true);
+                DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.material_dialog_login, cancelable: true);
                 Dm.SetDialogProgressBar(true, DialogProgressBar);
             }
             catch

@@ -7,7 +7,6 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Comunicaciones;
 using Bralalia.Integration.Utils;
-using Bralalia.Linkers.Service;
 using Bralalia.Principal.Utils;
 using CyviZa.OAuth2.Get_Connections;
 using Core.Errors;

@@ -9,7 +9,6 @@ using AndroidX.RecyclerView.Widget;
 using Bralalia.Comunicaciones;
 using Bralalia.Integration.Utils;
 using Bralalia.Linkers.OAuth2;
-using Bralalia.Linkers.Service;
 using Bralalia.Principal.Utils;
 using CyviZa.OAuth2.Get_Connections;
 using Core.Errors;

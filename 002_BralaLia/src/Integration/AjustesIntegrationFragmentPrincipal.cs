@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
-using Bralalia.Linkers.Service;
 using Bralalia.Principal.Utils;
 using AndroidX.ViewPager.Widget;
 using System;

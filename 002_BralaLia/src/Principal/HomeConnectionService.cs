@@ -5,8 +5,6 @@ using Android.App;
 using Android.OS;
 using Android.Content;
 
-using Comunicaciones.Obtener_SSID;
-using Bralalia.Ajustes.Vinculation.Discover_Device;
 using Bralalia.Linkers.Login;
 
 using Timer = System.Threading.Timer;

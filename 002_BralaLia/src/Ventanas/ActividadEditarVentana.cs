@@ -303,7 +303,7 @@ namespace Bralalia.Ventanas
 
         private void init(View view)
         {
-            DeviceType = LinkerDeviceType.Get(ventana.Id_Window);
+            DeviceType = LinkerDeviceType.get(ventana.Id_Window);
             bool servicef8State = IsS8Service(ventana);
 
             txtCode = view.FindViewById<TextView>(Resource.Id.txtCodigoVentana);
@@ -317,7 +317,7 @@ namespace Bralalia.Ventanas
             WifiStrengthTextView = view.FindViewById<TextView>(Resource.Id.textViewWifiStrengthInfo);
             WifiSSIDInfoTextView = view.FindViewById<TextView>(Resource.Id.textViewWifiSSIDInfo);
 
-            imgDeviceType.SetImageResource(GetNumberResource(LinkerDeviceType.Get(ventana.Id_Window), servicef8State));
+            imgDeviceType.SetImageResource(GetNumberResource(LinkerDeviceType.get(ventana.Id_Window), servicef8State));
             txtVersionInfo.Text = GetDeviceVersion(DeviceType) + " - " + GetDeviceFirmware(DeviceType);
 
             if (ventana.SensorPush)

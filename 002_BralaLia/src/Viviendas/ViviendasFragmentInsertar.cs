@@ -7,7 +7,6 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Comunicaciones;
-using Core.Connections;
 using Core.Errors;
 
 using Bralalia.Principal;

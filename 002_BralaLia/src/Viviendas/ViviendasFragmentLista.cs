@@ -15,15 +15,9 @@ using System;
 using SQLite;
 using Modelo.Associates;
 using Modelo.Control_Configuration;
-using Modelo.Logs_access;
 using Core.Services;
-using Core.Errors;
 using Bralalia.Comunicaciones;
 using Bralalia.Principal;
-using Modelo.Owners;
-using Modelo.Users;
-using Modelo.Sensor;
-using Core.Connections;
 using Android.OS;
 using Android.Content.PM;
 

@@ -133,6 +133,9 @@ namespace Modelo.Usuarios
 
     public class UsuarioTable
     {
+        // Value of Active for the logged-in user (desactive() writes 0).
+        public const int ACTIVE = 1;
+
         [PrimaryKey]
         public int Id_User { get; set; }
         public string Pin { get; set; }

@@ -19,9 +19,9 @@ using static Android.Telephony.CarrierConfigManager;
 using System.Runtime.ConstrainedExecution;
 using Environment = Core.Environment.clsEnvironment;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
-using com.patloew.Esptouch;
 using Android.Net;
 using Bralalia.Linkers;
+using Bralalia.Ajustes.Vinculation;
 
 namespace Bralalia.Ajustes.Configurador
 {
@@ -197,7 +197,7 @@ namespace Bralalia.Ajustes.Configurador
             {
                 // Tries the thread-pool executor first and falls back to the default serial
                 // Execute if that throws.
-                Serv.ExecuteOnExecutor(ThreadPoolExecutor);
+                Serv.ExecuteOnExecutor(AsyncTask.ThreadPoolExecutor);
             }
             catch
             {

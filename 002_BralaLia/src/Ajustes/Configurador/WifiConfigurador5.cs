@@ -8,11 +8,9 @@ using Bralalia.Linkers.Ajustes;
 using Bralalia.Principal.Utils;
 using Java.Lang;
 using Modelo.Device;
-using Modelo.Hubs;
 using System;
 using Android.Widget;
 using Timer = System.Timers.Timer;
-using Environment = Core.Environment.clsEnvironment;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
 
 namespace Bralalia.Ajustes.Configurador

@@ -8,8 +8,8 @@ using Android.Net;
 using Android.Net.Wifi;
 using HotSpotManager;
 using System.Threading;
-using Bralalia.Modelo.Ventanas;
-using Bralalia.Core.Environment;
+using Modelo.Ventanas;
+using Core.Environment;
 
 namespace Bralalia.Ajustes.Configurador
 {
@@ -180,7 +180,7 @@ namespace Bralalia.Ajustes.Configurador
 
                     VentanaTable window = VentanaDatabase.GetDatabase().Get(ssid);
                     // The window is reached at this fixed address over its own access point.
-                    window.Ip = "192.168.100.1";
+                    window.Ip = clsEnvironment.Ip_Configurador;
                     Windows.Add(window);
                     return true;
 

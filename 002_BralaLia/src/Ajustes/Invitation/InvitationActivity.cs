@@ -17,16 +17,13 @@ using AndroidX.Fragment.App;
 using AndroidX.AppCompat.Widget;
 using Core.Errors;
 using Bralalia.Linkers.Administrador.Invitation;
-using Bralalia.Principal.Scan;
 using Bralalia.Principal.Utils;
 using System;
 using Android.Graphics.Drawables.Shapes;
 using Google.Android.Material.Button;
-using UI = Bralalia.Principal.UI;
 using Google.Android.Material.Card;
 using Google.Android.Material.Tooltip;
 using Java.Lang;
-using Bralalia.Core.Notifications;
 
 namespace Bralalia.Ajustes.Invitation
 {

@@ -4,7 +4,6 @@ using Java.Lang;
 using System;
 using Android.Content;
 using Android.Widget;
-using Bralalia.Modelo.Parameterinfo;
 
 namespace Bralalia.Ajustes.Invitation
 {

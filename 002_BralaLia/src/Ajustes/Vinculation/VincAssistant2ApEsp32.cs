@@ -11,7 +11,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Principal.Utils;
-using Core.Communications.Rest;
 using Java.Lang;
 using Android.Graphics.Drawables;
 using Android.Annotation;

@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System;
-using Excepciones;
 using Xamarin.Essentials;
 using AndroidX.AppCompat.Widget;
 using Bralalia.Principal.Utils;

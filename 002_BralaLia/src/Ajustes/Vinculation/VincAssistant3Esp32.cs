@@ -12,7 +12,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
-using Bralalia.Ajustes.AjustesUsers;
 using Bralalia.Linkers.Ajustes;
 using Bralalia.Linkers.Ajustes.Configurador.Esp32;
 using Core.Communications.Vinculation;

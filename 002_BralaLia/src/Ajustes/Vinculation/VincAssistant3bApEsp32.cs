@@ -16,9 +16,7 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Principal.Utils;
-using Core.Communications.Rest;
 using Java.Lang;
-using Core.Utils;
 using Core.Communications;
 
 namespace Bralalia.Ajustes.Vinculation

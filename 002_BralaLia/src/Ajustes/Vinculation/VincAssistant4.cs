@@ -14,9 +14,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Linkers.Ajustes;
 using Bralalia.Principal.Utils;
-using Core.Communications.DataStructureClasses;
 using Core.Communications.Vinculation;
-using Core.Communications.Vinculation.Query;
 using Bralalia.Ajustes.Configurador;
 using Bralalia.Comunicaciones;
 
@@ -917,7 +915,7 @@ namespace Bralalia.Ajustes.Vinculation
 
             do
             {
-                res = await ComunicacionesClase.TestPingAsync("8.8.8.8");
+                res = await ComunicacionesClase.TestPingAsync(Core.Environment.clsEnvironment.Ip_Internet);
 
                 await Task.Delay(3000);
                 Eje++;

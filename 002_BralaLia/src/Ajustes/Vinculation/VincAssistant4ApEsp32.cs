@@ -22,7 +22,6 @@ using Bralalia.Principal.Utils;
 using Core.Communications.Vinculation;
 using Core.Environment;
 using Core.Errors;
-using Core.Services.Ajustes.Configurador;
 using Core.Union.LinkControl;
 using Xamarin.Essentials;
 using Fragment = AndroidX.Fragment.App.Fragment;
@@ -952,7 +951,7 @@ namespace Bralalia.Ajustes.Vinculation
             bool ConnectionStatus = ComunicacionesClase.isConexion();
             // Internet is tested with a ping to a public address. Both this ping and the general
             // connection state must pass before registration is checked.
-            bool ConnectionTestWatson = await ComunicacionesClase.TestPingAsync("8.8.8.8");
+            bool ConnectionTestWatson = await ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet);
 
             if (ConnectionStatus & ConnectionTestWatson)
             {

@@ -15,11 +15,8 @@ using Xamarin.Essentials;
 
 using Core.Communications.Vinculation;
 using Bralalia.Comunicaciones;
-using Bralalia.Domains;
 using Bralalia.Linkers.Ajustes;
 using Bralalia.Principal.Utils;
-using Bralalia.Principal.Printers;
-using Bralalia.Principal.Validator;
 using Bralalia.Ventanas;
 
 using Core.Environment;

@@ -593,7 +593,7 @@ namespace Bralalia.Ajustes.Vinculation
             bool MyNewPing;
             do
             {
-                MyNewPing = await Bralalia.Comunicaciones.ComunicacionesClase.TestPingAsync("8.8.8.8");
+                MyNewPing = await Bralalia.Comunicaciones.ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet);
                 // This blocks the calling thread for 3 seconds on each pass, unlike the Task.Delay
                 // loops elsewhere in this class.
                 System.Threading.Thread.Sleep(3000);

@@ -5,7 +5,6 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Principal.Utils;
-using static Bralalia.Ajustes.Wifi.WifisFragmentList;
 
 namespace Bralalia.Ajustes.Wifi
 {
@@ -14,7 +13,7 @@ namespace Bralalia.Ajustes.Wifi
     /// switch is off, and to WifiAssistant2End5G when it is on. The Vinculation value is passed
     /// forward in both cases.
     /// </summary>
-    public class WifiAssistant1 : AndroidX.Fragment.App.Fragment, Principal.IToolBarListener
+    public class WifiAssistant1 : AndroidX.Fragment.App.Fragment, IToolBarListener
     {
         private View rootview;
         public AppCompatImageView ImgArrow;
@@ -38,7 +37,7 @@ namespace Bralalia.Ajustes.Wifi
         public bool HelpActive;
 
         public Android.App.Activity activity;
-        public Principal.DrawerActivityPrincipal MainActivity;
+        public DrawerActivityPrincipal MainActivity;
 
         public WifiAssistant1() { }
         public WifiAssistant1(Android.App.Activity activity)
@@ -263,7 +262,7 @@ namespace Bralalia.Ajustes.Wifi
 
         void InitBottomToolBar(int menuId = 0)
         {
-            MainActivity = (Principal.DrawerActivityPrincipal)Activity;
+            MainActivity = (DrawerActivityPrincipal)Activity;
 
             if (menuId != 0 && MainActivity.BottomToolbar.Menu.FindItem(Resource.Id.action_help) == null)
             {

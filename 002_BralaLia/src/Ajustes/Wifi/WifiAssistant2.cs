@@ -407,7 +407,7 @@ namespace Bralalia.Ajustes.Wifi
                 }
 
                 SpinScan.Adapter = new ArrayAdapter<string>(Activity, Resource.Layout.support_simple_spinner_dropdown_item, escaneados);
-                SpinScan.Adapter.NotifyDataSetChanged();
+                ((ArrayAdapter<string>)SpinScan.Adapter).NotifyDataSetChanged();
 
                 return true;
             }

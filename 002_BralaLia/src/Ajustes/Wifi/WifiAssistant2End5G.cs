@@ -5,7 +5,6 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Principal.Utils;
-using static Bralalia.Ajustes.Wifi.WifisFragmentList;
 
 namespace Bralalia.Ajustes.Wifi
 {
@@ -14,7 +13,7 @@ namespace Bralalia.Ajustes.Wifi
     /// shows the step-2 success text and one exit button that returns to the network list. Its help
     /// button only shows a toast.
     /// </summary>
-    public class WifiAssistant2End5G : AndroidX.Fragment.App.Fragment, Principal.IToolBarListener
+    public class WifiAssistant2End5G : AndroidX.Fragment.App.Fragment, IToolBarListener
     {
         public View rootview;
         public LinearLayout LlyInfo;
@@ -35,7 +34,7 @@ namespace Bralalia.Ajustes.Wifi
         public bool HelpActive;
 
         public Android.App.Activity activity;
-        public Principal.DrawerActivityPrincipal MainActivity;
+        public DrawerActivityPrincipal MainActivity;
 
         public WifiAssistant2End5G() { }
         public WifiAssistant2End5G(Android.App.Activity activity)
@@ -193,7 +192,7 @@ namespace Bralalia.Ajustes.Wifi
                 Am = new AnimationManager(Activity);
                 // The cast throws when the host is not a DrawerActivityPrincipal. The catch below
                 // then skips the rest of init, including the click hookup.
-                _ = (Principal.DrawerActivityPrincipal)Activity;
+                _ = (DrawerActivityPrincipal)Activity;
 
                 HelpActive = false;
 
@@ -278,7 +277,7 @@ namespace Bralalia.Ajustes.Wifi
 
         void InitBottomToolBar(int menuId = 0)
         {
-            MainActivity = (Principal.DrawerActivityPrincipal)Activity;
+            MainActivity = (DrawerActivityPrincipal)Activity;
 
             // A menuId of 0 means no menu. The FindItem check stops a second copy from being
             // inflated when a previous screen's help group is still on the toolbar.

@@ -22,12 +22,9 @@ using Bralalia.Comunicaciones;
 
 using Core.Errors;
 using Core.Environment;
-using Core.Security;
-using Core.Preferences;
 
 using Bralalia.Ajustes.Configurador;
 using Bralalia.Ajustes.Vinculation;
-using Bralalia.Principal.Fragments.FreeSpace;
 using Android.Widget;
 
 namespace Bralalia.Ajustes.Wifi

@@ -13,8 +13,6 @@ using Core.Errors;
 using Bralalia.Ajustes.Configurador;
 using Bralalia.Comunicaciones;
 using Bralalia.Principal.Utils;
-using Bralalia.Resources.values;
-using Bralalia.Resources;
 
 namespace Bralalia.Ajustes.Wifi
 {
@@ -155,8 +153,8 @@ namespace Bralalia.Ajustes.Wifi
 
                     _context.RunOnUiThread(() =>
                     {
-                        string sTitle = _context.GetString(Rs.String.remove_dialog_title);
-                        string sMessage = _context.GetString(Rs.String.enablelocation_dialog_msg);
+                        string sTitle = _context.GetString(Resource.String.remove_dialog_title);
+                        string sMessage = _context.GetString(Resource.String.enablelocation_dialog_msg);
 
                         AlertDialog.Builder builder1 = new AlertDialog.Builder(_context);
 

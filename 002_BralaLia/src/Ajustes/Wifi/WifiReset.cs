@@ -9,11 +9,8 @@ using Bralalia.Comunicaciones;
 
 using Core.Errors;
 using Core.Environment;
-using Core.Security;
-using Core.Preferences;
 
 using Modelo.Wifi;
-using Modelo.Home;
 
 namespace Bralalia.Ajustes.Wifi
 {

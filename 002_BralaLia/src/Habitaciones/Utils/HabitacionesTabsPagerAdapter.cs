@@ -11,7 +11,6 @@ namespace Bralalia.Habitaciones.Utils
 	using AndroidX.Fragment.App;
 
     using System.Collections.Generic;
-    using Core.Environment;
     using Modelo.Viviendas;
 
     /// <summary>

@@ -30,7 +30,7 @@ namespace Bralalia.Linkers.Ajustes
 
                 // The device is reached at its fixed access-point address. The configuration
                 // request is sent only after the connection succeeds.
-                if (Communication.get_Run("172.20.81.1", Id_Home, KeyHome, MasterKey))
+                if (Communication.get_Run(clsEnvironment.Ip_Union, Id_Home, KeyHome, MasterKey))
                 {
                     clsHttpGet Configure = new clsHttpGet();
 
@@ -65,7 +65,7 @@ namespace Bralalia.Linkers.Ajustes
         {
             try
             {
-                if (Communication.post_Run("172.20.81.1", Id_Home, KeyHome, MasterKey))
+                if (Communication.post_Run(clsEnvironment.Ip_Union, Id_Home, KeyHome, MasterKey))
                 {
                     clsHttpGet Configure = new clsHttpGet();
 

@@ -1,8 +1,7 @@
 using System;
 using System.Threading;
-using CyviZa.Alarm_Scan.Home;
+using CyviZa.Alarm_Scan.User;
 using Core.Environment;
-using Core.JSON.Alarms.Alert;
 using Modelo.Ventanas;
 using static Android.Graphics.Color;
 
@@ -47,7 +46,7 @@ namespace Bralalia.Linkers.Alarmas
             }
         }
 
-        public Boolean isActive(CyviZa.Alarm_Scan.Home.Alerts[] ListAlerts)
+        public Boolean isActive(CyviZa.Alarm_Scan.User.Alerts[] ListAlerts)
         {
             try
             {

@@ -16,7 +16,6 @@ using Core.Services;
 using Core.Environment;
 using Modelo.WindowConnection;
 using Xamarin.Essentials;
-using Core.Errors;
 
 namespace Bralalia.Linkers.Home
 {

@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Bralalia.Services.Home.Utils;
-using Core.Errors;
 using Core.Operations;
 using Core.Services;
 using Core.Environment;

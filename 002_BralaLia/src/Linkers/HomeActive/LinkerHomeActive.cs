@@ -1,6 +1,5 @@
 using System;
 using CyviZa.Window_Connected;
-using Core.Environment;
 using Core.Errors;
 using Modelo.WindowConnection;
 

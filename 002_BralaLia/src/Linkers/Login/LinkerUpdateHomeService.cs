@@ -30,7 +30,7 @@ namespace Bralalia.Linkers.Login
                 Boolean isConnected = ComunicacionesClase.isConexion();
                 // Both a live connection and a reply to the ping are needed before the server is
                 // contacted.
-                Boolean isAnswering = ComunicacionesClase.TestPing("8.8.8.8");
+                Boolean isAnswering = ComunicacionesClase.TestPing(clsEnvironment.Ip_Internet);
                 if (isConnected && isAnswering) 
                 {
                     MyDeviceInfo ClaseUtils = new MyDeviceInfo(activity);

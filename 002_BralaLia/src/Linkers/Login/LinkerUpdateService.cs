@@ -2,10 +2,8 @@ using CyviZa.Get_Buildings;
 using Bralalia.Comunicaciones;
 using Bralalia.Principal.Utils;
 using Core.Schema.Get;
-using Modelo.TaskPending;
 using Core.Errors;
 using Core.Environment;
-using Core.Servicios.Update;
 using Android.App;
 using Android.Content;
 
@@ -19,7 +17,7 @@ namespace Bralalia.Linkers.Login
             try {
                 ComunicacionesClase.ComprobarComunicaciones();
                 bool checkComunication = ComunicacionesClase.isConexion();
-                bool checkPing = ComunicacionesClase.TestPing("8.8.8.8");
+                bool checkPing = ComunicacionesClase.TestPing(clsEnvironment.Ip_Internet);
                 if (checkComunication && checkPing) {
                     //obtenermos el objeto MyDeviceInfo para saber la version actual
                     MyDeviceInfo myDeviceInfo = new MyDeviceInfo(activity);

@@ -4,7 +4,6 @@ using System.Threading;
 using Android.Content.PM;
 using Bralalia.Services.Home.Utils;
 using CyviZa.Administration.Reset;
-using Core.Errors;
 using Core.Operations;
 using Core.Services;
 using Core.Environment;

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 
-using Bralalia.Room.Fragments.Co2;
 using Bralalia.Services;
 using Modelo.Habitaciones;
-using Core.Connection.Ping.Free;
 using System.Threading;
 using Modelo.Servicios;
 using Core.Operations;
@@ -15,8 +13,6 @@ using Modelo.Schema;
 using Modelo.WindowConnection;
 using Modelo.BlickState;
 using System.Timers;
-using Bralalia.Room.Fragments;
-using Core.Errors;
 using CyviZa.Remote_Sensor_Room;
 
 namespace Bralalia.Linkers.Room
@@ -49,7 +45,7 @@ namespace Bralalia.Linkers.Room
                     using (Core.Services.Co2 _Co2 = new Core.Services.Co2(Core.Environment.clsEnvironment.Home, Room.Id_Room))
                     {
 
-                        Remote_Sensor_Room _Result = _Co2.runRoom();
+                        Remote_Data _Result = _Co2.runRoom();
 
                         foreach (Sensor_Data rs in _Result.Sensor_Data)
                         {
@@ -99,7 +95,7 @@ namespace Bralalia.Linkers.Room
                     using (Core.Services.Voc _Voc = new Core.Services.Voc(Core.Environment.clsEnvironment.Home, Room.Id_Room))
                     {
 
-                        Remote_Sensor_Room _Result = _Voc.runRoom();
+                        Remote_Data _Result = _Voc.runRoom();
 
                         foreach (Sensor_Data rs in _Result.Sensor_Data)
                         {

@@ -34,7 +34,7 @@ namespace Bralalia.Linkers.Room
                 using (Core.Services.clsLight _Light = new Core.Services.clsLight(Core.Environment.clsEnvironment.Home, Room.Id_Room))
                 {
 
-                    Remote_Sensor_Room _Result = _Light.runRoom();
+                    Remote_Data _Result = _Light.runRoom();
 
 
                     foreach (Sensor_Data rs in _Result.Sensor_Data)

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using AndroidX.Fragment.App;
 using AndroidX.ViewPager.Widget;
 
-using Bralalia.Room.Fragments.Co2;
 using Bralalia.Services;
 using Modelo.Habitaciones;
-using Core.Connection.Ping.Free;
 using System.Threading;
 using Modelo.Servicios;
 using Core.Operations;
@@ -15,8 +13,6 @@ using Modelo.Schema;
 using Modelo.WindowConnection;
 using Modelo.BlickState;
 using System.Timers;
-using Bralalia.Room.Fragments;
-using Core.Errors;
 using CyviZa.Remote_Sensor_Room;
 
 namespace Bralalia.Linkers.Room
@@ -47,7 +43,7 @@ namespace Bralalia.Linkers.Room
                 using (Core.Services.Temperatura _Temperatura = new Core.Services.Temperatura(Core.Environment.clsEnvironment.Home, Room.Id_Room))
                 {
 
-                    Remote_Sensor_Room _Result = _Temperatura.runRoom();
+                    Remote_Data _Result = _Temperatura.runRoom();
 
                     foreach (Sensor_Data rs in _Result.Sensor_Data)
                     {
@@ -86,7 +82,7 @@ namespace Bralalia.Linkers.Room
                 using (Core.Services.Humedad _Humedad = new Core.Services.Humedad(Core.Environment.clsEnvironment.Home, Room.Id_Room))
                 {
 
-                    Remote_Sensor_Room _Result = _Humedad.runRoom();
+                    Remote_Data _Result = _Humedad.runRoom();
 
                     foreach (Sensor_Data rs in _Result.Sensor_Data)
                     {

@@ -1,5 +1,4 @@
 using Bralalia.Services;
-using Core.Connection.Ping.Free;
 using Core.Errors;
 using Core.Operations;
 using Modelo.BlickState;

@@ -2,7 +2,6 @@ using System.Linq;
 using CyviZa.Delete_Service;
 using Modelo.Schema;
 using Core.Errors;
-using Core.Servicios.Globals;
 using Modelo.Servicios;
 
 namespace Bralalia.Linkers.Services {

@@ -6,8 +6,6 @@ using Android.Views;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using Core;
-using Core.Connection;
-using Core.Environment;
 using Core.Errors;
 using Core.Operations;
 using Modelo.BlickState;

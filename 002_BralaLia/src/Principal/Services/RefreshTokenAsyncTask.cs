@@ -4,7 +4,6 @@ using Android.OS;
 using Android.Widget;
 using AndroidX.AppCompat.App;
 using Bralalia.Alarmas;
-using Bralalia.CambioVivienda;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Notifications.Register;
 using Bralalia.Linkers.Notifications.Refresh;

@@ -2,7 +2,6 @@ using Android.App;
 using Android.OS;
 using Android.Widget;
 using AndroidX.AppCompat.App;
-using Bralalia.CambioVivienda;
 using Bralalia.Comunicaciones;
 using Bralalia.Habitaciones;
 using Bralalia.Linkers.Login;
@@ -232,7 +231,7 @@ namespace Bralalia.Principal.Services
 
             int myWifiOrMobileState = ComunicacionesClase.ComprobarComunicaciones();
             bool myWifiState = ComunicacionesClase.isConexion();
-            bool myPingTest = ComunicacionesClase.TestPing("8.8.8.8");
+            bool myPingTest = ComunicacionesClase.TestPing(clsEnvironment.Ip_Internet);
 
             DeviceConnectivityAdmin myConnAdmin = new DeviceConnectivityAdmin(myWifiState, myPingTest, myWifiOrMobileState);
 

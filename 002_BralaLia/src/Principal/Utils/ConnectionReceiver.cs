@@ -44,7 +44,7 @@ namespace Bralalia.Principal.Utils
             {
                 // Internet reachability is judged by pinging a public DNS address, not by network
                 // state alone.
-                bool InternetStatus = await ComunicacionesClase.TestPingAsync("8.8.8.8");
+                bool InternetStatus = await ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet);
                 ToggleInternetStausItem(InternetStatus);
                 // Local means the phone is on the SSID saved for the current home.
                 bool LocalStatus = ComunicacionesClase.isLocal(WifiDatabase.GetDatabase().getSsidByHome(clsEnvironment.Home), null);

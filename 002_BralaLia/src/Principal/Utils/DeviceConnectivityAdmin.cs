@@ -1,6 +1,3 @@
-using Core.Connection;
-using Core.Connection.Device;
-using Core.Connection.Ping;
 using Core.Connection.Ping.Free;
 using Core.Environment;
 using Bralalia.Comunicaciones;

@@ -5,7 +5,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 
-using CyviZa.Alarm_Scan.Home;
+using CyviZa.Alarm_Scan.User;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Alarmas;
 using Core.Alarms;
@@ -38,7 +38,7 @@ namespace Core.Background.Alarm
         /// Instance field written by every scanDo call, so it only holds the result of the latest
         /// scan.
         /// </summary>
-        private CyviZa.Alarm_Scan.Home.Alerts[] ListAlerts;
+        private CyviZa.Alarm_Scan.User.Alerts[] ListAlerts;
         public bool END;
 
 

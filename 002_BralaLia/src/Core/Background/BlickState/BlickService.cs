@@ -5,9 +5,7 @@ using Android.OS;
 
 using Core.Environment;
 using Modelo.Alarmas;
-using Core.Connection.P_802_11.Free.v2;
 using Core.Servicios.Globals;
-using Core.Connection.P_802_11.Free.v1;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.HomeActive;
 

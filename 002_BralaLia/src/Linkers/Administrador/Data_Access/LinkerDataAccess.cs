@@ -2,8 +2,6 @@ using System;
 using CyviZa.Change_User_Pass;
 using Core.Environment;
 using Core.Errors;
-using Model;
-using Modelo.General.Utils;
 using Modelo.Ventanas;
 using static CyviZa.Change_User_Pass.Remote_Data;
 

@@ -10,7 +10,6 @@ using Modelo.WindowConnection;
 using System.Linq;
 using Bralalia.Linkers;
 using Bralalia.Linkers.Home;
-using Core.Settings;
 
 namespace Bralalia.Services.Home.Utils
 {

@@ -7,8 +7,6 @@ using Modelo.Ventanas;
 using Modelo.Habitaciones;
 using Modelo.Schema;
 using Modelo.WindowConnection;
-using Bralalia.Linkers.Apertura;
-using Bralalia.Linkers.Luz;
 using Bralalia.Linkers.Room;
 
 namespace Bralalia.Services.Room.Utils

@@ -5,8 +5,6 @@ using Bralalia.Comunicaciones;
 using Modelo.Ventanas;
 using Modelo.WindowConnection;
 using Core.Errors;
-using Core.Utilidades;
-using Core.Values;
 using Android.Content;
 using Android.OS;
 using Android.Views;

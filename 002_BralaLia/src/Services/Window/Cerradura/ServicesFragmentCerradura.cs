@@ -14,7 +14,6 @@ using Modelo.Ventanas;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Lock;
 using Core.Errors;
-using Core.Templates;
 using Modelo.DeviceWifi;
 
 namespace Bralalia.Services.Window.Cerradura {

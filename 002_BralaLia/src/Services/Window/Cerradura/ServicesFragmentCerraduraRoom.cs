@@ -15,7 +15,6 @@ using AndroidX.AppCompat.Widget;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Lock;
 using Core.Errors;
-using Core.Templates;
 using Modelo.DeviceWifi;
 using Modelo.Ventanas;
 using Modelo.Habitaciones;

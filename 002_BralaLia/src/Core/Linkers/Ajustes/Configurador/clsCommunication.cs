@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 
-using Core.Environment;
 using Core.Connection.P_802_11.Free.v1;
 using Core.Connection.P_802_11.Free.v2;
 using Core.Linkers.Ajustes.Configurador.Compact;

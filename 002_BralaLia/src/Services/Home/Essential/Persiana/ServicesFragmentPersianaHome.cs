@@ -8,8 +8,6 @@ using AndroidX.Fragment.App;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Home;
 using Core.Errors;
-using Core.Languages;
-using HotSpotManager;
 using Modelo.Control_Configuration;
 using Modelo.Viviendas;
 using Modelo.Views;

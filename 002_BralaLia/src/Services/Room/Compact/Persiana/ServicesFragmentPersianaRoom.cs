@@ -2,12 +2,8 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using System;
 using static Android.Views.View;
-using Bralalia.Merge.Decission;
 using Bralalia.Linkers.Room;
-using Bralalia.Linkers.Persiana;
 using Bralalia.Comunicaciones;
-using Bralalia.Comunicaciones.Libs;
-using Bralalia.Domotica.Decission;
 using Modelo.Control_Configuration;
 using Modelo.Habitaciones;
 using Modelo.Views;
@@ -21,7 +17,6 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using Android.Content;
-using Bralalia.Adapters.Luz;
 
 namespace Bralalia.Services.Room.Compact.Persiana
 {

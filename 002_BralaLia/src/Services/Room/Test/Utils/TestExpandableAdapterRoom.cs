@@ -92,7 +92,7 @@ namespace Bralalia.Services.Room.Test.Utils
         public bool IsS8Service(VentanaTable ventana)
         {
             bool dev = false;
-            ServicioTable[] services = new Bralalia.Linkers.Util.clsService(ventana).Services.getServices(ventana.Id_Window);
+            List<ServicioTable> services = new clsService(ventana).Services.getServices(ventana.Id_Window);
 
             foreach(ServicioTable service in services)
             {

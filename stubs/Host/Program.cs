@@ -1,0 +1,67 @@
+// Stand-in: Android's part for the app: registers its types, points its addresses at loopback, starts the launcher activity, then reads a user's commands.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.Json;
+using StandIn;
+
+static class Program
+{
+    static void Main(string[] args)
+    {
+        var app = typeof(Bralalia.SplashActivity).Assembly;
+        var repo = Repo();
+        var data = args.Length > 1 && args[0] == "--data" ? args[1]
+            : Environment.GetEnvironmentVariable("BRALALIA_DATA") ?? Path.Combine(repo ?? Path.GetTempPath(), "stubs", ".run", "phone");
+        Init(app, repo == null ? null : Path.Combine(repo, "stubs", "Server", "devices.json"));
+        Phone.Start(data);
+        Console.WriteLine(Screen.Describe());
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            var w = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length == 0) continue;
+            try
+            {
+                switch (w[0])
+                {
+                    case "tap": Phone.Tap(w[1]); break;
+                    case "longtap": Phone.LongTap(w[1], w.Length > 2 ? int.Parse(w[2]) : -1); break;
+                    case "type": Phone.Type(w[1], w.Length > 2 ? w[2] : ""); break;
+                    case "check": Phone.Check(w[1]); break;
+                    case "pick": Phone.Pick(w[1], int.Parse(w[2])); break;
+                    case "menu": Phone.Menu(w[1]); break;
+                    case "back": Phone.Back(); break;
+                    case "push": Phone.Push(line.Trim().Split(' ').Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "")); break;
+                    case "wait": Phone.Wait(w.Length > 1 ? double.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1); break;
+                    case "quit": return;
+                    default: Console.WriteLine("commands: tap|longtap|type|check|pick|menu|back|push|wait|quit"); continue;
+                }
+            }
+            catch (Exception e) { Console.WriteLine("ERROR: " + e.Message); }
+            Console.WriteLine(Screen.Describe());
+        }
+    }
+
+    // What Android does before the app's first activity, plus the stand-in's loopback addresses.
+    public static void Init(Assembly app, string devicesJson)
+    {
+        app.GetType("Java.Interop.__TypeRegistrations", true).GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        Core.Environment.clsEnvironment.Ip_Internet = "127.0.0.1";
+        Core.Environment.clsEnvironment.Ip_Union = "127.0.0.1";
+        Core.Environment.clsEnvironment.Ip_Configurador = "127.0.0.1";
+        string esp = null;
+        if (devicesJson != null && File.Exists(devicesJson))
+            esp = JsonDocument.Parse(File.ReadAllText(devicesJson)).RootElement.EnumerateArray()
+                .Where(d => d.GetProperty("Type").GetString() == "Esp32").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
+        Core.Environment.clsEnvironment.Ip_Ap_Esp32 = esp ?? "127.0.0.2";
+    }
+
+    static string Repo()
+    {
+        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            if (File.Exists(Path.Combine(d.FullName, "Bralalia.sln"))) return d.FullName;
+        return null;
+    }
+}

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Bralalia.Conditions;
+using Bralalia.Linkers.Login;
+using Bralalia.Linkers.Register;
+using Bralalia.Login;
+using Bralalia.Register;
+using Core.Environment;
+using StandIn;
+using Xunit;
+
+namespace Bralalia.Tests.App
+{
+    // Starts the app once on the Android stand-in (fresh data directory and database) and records
+    // the screens it passes: splash, terms (accepted), login. Needs the server stand-in (stubs/start).
+    public sealed class PhoneFixture
+    {
+        public readonly bool SawSplash, SawTerms, SawLogin;
+
+        public PhoneFixture()
+        {
+            Phone.Install(Path.Combine(Path.GetTempPath(), "bralalia-phone-" + Guid.NewGuid().ToString("N")));
+            typeof(SplashActivity).Assembly.GetType("Java.Interop.__TypeRegistrations", true)
+                .GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
+            global::Firebase.Messaging.FirebaseMessagingService.Start();
+            Screen.Launch();
+            SawSplash = Phone.Until(() => Screen.Current is SplashActivity, 5);
+            SawTerms = Phone.Until(() => Screen.Current is ConditionsActivity, 20);
+            if (SawTerms) Phone.Tap("BtnAcept");
+            SawLogin = Phone.Until(() => Screen.Current is LoginActivity, 20);
+        }
+    }
+
+    [Collection("Server")]
+    public class StartTests : IClassFixture<PhoneFixture>
+    {
+        readonly PhoneFixture _phone;
+
+        public StartTests(PhoneFixture phone)
+        {
+            _phone = phone;
+            clsEnvironment.Ip_Internet = "127.0.0.1";
+            Output.Take();
+        }
+
+        static void Login(string user, string pass)
+        {
+            Phone.Type("txtUsername", user);
+            Phone.Type("txtPassword", pass);
+            Phone.Tap("btnLogin");
+        }
+
+        [Fact]
+        public void StartShowsSplashThenTermsThenLogin()
+        {
+            Assert.True(_phone.SawSplash);
+            Assert.True(_phone.SawTerms);
+            Assert.True(_phone.SawLogin);
+        }
+
+        [Fact]
+        public void WrongPasswordShowsTheCodesErrorAndStaysOnLogin()
+        {
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            Login("u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@test.example", "mala");
+            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("TOAST:"))));
+            Assert.Contains("TOAST: " + LinkerLoginAsynkTask.Error_Message, Output.Take());
+            Assert.IsType<LoginActivity>(Screen.Current);
+        }
+
+        [Fact]
+        public void RegisteredUserLogsInToTheMainScreenWithItsDrawer()
+        {
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            string user = "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@test.example";
+            Phone.Tap("btnGotoReg");
+            Assert.True(Phone.Until(() => Screen.Current is UserRegisterActivity));
+
+            // A repeat that differs is refused with the code's message.
+            Phone.Type("txtName", user);
+            Phone.Type("txtPassword", "Secreta1");
+            Phone.Type("txtPassword2", "Otra1");
+            Phone.Tap("btnRegister");
+            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("TOAST:"))));
+            Assert.Contains("TOAST: " + LinkerRegister.Error_Message, Output.Take());
+            Assert.IsType<UserRegisterActivity>(Screen.Current);
+
+            Phone.Type("txtPassword2", "Secreta1");
+            Phone.Tap("btnRegister");
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
+
+            // Signed out, the same user signs in again and gets the main screen with its drawer.
+            Phone.Menu("action_logout");
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            Login(user, "Secreta1");
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
+            Assert.IsType<AndroidX.DrawerLayout.Widget.DrawerLayout>(Phone.View("OpenHomeDrawerLayout"));
+            Assert.Equal(user, Modelo.Usuarios.UsuarioDatabase.GetDatabase().getActive().User);
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using Core.Environment;
+using CyviZa.Change_User_Pass;
+using CyviZa.Delete_User;
+using CyviZa.Login;
+using CyviZa.Refresh_Token;
+using CyviZa.Register;
+using Xunit;
+
+namespace Bralalia.Tests.Cloud
+{
+    [Collection("Server")]
+    public class UserTests
+    {
+        [Fact]
+        public void RegisterLoginAndWrongPassword()
+        {
+            string user = Stand.NewUser();
+            var t = new CyviZa.Temporally_Token.TToken().getToken(user);
+            Assert.True(t.Remote_Data.Ack);
+
+            var r = new clsUserRegister().registerDo(t.Remote_Data.Token, "clave1");
+            Assert.True(r.Id_User > 0);
+            Assert.False(string.IsNullOrEmpty(r.Puk));
+
+            var l = new clsLogin().loginDo(user, "clave1");
+            Assert.True(l.Ack);
+            Assert.Equal(r.Id_User, l.Id_User);
+
+            var bad = new clsLogin().loginDo(user, "otra");
+            Assert.False(bad.Ack);
+            Assert.Equal(0, bad.Id_User);
+            Assert.NotNull(bad.Error.Error_Message);
+
+            // An existing user gets no new temporary token, and a used token registers nobody.
+            Assert.False(new CyviZa.Temporally_Token.TToken().getToken(user).Remote_Data.Ack);
+            Assert.Equal(0, new clsUserRegister().registerDo(t.Remote_Data.Token, "clave2").Id_User);
+        }
+
+        [Fact]
+        public void TokenRefreshAndRecovery()
+        {
+            string user = Stand.NewUser();
+            var l = Stand.Login(user);
+
+            var fresh = new clsRefreshToken().changeDo(l.Id_User, l.Pin, l.Puk);
+            Assert.True(fresh.Ack);
+            Assert.NotEqual(l.Pin, fresh.Pin);
+            // The old Pin no longer opens anything.
+            var old = new clsRefreshToken().changeDo(l.Id_User, l.Pin, l.Puk);
+            Assert.False(old.Ack);
+            Assert.NotNull(old.Error);
+
+            var rec = new CyviZa.Recovery_Token.TToken();
+            Assert.True(rec.getToken(user).Ack);
+            Assert.True(new clsUserRegister().registerDo(rec.Token, "nueva").Id_User == l.Id_User);
+            Assert.True(new clsLogin().loginDo(user, "nueva").Ack);
+
+            Assert.False(new CyviZa.Recovery_Token.TToken().getToken(Stand.NewUser()).Ack);
+        }
+
+        [Fact]
+        public void ChangePasswordAndDeleteUser()
+        {
+            string user = Stand.NewUser();
+            var l = Stand.Login(user);
+
+            Assert.True(new clsChangeUserPass().changeDo(l.Id_User, l.Pin, "otra clave").Ack);
+            Assert.False(new clsLogin().loginDo(user, "clave1").Ack);
+            var l2 = new clsLogin().loginDo(user, "otra clave");
+            Assert.True(l2.Ack);
+
+            Assert.False(new clsDeleteUser().deleteDo(l2.Id_User, "no-es-el-pin").Ack);
+            Assert.True(new clsDeleteUser().deleteDo(l2.Id_User, l2.Pin).Ack);
+            Assert.False(new clsLogin().loginDo(user, "otra clave").Ack);
+        }
+    }
+}
