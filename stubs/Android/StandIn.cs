@@ -308,12 +308,12 @@ namespace StandIn
             }
         }
 
+        // A view by its id name: in the open dialog first, then in the current activity.
         public static View Find(string idName)
         {
             int id = Apk.Id("Id", idName);
             if (id == 0) return null;
-            var d = Dialog;
-            var v = d?.ContentView?.FindViewById(id);
+            var v = Dialog?.ContentView?.FindViewById(id);
             if (v != null) return v;
             return Current?.Content?.FindViewById(id);
         }
@@ -339,6 +339,14 @@ namespace StandIn
         }
 
         public static string Describe()
+        {
+            // Background threads may change the tree meanwhile: try again.
+            for (int i = 0; ; i++)
+                try { return DescribeOnce(); }
+                catch (InvalidOperationException) when (i < 3) { }
+        }
+
+        static string DescribeOnce()
         {
             var sb = new System.Text.StringBuilder();
             var a = Current;
@@ -413,17 +421,25 @@ namespace StandIn
 
         public static View View(string id) => Screen.Find(id) ?? throw new ArgumentException("no view #" + id + " on the screen");
 
+        // A disabled view takes no touch.
+        static View Touchable(string id)
+        {
+            var v = View(id);
+            if (!v.Enabled) throw new ArgumentException("#" + id + " is disabled");
+            return v;
+        }
+
         public static void Tap(string id)
         {
             var d = Screen.Dialog;
             if (d != null && d.Press(id)) { Looper.Settle(); return; }
-            View(id).PerformClick();
+            Touchable(id).PerformClick();
             Looper.Settle();
         }
 
         public static void LongTap(string id, int index = -1)
         {
-            var v = View(id);
+            var v = Touchable(id);
             if (index >= 0 && v is Android.Widget.AdapterView av) av.LongPick(index);
             else v.PerformLongClick();
             Looper.Settle();
@@ -431,15 +447,20 @@ namespace StandIn
 
         public static void Type(string id, string text)
         {
-            ((Android.Widget.TextView)View(id)).Text = text;
+            if (!(Touchable(id) is Android.Widget.EditText e)) throw new ArgumentException("#" + id + " is not a text field");
+            e.Text = text;
             Looper.Settle();
         }
 
-        public static void Check(string id) => Tap(id);
+        public static void Check(string id)
+        {
+            if (!(View(id) is Android.Widget.CompoundButton)) throw new ArgumentException("#" + id + " is not a check box or switch");
+            Tap(id);
+        }
 
         public static void Pick(string id, int index)
         {
-            switch (View(id))
+            switch (Touchable(id))
             {
                 case Android.Widget.AdapterView av: av.Pick(index); break;
                 case AndroidX.RecyclerView.Widget.RecyclerView rv: rv.Pick(index); break;

@@ -161,6 +161,8 @@ namespace Bralalia.Viviendas
                     {
                         fm.PopBackStack();
                     }
+                    // The home list stays under this screen, so it is rebuilt from the database.
+                    (Fragment.TargetFragment as ViviendasFragmentRecycler)?.updateView();
                 });
                 return true;
             }

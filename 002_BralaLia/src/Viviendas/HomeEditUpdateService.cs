@@ -10,7 +10,8 @@ namespace Bralalia.Viviendas
 {
     /// <summary>
     /// Sends the edited name and description of the home to the server and, once confirmed, saves
-    /// them locally. When Checked, the home becomes the active home of the session.
+    /// them locally and returns to the refreshed home list. When Checked, the home becomes the
+    /// active home of the session.
     /// </summary>
     public class HomeEditUpdateService : Android.OS.AsyncTask
     {
@@ -44,7 +45,19 @@ namespace Bralalia.Viviendas
 
         protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
         {
-            Update_Do(_context);
+            if (Update_Do(_context))
+            {
+                _context.RunOnUiThread(() =>
+                {
+                    var fm = Fragment.FragmentManager;
+                    if (fm.BackStackEntryCount > 0)
+                    {
+                        fm.PopBackStack();
+                    }
+                    // The home list stays under this screen, so it is rebuilt from the database.
+                    (Fragment.TargetFragment as ViviendasFragmentRecycler)?.updateView();
+                });
+            }
             return true;
         }
 
@@ -110,7 +123,6 @@ namespace Bralalia.Viviendas
                         _context.RunOnUiThread(() =>
                         {
                             Toast.MakeText(_context, Fragment.GetString(Resource.String.home_successfully_modified), ToastLength.Long).Show();
-                            _context.Title = vivienda.Name;
                         });
                         return true;
                     }

@@ -146,6 +146,11 @@ namespace Bralalia.Tests.App
             Assert.True(Phone.Until(() => Toast(Resource.String.home_successfully_modified)));
             Assert.Equal("Playa", Stand.Building(extra.Id_Home).Name);
             Assert.Equal("Playa", ViviendaDatabase.GetDatabase().Get(extra.Id_Home).Name);
+            Assert.True(Phone.Until(() => Shown<ViviendasFragmentEditar>() == null));
+            list = (RecyclerView)Phone.View("recView");
+            row = Rows(list).FindIndex(r => r.StartsWith("Playa"));
+            list.GetChildAt(row).PerformLongClick();
+            Looper.Settle();
 
             ToolbarTo(Shown<ViviendasFragmentEditar>(), "actEliminarPerVoG");
             Phone.Tap("positive");

@@ -92,7 +92,9 @@ namespace Bralalia.Tests.App
             Phone.Tap("btnRegister");
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
 
-            // Signed out, the same user signs in again and gets the main screen with its drawer.
+            // Signed out (after closing any prompt), the same user signs in again and gets the
+            // main screen with its drawer.
+            while (Screen.Dialog != null) Phone.Back();
             Phone.Menu("action_logout");
             Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
             Login(user, "Secreta1");

@@ -31,7 +31,7 @@ namespace Core.Alarms
 
         /// <summary>
         /// Sends alarm-on to the whole current home, then reloads the alarm state into the local
-        /// database (LinkerAlarmState), which starts the alert scan for the home.
+        /// database (LinkerAlarmState), where the alert scan (AlarmService) finds the home.
         /// </summary>
         public Boolean Activation()
         {
