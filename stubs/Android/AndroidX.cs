@@ -165,8 +165,6 @@ namespace AndroidX.Core.App
             public Builder SetStyle(Style style) { if (style?.Text != null) _text = style.Text; return this; }
             public Builder SetVisibility(int visibility) => this;
             public Builder SetWhen(long when) => this;
-            public Builder SetSound(Android.Net.Uri sound) => this;
-            public Builder SetVibrate(long[] pattern) => this;
             public Notification Build() => new Notification { Title = _title, Text = _text };
         }
     }
@@ -206,9 +204,6 @@ namespace AndroidX.DrawerLayout.Widget
             foreach (var l in _listeners.ToList()) l.OnDrawerClosed(drawerView ?? Drawer);
         }
 
-        public void OpenDrawer(int gravity) => OpenDrawer(Drawer);
-        public void CloseDrawer(int gravity) => CloseDrawer(Drawer);
-        public void CloseDrawers() => CloseDrawer(Drawer);
 
         public interface IDrawerListener
         {
@@ -233,14 +228,12 @@ namespace AndroidX.Legacy.App
             _drawer = drawerLayout;
         }
 
-        public bool DrawerIndicatorEnabled { get; set; } = true;
-
         public void SyncState() { }
         public void OnConfigurationChanged(Configuration newConfig) { }
 
         public bool OnOptionsItemSelected(IMenuItem item)
         {
-            if (item == null || item.ItemId != HomeId || !DrawerIndicatorEnabled) return false;
+            if (item == null || item.ItemId != HomeId) return false;
             if (_drawer.IsOpen) _drawer.CloseDrawer((View)null); else _drawer.OpenDrawer((View)null);
             return true;
         }
@@ -310,10 +303,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual int GetItemViewType(int position) => 0;
             public virtual long GetItemId(int position) => -1;
             public void NotifyDataSetChanged() => Post();
-            public void NotifyItemChanged(int position) => Post();
-            public void NotifyItemInserted(int position) => Post();
-            public void NotifyItemRemoved(int position) => Post();
-            public void NotifyItemRangeChanged(int positionStart, int itemCount) => Post();
             void Post() { var c = Changed; if (c != null) Looper.RunOnUi(c); }
         }
 
@@ -365,8 +354,6 @@ namespace AndroidX.ViewPager.Widget
         public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        public int OffscreenPageLimit { get; set; } = 1;
-
         public PagerAdapter Adapter
         {
             get => _adapter;
@@ -386,24 +373,14 @@ namespace AndroidX.ViewPager.Widget
             set
             {
                 if (_adapter == null || value < 0 || value >= _adapter.Count) return;
-                bool changed = value != _current;
                 _current = value;
                 Populate();
-                if (changed) PageSelected?.Invoke(this, new PageSelectedEventArgs(value));
             }
         }
-
-        public event EventHandler<PageSelectedEventArgs> PageSelected;
 
         void Populate()
         {
             if (_adapter != null && _adapter.Count > 0) _adapter.Show(this, Math.Min(_current, _adapter.Count - 1));
-        }
-
-        public class PageSelectedEventArgs : EventArgs
-        {
-            public PageSelectedEventArgs(int position) { Position = position; }
-            public int Position { get; }
         }
     }
 }

@@ -90,10 +90,6 @@ namespace Android.App
     {
         internal readonly FrameLayout Content;
         internal bool Created, Started, Resumed, Destroyed;
-        internal Activity Caller;
-        internal int RequestCode = -1;
-        internal Result ResultCode = Result.Canceled;
-        internal Intent ResultData;
         internal Menu OptionsMenu;
         Window _window;
         ActionBar _actionBar;
@@ -137,10 +133,6 @@ namespace Android.App
                 foreach (var a in Screen.Activities.ToList()) a.Finish();
         }
 
-        public void SetResult(Result resultCode, Intent data = null) { ResultCode = resultCode; ResultData = data; }
-
-        public void StartActivityForResult(Intent intent, int requestCode) => ActivityStack.Start(this, intent, requestCode);
-
         public void InvalidateOptionsMenu() => Looper.Post(() => ActivityStack.BuildMenu(this));
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
@@ -152,7 +144,6 @@ namespace Android.App
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
         protected virtual void OnNewIntent(Intent intent) { }
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data) { }
 
         public virtual void OnBackPressed() => Finish();
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
@@ -175,14 +166,13 @@ namespace Android.App
         internal void DoRestart() { if (!Started) OnRestart(); }
         internal void DoDestroy() { if (!Destroyed) { Destroyed = true; Lifecycle("destroy"); OnDestroy(); } }
         internal void DoNewIntent(Intent i) { Intent = i; OnNewIntent(i); }
-        internal void DoActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
     }
 
     // StartActivity/Finish: the activity stack of the one task, run on the UI queue.
     internal static class ActivityStack
     {
         // Screens of the system (settings pages) the app may open: shown as a line, not run.
-        public static void Start(Context from, Intent intent, int requestCode)
+        public static void Start(Intent intent)
         {
             Looper.Post(() =>
             {
@@ -224,8 +214,6 @@ namespace Android.App
                 var act = (Activity)Activator.CreateInstance(type);
                 act.Intent = intent;
                 act.Title = Apk.Text(attr?.Label) ?? type.Name;
-                act.Caller = from as Activity;
-                act.RequestCode = requestCode;
                 below?.DoPause();
                 lock (Screen.Activities) Screen.Activities.Add(act);
                 act.DoCreate();
@@ -251,7 +239,6 @@ namespace Android.App
                 bool wasTop;
                 lock (Screen.Activities) wasTop = Screen.Activities.LastOrDefault() == a;
                 Remove(a);
-                if (a.Caller != null && a.RequestCode >= 0) a.Caller.DoActivityResult(a.RequestCode, a.ResultCode, a.ResultData);
                 if (wasTop)
                 {
                     var top = Screen.Current;
@@ -266,7 +253,7 @@ namespace Android.App
             });
         }
 
-        static void Remove(Activity a)
+        internal static void Remove(Activity a)
         {
             a.IsFinishing = true;
             lock (Screen.Activities) Screen.Activities.Remove(a);
@@ -417,8 +404,6 @@ namespace Android.App
         public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
         public virtual void OnDestroy() { }
 
-        public void StopSelf() => Stop(new Intent(this, GetType()));
-
         internal static Service Running(Type type)
         {
             lock (_running) return _running.TryGetValue(type, out var s) ? s : null;
@@ -453,6 +438,13 @@ namespace Android.App
             }) { IsBackground = true, Name = type.Name };
             t.Start();
             return new ComponentName(type);
+        }
+
+        internal static void StopAll()
+        {
+            List<Type> types;
+            lock (_running) types = _running.Keys.ToList();
+            foreach (var t in types) Stop(new Intent { Component = t });
         }
 
         internal static bool Stop(Intent intent)

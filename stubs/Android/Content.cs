@@ -64,7 +64,7 @@ namespace Android.Content
             return null;
         }
 
-        public virtual void StartActivity(Intent intent) => ActivityStack.Start(this, intent, -1);
+        public virtual void StartActivity(Intent intent) => ActivityStack.Start(intent);
         public virtual void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
         public virtual ComponentName StartService(Intent intent) => Service.Start(this, intent);
@@ -122,13 +122,6 @@ namespace Android.Content
             Extras.PutAll(extras);
             return this;
         }
-        public Intent PutExtra(string key, string value)
-        {
-            if (Extras == null) Extras = new Bundle();
-            Extras.PutString(key, value);
-            return this;
-        }
-        public string GetStringExtra(string key) => Extras?.GetString(key);
     }
 
     public interface ISharedPreferences

@@ -45,33 +45,27 @@ namespace AndroidX.Fragment.App
         public FragmentManager ChildFragmentManager => Child ??= new FragmentManager(Manager?.Host, this);
         public Fragment ParentFragment => Manager?.Parent;
         public Fragment TargetFragment { get; private set; }
-        public int TargetRequestCode { get; private set; }
         public Resources Resources => Resources.Instance;
         public bool HasOptionsMenu { get; set; }
         public bool UserVisibleHint { get; set; } = true;
         public int Id => ContainerId;
         public string Tag => FragmentTag;
         public View View { get; internal set; }
-        public bool IsAdded => Manager != null && Manager.Added.Contains(this);
-        public bool IsVisible => IsAdded && ViewMade && View != null;
-        public bool IsResumed => Resumed;
+        public bool IsVisible => Manager != null && Manager.Added.Contains(this) && ViewMade && View != null;
 
         public string GetString(int resId) => Apk.String(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => string.Format(Apk.String(resId), formatArgs);
 
-        public void SetTargetFragment(Fragment fragment, int requestCode) { TargetFragment = fragment; TargetRequestCode = requestCode; }
+        public void SetTargetFragment(Fragment fragment, int requestCode) => TargetFragment = fragment;
         public void StartActivity(Intent intent) => Activity.StartActivity(intent);
-        public void SetHasOptionsMenu(bool hasMenu) => HasOptionsMenu = hasMenu;
 
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
-        public virtual void OnViewCreated(View view, Bundle savedInstanceState) { }
         public virtual void OnStart() { }
         public virtual void OnResume() { }
         public virtual void OnPause() { }
         public virtual void OnStop() { }
-        public virtual void OnDestroyView() { }
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
@@ -91,8 +85,6 @@ namespace AndroidX.Fragment.App
             transaction.Add(this, tag);
             return transaction.Commit();
         }
-
-        public void Show(FragmentManager manager, string tag) => Show(manager.BeginTransaction(), tag);
 
         public void Dismiss()
         {
@@ -160,8 +152,6 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction Remove(Fragment fragment) => Op("remove", 0, fragment, null);
         public FragmentTransaction Attach(Fragment fragment) => Op("attach", 0, fragment, null);
         public FragmentTransaction Detach(Fragment fragment) => Op("detach", 0, fragment, null);
-        public FragmentTransaction Show(Fragment fragment) => this;
-        public FragmentTransaction Hide(Fragment fragment) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit, int popEnter, int popExit) => this;
         public FragmentTransaction SetCustomAnimations(int enter, int exit) => this;
 
@@ -185,8 +175,6 @@ namespace AndroidX.Fragment.App
             return ToBackStack ? _fm.BackStackEntryCount : -1;
         }
 
-        public int CommitAllowingStateLoss() => Commit();
-        public void CommitNow() => _fm.Run(this);
     }
 
     public class FragmentManager : Java.Lang.Object
@@ -342,11 +330,7 @@ namespace AndroidX.Fragment.App
             var inflater = new LayoutInflater(Host);
             f.View = f.OnCreateView(inflater, f.ContainerView, null);
             f.ViewMade = true;
-            if (f.View != null)
-            {
-                if (f.ContainerView != null) f.ContainerView.AddView(f.View);
-                f.OnViewCreated(f.View, null);
-            }
+            if (f.View != null && f.ContainerView != null) f.ContainerView.AddView(f.View);
             if (f is DialogFragment df && f.ContainerView == null)
             {
                 df.ShownDialog = new FragmentDialog(Host, df);
@@ -366,7 +350,6 @@ namespace AndroidX.Fragment.App
                 f.ViewMade = false;
                 if (f.View?.Parent is ViewGroup p) p.RemoveView(f.View);
                 if (f is DialogFragment df) df.ShownDialog?.Dismiss();
-                f.OnDestroyView();
                 f.View = null;
             }
         }

@@ -10,9 +10,6 @@ namespace Java.Lang
 
     public class Object : IDisposable
     {
-        // Android objects are wrappers of Java objects; here they are plain .NET objects.
-        public IntPtr Handle => IntPtr.Zero;
-
         public void Dispose()
         {
             Dispose(true);

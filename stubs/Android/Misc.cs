@@ -24,7 +24,6 @@ namespace Android.Graphics
     {
         readonly int _argb;
         public Color(int argb) { _argb = argb; }
-        public int ToArgb() => _argb;
         public static implicit operator int(Color c) => c._argb;
 
         public static Color Black => new Color(unchecked((int)0xFF000000));

@@ -172,7 +172,6 @@ namespace Android.Net
         {
             public virtual void OnAvailable(Network network) { }
             public virtual void OnUnavailable() { }
-            public virtual void OnLost(Network network) { }
         }
     }
 }
@@ -208,8 +207,6 @@ namespace Android.Net.Wifi
         public string BSSID { get; internal set; }
         public int IpAddress { get; internal set; }
         public int NetworkId { get; internal set; }
-        public int Rssi { get; internal set; }
-        public int Frequency { get; internal set; }
     }
 
     public class WifiManager : Java.Lang.Object
@@ -242,7 +239,7 @@ namespace Android.Net.Wifi
                 if (n == null) return new WifiInfo { SSID = "<unknown ssid>", BSSID = "02:00:00:00:00:00", NetworkId = -1 };
                 WifiConfiguration c;
                 lock (_configured) c = _configured.FirstOrDefault(x => x.Ssid?.Trim('"') == n.Ssid);
-                return new WifiInfo { SSID = "\"" + n.Ssid + "\"", BSSID = n.Bssid, IpAddress = Radio.IpInt(Radio.Current.Ip), NetworkId = c?.NetworkId ?? -1, Rssi = n.Level, Frequency = n.Frequency };
+                return new WifiInfo { SSID = "\"" + n.Ssid + "\"", BSSID = n.Bssid, IpAddress = Radio.IpInt(Radio.Current.Ip), NetworkId = c?.NetworkId ?? -1 };
             }
         }
 

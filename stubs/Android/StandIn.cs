@@ -39,6 +39,11 @@ namespace StandIn
         public static void BeginWork() { Interlocked.Increment(ref _busy); }
         public static void EndWork() { Interlocked.Decrement(ref _busy); lock (_lock) Monitor.PulseAll(_lock); }
 
+        public static void Clear()
+        {
+            lock (_lock) _items.Clear();
+        }
+
         public static void Remove(Action action)
         {
             lock (_lock) _items.RemoveAll(i => i.action == action);
@@ -419,6 +424,20 @@ namespace StandIn
             Looper.Settle(20, 6);
         }
 
+        // Force-stops the app: its activities (destroyed), dialogs, services and pending UI work
+        // go; what the process holds in memory stays.
+        public static void Reset()
+        {
+            List<Activity> all;
+            lock (Screen.Activities) all = Screen.Activities.ToList();
+            for (int i = all.Count - 1; i >= 0; i--)
+                try { ActivityStack.Remove(all[i]); } catch (Exception e) { Console.Error.WriteLine("RESET: " + e.Message); }
+            lock (Screen.Dialogs) Screen.Dialogs.Clear();
+            Service.StopAll();
+            Looper.Clear();
+            Output.Take();
+        }
+
         public static View View(string id) => Screen.Find(id) ?? throw new ArgumentException("no view #" + id + " on the screen");
 
         // A disabled view takes no touch.
@@ -479,7 +498,7 @@ namespace StandIn
             foreach (var tb in Screen.Walk(a.Content).OfType<AndroidX.AppCompat.Widget.Toolbar>().Where(Screen.Shown))
             {
                 var item = tb.Menu.FindItem(id);
-                if (item != null && item.IsVisible && tb.Click(item)) { Looper.Settle(); return; }
+                if (item is Android.Views.MenuItem m && m.Visible && tb.Click(item)) { Looper.Settle(); return; }
             }
             var mi = (IMenuItem)a.OptionsMenu?.FindItem(id) ?? (id == HomeItemId ? new Android.Views.MenuItem { ItemId = id } : null);
             if (mi == null) throw new ArgumentException("no menu item " + itemId);

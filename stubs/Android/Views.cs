@@ -68,7 +68,6 @@ namespace Android.Views
         public bool Activated { get; set; }
         public bool Clickable { get; set; } = true;
         public float Alpha { get; set; } = 1;
-        public Java.Lang.Object Tag { get; set; }
         public ViewGroup.LayoutParams LayoutParameters { get => _params ??= new ViewGroup.LayoutParams(-1, -2); set => _params = value; }
         public ViewTreeObserver ViewTreeObserver => _observer ??= new ViewTreeObserver();
 
@@ -295,14 +294,9 @@ namespace Android.Views
     public interface IMenuItem
     {
         int ItemId { get; }
-        int GroupId { get; }
-        bool IsVisible { get; }
-        bool IsEnabled { get; }
-        string TitleFormatted { get; }
         IMenuItem SetEnabled(bool enabled);
         IMenuItem SetIcon(int iconRes);
         IMenuItem SetVisible(bool visible);
-        IMenuItem SetTitle(string title);
     }
 
     public interface IMenu
@@ -311,8 +305,6 @@ namespace Android.Views
         IMenuItem FindItem(int id);
         void RemoveGroup(int groupId);
         void RemoveItem(int id);
-        int Size();
-        IMenuItem GetItem(int index);
     }
 
     internal sealed class MenuItem : Java.Lang.Object, IMenuItem
@@ -322,13 +314,9 @@ namespace Android.Views
         public bool Visible = true;
         public bool Enabled = true;
         public string Title;
-        public bool IsVisible => Visible;
-        public bool IsEnabled => Enabled;
-        public string TitleFormatted => Title;
         public IMenuItem SetEnabled(bool enabled) { Enabled = enabled; return this; }
         public IMenuItem SetIcon(int iconRes) => this;
         public IMenuItem SetVisible(bool visible) { Visible = visible; return this; }
-        public IMenuItem SetTitle(string title) { Title = title; return this; }
     }
 
     internal sealed class Menu : Java.Lang.Object, IMenu
@@ -339,8 +327,6 @@ namespace Android.Views
         public IMenuItem FindItem(int id) { lock (Items) return Items.FirstOrDefault(i => i.ItemId == id); }
         public void RemoveGroup(int groupId) { lock (Items) Items.RemoveAll(i => i.GroupId == groupId && groupId != 0); }
         public void RemoveItem(int id) { lock (Items) Items.RemoveAll(i => i.ItemId == id); }
-        public int Size() { lock (Items) return Items.Count; }
-        public IMenuItem GetItem(int index) { lock (Items) return Items[index]; }
     }
 
     // Reads Resources/menu/<name>.xml into a menu (groups and sub-menus flattened).
@@ -390,7 +376,6 @@ namespace Android.Views.Animations
     {
         public long Duration { get; set; }
         public RepeatMode RepeatMode { get; set; }
-        public int RepeatCount { get; set; }
         public void Reset() { }
     }
 

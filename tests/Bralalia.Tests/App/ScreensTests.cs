@@ -51,8 +51,6 @@ namespace Bralalia.Tests.App
             Phone.Until(() => Screen.Current is ConditionsActivity || Screen.Current is LoginActivity, 25);
             if (Screen.Current is ConditionsActivity) Phone.Tap("BtnAcept");
             Phone.Until(() => Screen.Current is LoginActivity, 20);
-            // The first load of the user's data after a sign-in runs only with this flag set.
-            clsEnvironment.LOCK_ECOSYSTEM = true;
             Phone.Type("txtUsername", User);
             Phone.Type("txtPassword", Pass);
             Phone.Tap("btnLogin");
@@ -68,8 +66,7 @@ namespace Bralalia.Tests.App
         public ScreensTests(ScreensPhone phone)
         {
             _phone = phone;
-            Assert.IsType<DrawerActivityPrincipal>(Screen.Current);
-            Assert.Equal(phone.Home.Id_Home, clsEnvironment.Home);
+            Assert.True(Screen.Current is DrawerActivityPrincipal && phone.Home.Id_Home == clsEnvironment.Home, Screen.Describe());
             Phone.Menu("action_cover");
             Output.Take();
         }
@@ -159,6 +156,25 @@ namespace Bralalia.Tests.App
             Assert.Null(ViviendaDatabase.GetDatabase().Get(extra.Id_Home));
             Assert.True(Phone.Until(() => Shown<ViviendasFragmentEditar>() == null));
             Assert.DoesNotContain(Rows((RecyclerView)Phone.View("recView")), r => r.StartsWith("Playa"));
+        }
+
+        [Fact]
+        public void HomeGoneFromTheServerIsNotRenamedLocally()
+        {
+            var gone = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Vieja");
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemHome");
+            var list = (RecyclerView)Phone.View("recView");
+            list.GetChildAt(Rows(list).FindIndex(r => r.StartsWith("Vieja"))).PerformLongClick();
+            Looper.Settle();
+            Assert.True(new CyviZa.Delete_Home.clsDeleteHome().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, gone.Id_Home).Ack);
+
+            Phone.Type("txtInsertNombreCasa_Edit", "Nueva");
+            ToolbarTo(Shown<ViviendasFragmentEditar>(), "actSaveMenuItem");
+            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("TOAST:"))));
+            Assert.False(Toast(Resource.String.home_successfully_modified));
+            Assert.Equal("Vieja", ViviendaDatabase.GetDatabase().Get(gone.Id_Home).Name);
+            Assert.NotNull(Shown<ViviendasFragmentEditar>());
         }
 
         [Fact]

@@ -8,29 +8,51 @@ using Bralalia.Linkers.Register;
 using Bralalia.Login;
 using Bralalia.Register;
 using Core.Environment;
+using Modelo.Conditions;
+using Modelo.Usuarios;
 using StandIn;
 using Xunit;
 
 namespace Bralalia.Tests.App
 {
-    // Starts the app once on the Android stand-in (fresh data directory and database) and records
-    // the screens it passes: splash, terms (accepted), login. Needs the server stand-in (stubs/start).
-    public sealed class PhoneFixture
+    // Starts the app on the Android stand-in as just installed and records the screens it passes:
+    // splash, terms (accepted), login. Needs the server stand-in (stubs/start).
+    public sealed class PhoneFixture : IDisposable
     {
         public readonly bool SawSplash, SawTerms, SawLogin;
 
         public PhoneFixture()
         {
-            Phone.Install(Path.Combine(Path.GetTempPath(), "bralalia-phone-" + Guid.NewGuid().ToString("N")));
-            typeof(SplashActivity).Assembly.GetType("Java.Interop.__TypeRegistrations", true)
-                .GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
-            global::Firebase.Messaging.FirebaseMessagingService.Start();
+            Fresh();
             Screen.Launch();
             SawSplash = Phone.Until(() => Screen.Current is SplashActivity, 5);
             SawTerms = Phone.Until(() => Screen.Current is ConditionsActivity, 20);
             if (SawTerms) Phone.Tap("BtnAcept");
             SawLogin = Phone.Until(() => Screen.Current is LoginActivity, 20);
+        }
+
+        // Leaves the app stopped and signed out for the next phone test in this process.
+        public void Dispose()
+        {
+            Phone.Reset();
+            UsuarioDatabase.GetDatabase().EliminarAll();
+            clsEnvironment.reset();
+        }
+
+        // A phone as just installed, in this test process: the app force-stopped, a new data
+        // directory, no accepted terms and no users in its database, no session in memory.
+        public static void Fresh()
+        {
+            Phone.Reset();
+            Phone.Install(Path.Combine(Path.GetTempPath(), "bralalia-phone-" + Guid.NewGuid().ToString("N")));
+            typeof(SplashActivity).Assembly.GetType("Java.Interop.__TypeRegistrations", true)
+                .GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            var terms = ConditionsDatabase.GetDatabase();
+            foreach (var t in terms.GetAll().ToList()) terms.Eliminar(t);
+            UsuarioDatabase.GetDatabase().EliminarAll();
+            clsEnvironment.reset();
+            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
+            global::Firebase.Messaging.FirebaseMessagingService.Start();
         }
     }
 
@@ -100,7 +122,7 @@ namespace Bralalia.Tests.App
             Login(user, "Secreta1");
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
             Assert.IsType<AndroidX.DrawerLayout.Widget.DrawerLayout>(Phone.View("OpenHomeDrawerLayout"));
-            Assert.Equal(user, Modelo.Usuarios.UsuarioDatabase.GetDatabase().getActive().User);
+            Assert.Equal(user, UsuarioDatabase.GetDatabase().getActive().User);
         }
     }
 }

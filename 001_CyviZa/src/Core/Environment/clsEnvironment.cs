@@ -48,7 +48,7 @@ namespace Core.Environment
 
         //Ciclo de vida de la app
         public static bool WizardSemaphore = false;
-        public static bool LOCK_ECOSYSTEM = false;
+        public static bool LOCK_ECOSYSTEM = true; // true: el próximo OnResume del drawer carga los datos del usuario
         public static bool BackPressed = false;
         public static bool InWhiteList = false;
         public static bool InBackground = false;
@@ -85,6 +85,7 @@ namespace Core.Environment
             CurrentBlind = false;
             CurrentLight = false;
             CurrentTemp = false;
+            LOCK_ECOSYSTEM = true;
         }
     }
 }
