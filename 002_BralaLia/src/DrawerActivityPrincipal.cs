@@ -605,9 +605,11 @@ namespace Bralalia
         /// Define la acción a realizar al cliquear un ítem de la toolbar inferior
         public void ToolbarBottom_MenuItemClick(object sender, Toolbar.MenuItemClickEventArgs e)
         {
-            var fragment =
-                SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) as
-                    IToolBarListener; // obtengo el fragment actual
+            var actual = SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer); // obtengo el fragment actual
+            // A screen made of pages (window editor) passes the items to its page; a sub-screen that
+            // a settings screen opens in its own container gets them too.
+            var fragment = actual as IToolBarListener ?? actual?.ChildFragmentManager.Fragments.OfType<IToolBarListener>().LastOrDefault()
+                ?? SupportFragmentManager.Fragments.OfType<IToolBarListener>().LastOrDefault();
             if (fragment != null)
             {
                 fragment.ToolbarBottom_MenuItemClick(sender, e); // se lo paso a su método implementado

@@ -55,7 +55,8 @@ namespace Android.Graphics.Drawables
     public class Drawable : Java.Lang.Object
     {
         internal Drawable() { }
-        internal Drawable(int resId) { }
+        public readonly int ResId;   // the drawable id it was made from, for tests
+        internal Drawable(int resId) { ResId = resId; }
     }
 
     public class ColorDrawable : Drawable

@@ -236,7 +236,8 @@ namespace StandIn
             return name != null && _strings.TryGetValue(name, out var v) ? v : null;
         }
 
-        static string Unescape(string s) => s.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"");
+        // As aapt: unescaped double quotes only keep the spaces inside them and are dropped.
+        static string Unescape(string s) => System.Text.RegularExpressions.Regex.Replace(s, "(?<!\\\\)\"", "").Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"");
 
         public static string String(int id)
         {
@@ -460,6 +461,7 @@ namespace StandIn
         {
             var v = Touchable(id);
             if (index >= 0 && v is Android.Widget.AdapterView av) av.LongPick(index);
+            else if (index >= 0 && v is AndroidX.RecyclerView.Widget.RecyclerView rv) rv.GetChildAt(index)?.PerformLongClick();
             else v.PerformLongClick();
             Looper.Settle();
         }
@@ -511,6 +513,15 @@ namespace StandIn
             var d = Screen.Dialog;
             if (d != null) d.Back();
             else Screen.Current?.OnBackPressed();
+            Looper.Settle();
+        }
+
+        // The user leaves the app for a system screen (e.g. Wi-Fi settings) and comes back to it.
+        public static void Return()
+        {
+            var a = Screen.Current;
+            if (a == null) return;
+            Looper.RunOnUi(() => { a.DoPause(); a.DoStop(); a.DoRestart(); a.DoStart(); a.DoResume(); });
             Looper.Settle();
         }
 

@@ -160,8 +160,9 @@ namespace Android.Widget
     {
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public void SetImageResource(int resId) { }
-        public void SetImageDrawable(Drawable drawable) { }
+        public int ImageResource;   // the last drawable id set, for tests
+        public void SetImageResource(int resId) { ImageResource = resId; }
+        public void SetImageDrawable(Drawable drawable) { ImageResource = drawable?.ResId ?? 0; }
     }
 
     public class ImageButton : ImageView

@@ -33,10 +33,11 @@ static class Program
                     case "pick": Phone.Pick(w[1], int.Parse(w[2])); break;
                     case "menu": Phone.Menu(w[1]); break;
                     case "back": Phone.Back(); break;
+                    case "wifi": Radio.Join(line.Trim().Substring(5)); Phone.Return(); break;
                     case "push": Phone.Push(line.Trim().Split(' ').Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "")); break;
                     case "wait": Phone.Wait(w.Length > 1 ? double.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1); break;
                     case "quit": return;
-                    default: Console.WriteLine("commands: tap|longtap|type|check|pick|menu|back|push|wait|quit"); continue;
+                    default: Console.WriteLine("commands: tap|longtap|type|check|pick|menu|back|wifi <ssid> (joined in the system settings)|push|wait|quit"); continue;
                 }
             }
             catch (Exception e) { Console.WriteLine("ERROR: " + e.Message); }
@@ -51,11 +52,16 @@ static class Program
         Core.Environment.clsEnvironment.Ip_Internet = "127.0.0.1";
         Core.Environment.clsEnvironment.Ip_Union = "127.0.0.1";
         Core.Environment.clsEnvironment.Ip_Configurador = "127.0.0.1";
-        string esp = null;
+        string esp = null, compact = null;
         if (devicesJson != null && File.Exists(devicesJson))
-            esp = JsonDocument.Parse(File.ReadAllText(devicesJson)).RootElement.EnumerateArray()
-                .Where(d => d.GetProperty("Type").GetString() == "Esp32").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
+        {
+            var all = JsonDocument.Parse(File.ReadAllText(devicesJson)).RootElement.EnumerateArray().ToList();
+            esp = all.Where(d => d.GetProperty("Type").GetString() == "Esp32").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
+            compact = all.Where(d => d.GetProperty("Type").GetString() == "Compact").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
+        }
         Core.Environment.clsEnvironment.Ip_Ap_Esp32 = esp ?? "127.0.0.2";
+        // The Compact's access point: the device the phone joins in the wizard.
+        if (compact != null) Core.Environment.clsEnvironment.Ip_Union = compact;
     }
 
     static string Repo()

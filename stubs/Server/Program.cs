@@ -403,7 +403,7 @@ static class St
         {
             case 7: d.State["6"] = 100; break;
             case 8: d.State["6"] = 0; break;
-            case 52: d.State["6"] = a; break;
+            case 52: d.State["6"] = (5 - Math.Clamp(a, 1, 5)) * 25; break;   // preset 1 (opened) .. 5 (closed)
             case 53: d.State["2"] = 1; break;
             case 54: d.State["2"] = 0; break;
         }

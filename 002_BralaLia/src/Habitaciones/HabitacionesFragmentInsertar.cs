@@ -100,7 +100,9 @@ namespace Bralalia.Habitaciones
             txtDescripcion = view.FindViewById<EditText>(Resource.Id.txtDescripcion);
 
             // The value is loaded when the view is created, but this code never reads it.
-            codigo_autonumerico = HabitacionDatabase.GetDatabase().GetAutonumerico();
+            // GetAutonumerico throws while there is no room yet (a user's first room).
+            if (HabitacionDatabase.GetDatabase().GetAll().Count() > 0)
+                codigo_autonumerico = HabitacionDatabase.GetDatabase().GetAutonumerico();
         }
 
         // Metodo en el que defino la lista de Ids de los menus que me han sido dados por el Activity principal

@@ -1050,7 +1050,7 @@ namespace Bralalia.Ventanas
         {
             base.OnPostExecute(result);
             cancelProgress();
-            AndroidX.Fragment.App.FragmentManager fm = Fragment.FragmentManager;
+            AndroidX.Fragment.App.FragmentManager fm = Fragment.ParentFragment.FragmentManager; // the edit screen hosting this page
             AndroidX.Fragment.App.FragmentTransaction ft = fm.BeginTransaction();
             // Goes back to the list only if there is a back stack entry. The transaction begun
             // here is empty, so only PopBackStack has any effect.
@@ -1162,7 +1162,7 @@ namespace Bralalia.Ventanas
         {
             base.OnPostExecute(result);
             cancelProgress();
-            AndroidX.Fragment.App.FragmentManager fm = Fragment.FragmentManager;
+            AndroidX.Fragment.App.FragmentManager fm = Fragment.ParentFragment.FragmentManager; // the edit screen hosting this page
             AndroidX.Fragment.App.FragmentTransaction ft = fm.BeginTransaction();
             if (fm.BackStackEntryCount > 0)
             {

@@ -46,13 +46,12 @@ namespace Bralalia.Viviendas
             {
                 _context.RunOnUiThread(() =>
                 {
+                    // Back to the home list, which reloads the homes from the database.
                     var fm = Fragment.FragmentManager;
                     if (fm.BackStackEntryCount > 0)
                     {
                         fm.PopBackStack();
                     }
-                    // The home list stays under this screen, so it is rebuilt from the database.
-                    (Fragment.TargetFragment as ViviendasFragmentRecycler)?.updateView();
                 });
             }
             return true;

@@ -147,7 +147,7 @@ namespace Bralalia.Viviendas
             bundle.PutString("vivienda", JsonConvert.SerializeObject(vivienda));
             fragmen.Arguments = bundle;
             fragmen.SetTargetFragment(this, this.Id);
-            fta.Replace(Resource.Id.FrameContenedor, fragmen);
+            fta.Replace(Resource.Id.FragmentContainer, fragmen);
             // The back stack entry named "Homes" lets Back return from the editor to this list.
             fta.AddToBackStack("Homes");
             fta.Commit();
@@ -165,7 +165,7 @@ namespace Bralalia.Viviendas
                 frag.Arguments = bundle;
 
                 FragmentTransaction fta = Activity.SupportFragmentManager.BeginTransaction();
-                fta.Replace(Resource.Id.FrameContenedor, frag);
+                fta.Replace(Resource.Id.FragmentContainer, frag);
                 fta.AddToBackStack("Homes");
                 fta.Commit();
             }
@@ -232,7 +232,7 @@ namespace Bralalia.Viviendas
             ViviendasFragmentInsertar fragmen = new ViviendasFragmentInsertar(adaptador);
             FragmentTransaction fta = this.Activity.SupportFragmentManager.BeginTransaction();
             fragmen.SetTargetFragment(this, this.Id);
-            fta.Replace(Resource.Id.FrameContenedor, fragmen);
+            fta.Replace(Resource.Id.FragmentContainer, fragmen);
             fta.AddToBackStack("Homes");
             fta.Commit();
         }

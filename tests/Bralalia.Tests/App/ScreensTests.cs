@@ -25,7 +25,6 @@ using Modelo.Viviendas;
 using StandIn;
 using Xunit;
 using Fragment = AndroidX.Fragment.App.Fragment;
-using Toolbar = AndroidX.AppCompat.Widget.Toolbar;
 
 namespace Bralalia.Tests.App
 {
@@ -85,15 +84,6 @@ namespace Bralalia.Tests.App
         static List<string> Rows(RecyclerView list) =>
             Enumerable.Range(0, list.ChildCount).Select(i => string.Join(" ", Screen.Walk(list.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
 
-        // A bottom-toolbar item handed to the screen that owns it, where the activity only asks
-        // the screen in FragmentContainer (the home screens open in the list's FrameContenedor).
-        static void ToolbarTo(IToolBarListener screen, string item)
-        {
-            var bar = Main.BottomToolbar;
-            screen.ToolbarBottom_MenuItemClick(bar, new Toolbar.MenuItemClickEventArgs(true, bar.Menu.FindItem(Apk.Id("Id", item))));
-            Looper.Settle();
-        }
-
         [Fact]
         public void DrawerItemsOpenTheirScreensOnTheActiveHome()
         {
@@ -118,7 +108,7 @@ namespace Bralalia.Tests.App
             Phone.Tap("NavItemHome");
             Phone.Menu("actCrearCasSin");
             Phone.Type("txtInsertNombreCasa", name);
-            ToolbarTo(Shown<ViviendasFragmentInsertar>(), "actSaveMenuItem");
+            Phone.Menu("actSaveMenuItem");
 
             Assert.True(Phone.Until(() => Shown<ViviendasFragmentRecycler>() != null && Shown<ViviendasFragmentInsertar>() == null));
             Assert.True(Toast(Resource.String.home_inserted_successfully));
@@ -139,7 +129,7 @@ namespace Bralalia.Tests.App
             Looper.Settle();
 
             Phone.Type("txtInsertNombreCasa_Edit", "Playa");
-            ToolbarTo(Shown<ViviendasFragmentEditar>(), "actSaveMenuItem");
+            Phone.Menu("actSaveMenuItem");
             Assert.True(Phone.Until(() => Toast(Resource.String.home_successfully_modified)));
             Assert.Equal("Playa", Stand.Building(extra.Id_Home).Name);
             Assert.Equal("Playa", ViviendaDatabase.GetDatabase().Get(extra.Id_Home).Name);
@@ -149,7 +139,7 @@ namespace Bralalia.Tests.App
             list.GetChildAt(row).PerformLongClick();
             Looper.Settle();
 
-            ToolbarTo(Shown<ViviendasFragmentEditar>(), "actEliminarPerVoG");
+            Phone.Menu("actEliminarPerVoG");
             Phone.Tap("positive");
             Assert.True(Phone.Until(() => Toast(Resource.String.home_successfully_deleted)));
             Assert.Null(Stand.Building(extra.Id_Home));
@@ -170,7 +160,7 @@ namespace Bralalia.Tests.App
             Assert.True(new CyviZa.Delete_Home.clsDeleteHome().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, gone.Id_Home).Ack);
 
             Phone.Type("txtInsertNombreCasa_Edit", "Nueva");
-            ToolbarTo(Shown<ViviendasFragmentEditar>(), "actSaveMenuItem");
+            Phone.Menu("actSaveMenuItem");
             Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("TOAST:"))));
             Assert.False(Toast(Resource.String.home_successfully_modified));
             Assert.Equal("Vieja", ViviendaDatabase.GetDatabase().Get(gone.Id_Home).Name);

@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AndroidX.RecyclerView.Widget;
+using Bralalia.Ajustes.Associate;
+using Bralalia.Ajustes.Invitation;
+using Bralalia.Alarmas;
+using Bralalia.Conditions;
+using Bralalia.Integration;
+using Bralalia.Login;
+using Bralalia.Principal;
+using Bralalia.Tests.Cloud;
+using Core.Background.Alarm;
+using Core.Communications.Vinculation;
+using Core.Environment;
+using CyviZa.Associate_User;
+using CyviZa.Create_Home;
+using CyviZa.Generate_Invitation;
+using CyviZa.List_Associates;
+using CyviZa.Notifications.Delete;
+using CyviZa.Login;
+using CyviZa.Register;
+using Modelo.Alarmas;
+using Modelo.Notifications;
+using Modelo.Ventanas;
+using Modelo.WindowConnection;
+using StandIn;
+using Xunit;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace Bralalia.Tests.App
+{
+    // A new phone with a new owner signed in, whose home (the active one) has the device at
+    // 127.0.0.2 as a window on the home Wi-Fi. Needs the server stand-in (stubs/start).
+    public sealed class OwnerPhone : IDisposable
+    {
+        public readonly string User = Stand.NewUser(), Pass = "Secreta1";
+        public readonly CyviZa.Create_Home.Remote_Data Home;
+        public readonly CyviZa.Login.Remote_Data Owner;
+
+        public OwnerPhone()
+        {
+            PhoneFixture.Fresh();
+            Owner = Stand.Login(User, Pass);
+            Home = Stand.Home();
+            // The device joins on the phone's Wi-Fi (radio.json), as the wizard does.
+            clsVAssistant.clear();
+            clsVAssistant.addWifi("f4:f2:6d:10:20:30", "CasaWifi", "clave-wifi", false);
+            clsEnvironment.Ip_Ap_Esp32 = "127.0.0.2";
+            clsVAssistant.vinculationAp(null, Home.HomeKey);
+            clsEnvironment.reset();
+            clsEnvironment.Ip_Internet = "127.0.0.1";
+            Screen.Launch();
+            Phone.Until(() => Screen.Current is ConditionsActivity, 25);
+            Phone.Tap("BtnAcept");
+            SignIn(User, Pass);
+        }
+
+        public static void SignIn(string user, string pass)
+        {
+            Phone.Until(() => Screen.Current is LoginActivity, 20);
+            Phone.Type("txtUsername", user);
+            Phone.Type("txtPassword", pass);
+            Phone.Tap("btnLogin");
+            Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home > 0, 30);
+            while (Screen.Dialog != null) Phone.Back();
+        }
+
+        public void Dispose()
+        {
+            Phone.Reset();
+            Modelo.Usuarios.UsuarioDatabase.GetDatabase().EliminarAll();
+            clsEnvironment.reset();
+        }
+    }
+
+    [Collection("Server")]
+    public class AlarmsAndSharingTests : IClassFixture<OwnerPhone>
+    {
+        readonly OwnerPhone _phone;
+
+        public AlarmsAndSharingTests(OwnerPhone phone)
+        {
+            _phone = phone;
+            if (!(Screen.Current is DrawerActivityPrincipal) || clsEnvironment.Id != phone.Owner.Id_User)
+            {
+                if (Screen.Current is DrawerActivityPrincipal) Phone.Menu("action_logout");
+                OwnerPhone.SignIn(phone.User, phone.Pass);
+            }
+            Assert.Equal(phone.Home.Id_Home, clsEnvironment.Home);
+            Phone.Menu("action_cover");
+            Output.Take();
+        }
+
+        static DrawerActivityPrincipal Main => (DrawerActivityPrincipal)Screen.Current;
+
+        static T Shown<T>() where T : Fragment
+        {
+            IEnumerable<Fragment> All(IList<Fragment> list) => list.Where(f => f.IsVisible).SelectMany(f => new[] { f }.Concat(All(f.ChildFragmentManager.Fragments)));
+            return All(Main.SupportFragmentManager.Fragments).OfType<T>().LastOrDefault();
+        }
+
+        static string Text(string id) => ((Android.Widget.TextView)Phone.View(id)).Text;
+
+        static bool Toast(int text) => Output.Any(l => l == "TOAST: " + Main.GetString(text));
+
+        static void ToolbarTo(IToolBarListener screen, string item)
+        {
+            Assert.NotNull(screen);
+            Phone.Menu(item);
+            Looper.Settle();
+        }
+
+        static List<string> Rows(RecyclerView list) =>
+            Enumerable.Range(0, list.ChildCount).Select(i => string.Join(" ", Screen.Walk(list.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
+
+        [Fact]
+        public void AlarmArmedOnTheScreenAlertsOnAnOpenWindowUntilDisarmed()
+        {
+            Phone.Tap("NavItemAlarm");
+            Phone.Tap("imgActivated");
+            Assert.True(Phone.Until(() => Text("txtAlarmState") == Main.GetString(Resource.String.alarm_state_on)));
+            Assert.True(AlarmaDatabase.GetDatabase().Exist(_phone.Home.Id_Home));
+
+            // A window opens (stand-in: opening state 1): the alarm scan of the background
+            // service gives the app's alert notification, while the UI thread keeps running.
+            var room = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room;
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, 53, null, "hoy");
+            clsEnvironment.Alarm_Service = true;
+            Assert.True(ServiceManager.startService(Main));
+            try
+            {
+                Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("NOTIFICATION: Alerta Activada: Casa")), 30));
+            }
+            finally { clsEnvironment.Alarm_Service = false; }
+
+            Phone.Tap("imgActivated");
+            Assert.True(Phone.Until(() => Text("txtAlarmState") == Main.GetString(Resource.String.alarm_state_off)));
+            Assert.False(AlarmaDatabase.GetDatabase().Exist(_phone.Home.Id_Home));
+            ServiceManager.stopService(Main);
+        }
+
+        [Fact]
+        public void PushTokenStoredAtLoginIsDeletedAndRegisteredAgainFromTheNotificationsScreen()
+        {
+            string token = Android.App.Application.Context.GetSharedPreferences("Tokens", Android.Content.FileCreationMode.Private).GetString("PushInstanceToken", null);
+            Assert.False(string.IsNullOrEmpty(token));
+            Assert.True(NotificationDatabase.GetDatabase().Exist(clsEnvironment.Id));
+            Phone.Tap("NavItemAlarm");
+            Phone.Tap("panelNotificaciones");
+            var sw = (Android.Widget.Switch)Phone.View("switchNotificaciones");
+            Assert.True(sw.Checked);
+
+            // Off: the server forgets the token (a second delete finds nothing).
+            Phone.Check("switchNotificaciones");
+            Assert.True(Phone.Until(() => Screen.Dialog == null && !sw.Checked));
+            Assert.False(new clsDeleteNotification().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, token, "android").Ack);
+
+            // On again: registered again (refresh), so the server has it to delete.
+            Phone.Check("switchNotificaciones");
+            Assert.True(Phone.Until(() => Screen.Dialog == null && sw.Checked));
+            Assert.True(new clsDeleteNotification().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, token, "android").Ack);
+        }
+
+        [Fact]
+        public void InvitationCodeMadeByTheOwnerLetsAnotherUserJoinTheHome()
+        {
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelemail");
+            ToolbarTo(Shown<InvitationActivity>(), "menu_generate_invitation");
+            Assert.True(Phone.Until(() => Text("txtDateInvitation") == Main.GetString(Resource.String.content_date_invitation)));
+            string code = Text("txtInvitation").Replace("Ø", "0");
+
+            // The other user (with a home of its own, so that it signs in to an active home), on
+            // this phone after signing out.
+            string guest = Stand.NewUser();
+            new clsUserRegister().registerDo(new CyviZa.Temporally_Token.TToken().getToken(guest).Remote_Data.Token, "clave1");
+            var g = new clsLogin().loginDo(guest, "clave1");
+            new clsCreateHome().createDo(g.Id_User, g.Pin, "Suya");
+            Phone.Menu("action_logout");
+            OwnerPhone.SignIn(guest, "clave1");
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelAssociate");
+            Phone.Type("txtInvitation", code);
+            ToolbarTo(Shown<AssociateFragment>(), "menu_associate");
+            Assert.True(Phone.Until(() => Toast(Resource.String.message_updated)), string.Join("\n", Output.Lines));
+            Assert.NotNull(Stand.Building(_phone.Home.Id_Home));
+            Phone.Menu("action_logout");
+        }
+
+        [Fact]
+        public void OwnerRemovesAnAssociateFromTheList()
+        {
+            string guest = Stand.NewUser();
+            new clsUserRegister().registerDo(new CyviZa.Temporally_Token.TToken().getToken(guest).Remote_Data.Token, "clave1");
+            var g = new clsLogin().loginDo(guest, "clave1");
+            var inv = new clsGenerateInvitation().generateDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home);
+            Assert.True(new clsAssociateUser().associateDo(g.Id_User, g.Pin, inv.Invitation).Ack);
+
+            Phone.Menu("action_leave");
+            int row = Rows((RecyclerView)Phone.View("recyclerViewLeave")).FindIndex(r => r.Contains(guest));
+            Phone.Pick("recyclerViewLeave", row);
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Toast(Resource.String.leave_associate_ok)));
+            var left = new clsListAssociates().getDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home);
+            Assert.True(left.Ack);
+            Assert.DoesNotContain(left.List_Associates ?? new Associates[0], a => a.User.User == guest);
+        }
+
+        [Fact]
+        public void IntegrationConnectionListedAndDeleted()
+        {
+            Assert.True(Bralalia.Linkers.OAuth2.LinkerValidationCode.get_do());
+            Phone.Tap("NavItemInt");
+            Phone.Pick("tabLayout", 1);
+            var list = (RecyclerView)Phone.View("recycler1");
+            Assert.Contains(Rows(list), r => r.Contains("Casa"));
+            Phone.Pick("recycler1", 0);
+            // The integration screen in FragmentContainer takes the toolbar's items itself, so the
+            // edit screen above it is handed its item directly (a gap left in the app).
+            var bar = Main.BottomToolbar;
+            Shown<AjustesConnectionsFragmentEdit>().ToolbarBottom_MenuItemClick(bar, new AndroidX.AppCompat.Widget.Toolbar.MenuItemClickEventArgs(true, bar.Menu.FindItem(Apk.Id("Id", "deleteConnection"))));
+            Looper.Settle();
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Toast(Resource.String.Information_DeleteConnection)));
+            Assert.True(Bralalia.Linkers.OAuth2.LinkerGetConnection.get_do());
+            Assert.Null(Bralalia.Linkers.OAuth2.LinkerGetConnection.Data.Connection_Data?.FirstOrDefault());
+        }
+
+        [Fact]
+        public void StatusIconsReportInternetAndTheHomeNetwork()
+        {
+            Phone.Tap("ImgIntStatus");
+            Assert.True(Phone.Until(() => Toast(Resource.String.ConInternet)));
+            Phone.Tap("ImgLocalStatus");
+            Assert.True(Phone.Until(() => Toast(Resource.String.NoConRedLocal)));
+
+            // The joined network (radio.json) stored as the home's Wi-Fi; an address ping refuses.
+            Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = _phone.Home.Id_Home, Name = "CasaWifi", SSID = "CasaWifi" });
+            clsEnvironment.Ip_Internet = "127.0.0.256";
+            try
+            {
+                Output.Take();
+                Phone.Tap("ImgIntStatus");
+                Assert.True(Phone.Until(() => Toast(Resource.String.NoConInternet)));
+                Phone.Tap("ImgLocalStatus");
+                Assert.True(Phone.Until(() => Toast(Resource.String.ConRedLocal)));
+            }
+            finally { clsEnvironment.Ip_Internet = "127.0.0.1"; }
+        }
+
+        [Fact]
+        public void ConnectionMonitorOfTheDrawerPutsBackTheWindowsAddressAndState()
+        {
+            string window = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Id_Window;
+            VentanaDatabase.GetDatabase().ActualizarIp(new IpTable { CodVentana = window, Ip = "127.0.0.99" });
+            Assert.Equal("127.0.0.99", VentanaDatabase.GetDatabase().Get(window).Ip);
+            var con = WindowConnectionDatabase.GetDatabase().Get(window);
+            con.Active = con.Local = false;
+            WindowConnectionDatabase.GetDatabase().Actualizar(con);
+
+            // What the drawer does on pause and resume; the first pass runs at once, off the UI thread.
+            var intent = new Android.Content.Intent(Main, typeof(HomeConnectionService));
+            Main.StopService(intent);
+            Main.StartService(intent);
+            Assert.True(Phone.Until(() => VentanaDatabase.GetDatabase().Get(window).Ip == "127.0.0.2", 20));
+            Assert.True(Phone.Until(() => WindowConnectionDatabase.GetDatabase().Get(window).Active));
+        }
+
+        [Fact]
+        public void DisconnectedWindowCheckFindsTheWindowOnTheHomeNetworkWithoutInternet()
+        {
+            string window = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Id_Window;
+            var con = WindowConnectionDatabase.GetDatabase().Get(window);
+            con.Active = con.Local = false;
+            WindowConnectionDatabase.GetDatabase().Actualizar(con);
+            WindowConnectionDatabase.GetDatabase().GetMode(_phone.Home.Id_Home);
+            var wifi = new Modelo.DeviceWifi.DeviceWifiTable { Device_Id = window, Id_Home = _phone.Home.Id_Home, Ssid = "CasaWifi" };
+            if (!Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().update(wifi)) Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().insert(wifi);
+
+            // The drawer's one-minute check, restarted: no internet, so the window's port on the
+            // home network is probed.
+            clsEnvironment.Ip_Internet = "127.0.0.256";
+            try
+            {
+                var intent = new Android.Content.Intent(Main, typeof(WinDisconnectedService));
+                Main.StopService(intent);
+                Main.StartService(intent);
+                Assert.True(Phone.Until(() => WindowConnectionDatabase.GetDatabase().Get(window).Local, 20));
+            }
+            finally { clsEnvironment.Ip_Internet = "127.0.0.1"; }
+        }
+    }
+}

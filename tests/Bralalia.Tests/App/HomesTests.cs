@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using AndroidX.RecyclerView.Widget;
+using Bralalia.Conditions;
+using Bralalia.Login;
+using Bralalia.Services.Home;
+using Bralalia.Tests.Cloud;
+using Bralalia.Ventanas;
+using Bralalia.Viviendas;
+using Core.Environment;
+using CyviZa.Associate_User;
+using CyviZa.Create_Home;
+using CyviZa.Generate_Invitation;
+using CyviZa.Get_Buildings;
+using CyviZa.Login;
+using CyviZa.Register;
+using Modelo.Control_Configuration;
+using Modelo.Habitaciones;
+using Modelo.Usuarios;
+using Modelo.Ventanas;
+using Modelo.Viviendas;
+using Modelo.WindowConnection;
+using StandIn;
+using Xunit;
+using Fragment = AndroidX.Fragment.App.Fragment;
+
+namespace Bralalia.Tests.App
+{
+    // A phone as just installed whose user (made on the server with one home, "Casa") signs in
+    // through the login screen. Needs the server stand-in (stubs/start).
+    public sealed class HomesPhone : IDisposable
+    {
+        public readonly string User = Stand.NewUser(), Pass = "Secreta1";
+        public readonly CyviZa.Create_Home.Remote_Data Home;
+
+        public HomesPhone()
+        {
+            PhoneFixture.Fresh();
+            var l = Stand.Login(User, Pass);
+            Home = new clsCreateHome().createDo(l.Id_User, l.Pin, "Casa");
+            clsEnvironment.Id = 0;
+            Screen.Launch();
+            Phone.Until(() => Screen.Current is ConditionsActivity, 25);
+            Phone.Tap("BtnAcept");
+            Phone.Until(() => Screen.Current is LoginActivity, 20);
+            SignIn(User, Pass);
+            Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home == Home.Id_Home, 30);
+        }
+
+        public static void SignIn(string user, string pass)
+        {
+            Phone.Type("txtUsername", user);
+            Phone.Type("txtPassword", pass);
+            Phone.Tap("btnLogin");
+        }
+
+        public void Dispose()
+        {
+            Phone.Reset();
+            UsuarioDatabase.GetDatabase().EliminarAll();
+            clsEnvironment.reset();
+        }
+    }
+
+    [Collection("Server")]
+    public class HomesTests : IClassFixture<HomesPhone>
+    {
+        readonly HomesPhone _phone;
+
+        public HomesTests(HomesPhone phone)
+        {
+            _phone = phone;
+            Assert.True(Screen.Current is DrawerActivityPrincipal && phone.Home.Id_Home == clsEnvironment.Home, Screen.Describe());
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Menu("action_cover");
+            Output.Take();
+        }
+
+        static DrawerActivityPrincipal Main => (DrawerActivityPrincipal)Screen.Current;
+
+        static T Shown<T>() where T : Fragment
+        {
+            IEnumerable<Fragment> All(IList<Fragment> list) => list.Where(f => f.IsVisible).SelectMany(f => new[] { f }.Concat(All(f.ChildFragmentManager.Fragments)));
+            return All(Main.SupportFragmentManager.Fragments).OfType<T>().LastOrDefault();
+        }
+
+        static bool Toast(int text) => Output.Any(l => l == "TOAST: " + Main.GetString(text));
+
+        static List<string> Rows(string list = "recView")
+        {
+            var rv = (RecyclerView)Phone.View(list);
+            return Enumerable.Range(0, rv.ChildCount).Select(i => string.Join(" ", Screen.Walk(rv.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
+        }
+
+        static int Row(string start) => Rows().FindIndex(r => r.StartsWith(start));
+
+        // The window E32D4E5F60 (device 127.0.0.3) joined to the home and synced, its edit screen open.
+        static void OpenWindowEditor(string homeKey)
+        {
+            Stand.Join("127.0.0.3", homeKey);
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemWindow");
+            Phone.LongTap("recView", Row(VentanaDatabase.GetDatabase().Get("E32D4E5F60").Name));
+            Assert.NotNull(Shown<VentanasFragmentEditar>());
+        }
+
+        static Window Window(int home) =>
+            Stand.Building(home).Rooms.SelectMany(r => r.Room.Windows ?? new Windows[0]).Select(w => w.Window).SingleOrDefault(w => w.Id_Window == "E32D4E5F60");
+
+        [Fact]
+        public void ActiveHomeOpensItsServices()
+        {
+            Phone.Tap("NavItemHome");
+            Phone.Pick("recView", Row("Casa"));
+            Assert.NotNull(Shown<ServicesFragmentPrincipalHome>());
+            Phone.Back();
+            Assert.NotNull(Shown<ViviendasFragmentRecycler>());
+        }
+
+        [Fact]
+        public void ReverseSwitchIsKeptForTheActiveHome()
+        {
+            Phone.Tap("NavItemHome");
+            Phone.LongTap("recView", Row("Casa"));
+            Phone.Check("swtReverseHome");
+            Assert.True(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, _phone.Home.Id_Home));
+            Phone.Check("swtReverseHome");
+            Assert.False(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, _phone.Home.Id_Home));
+        }
+
+        [Fact]
+        public void AssociateLeavesAHomeFromItsEditScreen()
+        {
+            string name = Stand.NewUser();
+            new clsUserRegister().registerDo(new CyviZa.Temporally_Token.TToken().getToken(name).Remote_Data.Token, "clave1");
+            var o = new clsLogin().loginDo(name, "clave1");
+            var other = new clsCreateHome().createDo(o.Id_User, o.Pin, "Ajena");
+            var inv = new clsGenerateInvitation().generateDo(o.Id_User, o.Pin, other.Id_Home);
+            Assert.True(new clsAssociateUser().associateDo(clsEnvironment.Id, clsEnvironment.Pin, inv.Invitation).Ack);
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemHome");
+            Phone.LongTap("recView", Row("Ajena"));
+
+            Phone.Menu("actDesvincularseCas");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Toast(Resource.String.home_successfully_left)));
+            Assert.Null(Stand.Building(other.Id_Home));
+            Assert.Null(ViviendaDatabase.GetDatabase().Get(other.Id_Home));
+            Assert.True(Phone.Until(() => Shown<ViviendasFragmentRecycler>() != null));
+            Assert.Equal(-1, Row("Ajena"));
+        }
+
+        [Fact]
+        public void ChangesFromAnotherPhoneArriveWithTheHomesRefresh()
+        {
+            var extra = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Campo");
+            new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, extra.Id_Home, "Patio", "");
+            Phone.Tap("NavItemHome");
+            Assert.Equal(-1, Row("Campo"));
+
+            Phone.Menu("actActualizarView");
+            Assert.True(Phone.Until(() => Row("Campo") >= 0));
+            Assert.Contains(HabitacionDatabase.GetDatabase().GetAll().ToList(), r => r.Id_Home == extra.Id_Home && r.Name == "Patio");
+        }
+
+        [Fact]
+        public void WindowNameAndRoomEditedOnItsEditScreen()
+        {
+            new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, "Cocina", "");
+            OpenWindowEditor(_phone.Home.HomeKey);
+            Phone.Type("txtNombreVentana", "Norte");
+            var rooms = ((Android.Widget.Spinner)Phone.View("cmbHabitacion")).Adapter;
+            Phone.Pick("cmbHabitacion", Enumerable.Range(0, rooms.Count).First(i => rooms.GetItem(i).ToString() == "Cocina"));
+
+            Phone.Menu("mnu_save");
+            Assert.True(Phone.Until(() => Toast(Resource.String.message_data_send_correct)));
+            Assert.Equal("Norte", Window(_phone.Home.Id_Home).Name);
+            Assert.Contains(Stand.Building(_phone.Home.Id_Home).Rooms, r => r.Room.Name == "Cocina" && r.Room.Windows.Any(w => w.Window.Id_Window == "E32D4E5F60"));
+            Assert.Equal("Norte", VentanaDatabase.GetDatabase().Get("E32D4E5F60").Name);
+        }
+
+        [Fact]
+        public void WindowDeletedOnItsEditScreen()
+        {
+            OpenWindowEditor(_phone.Home.HomeKey);
+            Phone.Menu("mnu_delete");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Toast(Resource.String.message_data_send_correct), 20));
+            Assert.Null(Window(_phone.Home.Id_Home));
+            Assert.True(Phone.Until(() => VentanaDatabase.GetDatabase().Get("E32D4E5F60") == null && Shown<VentanasFragmentEditar>() == null));
+        }
+
+        [Fact]
+        public void WindowResetOnItsEditScreen()
+        {
+            OpenWindowEditor(_phone.Home.HomeKey);
+            Phone.Menu("mnu_reset");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("TOAST: " + Main.GetString(Resource.String.message_window_restart_1))), 25));
+            Assert.Null(Window(_phone.Home.Id_Home));
+            Assert.Null((string)Stand.Device("127.0.0.3")["HomeToken"]);
+            Assert.True(Phone.Until(() => VentanaDatabase.GetDatabase().Get("E32D4E5F60") == null && Shown<VentanasFragmentEditar>() == null));
+        }
+
+        [Fact]
+        public void WholeHomeResetFromSettings()
+        {
+            Stand.Join("127.0.0.3", _phone.Home.HomeKey);
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelreset");
+            Phone.Tap("btnResetHome");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Toast(Resource.String.reset_home_done)));
+            Assert.Null(Window(_phone.Home.Id_Home));
+            Assert.Null((string)Stand.Device("127.0.0.3")["HomeToken"]);
+            Assert.Null(VentanaDatabase.GetDatabase().Get("E32D4E5F60"));
+        }
+    }
+
+    [Collection("Server")]
+    public class SessionTests : IClassFixture<HomesPhone>
+    {
+        readonly HomesPhone _phone;
+
+        public SessionTests(HomesPhone phone)
+        {
+            _phone = phone;
+            Output.Take();
+        }
+
+        [Fact]
+        public void SignedInWithRememberTheSessionIsRestoredAtStart()
+        {
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Menu("action_logout");
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            Phone.Check("checkBoxCredenciales");
+            HomesPhone.SignIn(_phone.User, _phone.Pass);
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
+            int id = clsEnvironment.Id;
+
+            Phone.Reset();
+            clsEnvironment.reset();
+            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
+            global::Firebase.Messaging.FirebaseMessagingService.Start();
+            Screen.Launch();
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home == _phone.Home.Id_Home, 30), Screen.Describe());
+            Assert.Equal(id, clsEnvironment.Id);
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Menu("action_user");
+            Assert.Contains(_phone.User, Screen.Describe());
+        }
+    }
+
+    [Collection("Server")]
+    public class DeleteUserTests : IClassFixture<HomesPhone>
+    {
+        readonly HomesPhone _phone;
+
+        public DeleteUserTests(HomesPhone phone)
+        {
+            _phone = phone;
+            Output.Take();
+        }
+
+        [Fact]
+        public void DeletedUserIsGoneFromServerAndPhone()
+        {
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Menu("action_delete");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            Assert.Contains("TOAST: " + Apk.String(Resource.String.IDas_Sesion), Output.Lines);
+            Assert.False(new clsLogin().loginDo(_phone.User, _phone.Pass).Ack);
+            Assert.DoesNotContain(UsuarioDatabase.GetDatabase().GetAll().ToList(), u => u.User == _phone.User);
+        }
+    }
+}

@@ -1,0 +1,99 @@
+using System;
+using System.Linq;
+using Bralalia.Ajustes.Vinculation;
+using Bralalia.Conditions;
+using Bralalia.Login;
+using Bralalia.Tests.Cloud;
+using Core.Environment;
+using CyviZa.Create_Home;
+using Modelo.Wifi;
+using StandIn;
+using Xunit;
+
+namespace Bralalia.Tests.App
+{
+    // A new user with a home stores the home Wi-Fi and joins a window through the vinculation wizard.
+    [Collection("Server")]
+    public class VinculationTests : IDisposable
+    {
+        const string Compact = "127.0.0.4";
+
+        public void Dispose()
+        {
+            Phone.Reset();
+            Modelo.Usuarios.UsuarioDatabase.GetDatabase().EliminarAll();
+            clsEnvironment.reset();
+            Radio.Join("CasaWifi");
+        }
+
+        // Registers a new user on the screens, makes a home and syncs it, then opens the wizard
+        // and stores the home Wi-Fi from its second step (WifisFragmentList -> WifiAssistant1-3).
+        static Remote_Data WizardWithHomeWifi(int deviceRow)
+        {
+            PhoneFixture.Fresh();
+            clsEnvironment.Ip_Union = Compact;
+            Screen.Launch();
+            Phone.Until(() => Screen.Current is ConditionsActivity, 20);
+            Phone.Tap("BtnAcept");
+            Phone.Until(() => Screen.Current is LoginActivity, 20);
+            Phone.Tap("btnGotoReg");
+            Phone.Type("txtName", Stand.NewUser());
+            Phone.Type("txtPassword", "Secreta1");
+            Phone.Type("txtPassword2", "Secreta1");
+            Phone.Tap("btnRegister");
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal, 20));
+            while (Screen.Dialog != null) Phone.Back();
+            var home = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Casa");
+            Phone.Menu("action_update");
+            Assert.True(Phone.Until(() => clsEnvironment.Home == home.Id_Home, 20));
+
+            Phone.Tap("FBWizard");
+            Phone.Tap("fragment_help_window_wizard_start_btn_open");
+            Phone.Pick("expandableListView", deviceRow < 3 ? 0 : 1);
+            Phone.Pick("expandableListView", deviceRow);
+            Phone.Tap("BtnSetWifi");
+            Phone.Tap("btnAddWifi");
+            Phone.Tap("btn_next");
+            Phone.Tap("btn_wifi_assistant2_scan");
+            Phone.Tap("btn_wifi_assistant2_next");
+            Phone.Type("tvPass", "clave-casa-1");
+            Phone.Type("tvPassRep", "clave-casa-1");
+            Phone.Tap("btnNextWNet3");
+            Assert.Equal("Guardar", ((Android.Widget.TextView)Phone.View("btnNextWNet3")).Text);
+            Phone.Tap("btnNextWNet3");
+            Assert.True(Phone.Until(() => Phone.View("txtSsidVinculation") is Android.Widget.TextView t && t.Text == "CasaWifi", 10));
+            return home;
+        }
+
+        [Fact]
+        public void HomeWifiStoredFromTheWizardIsOfferedForTheJoin()
+        {
+            var home = WizardWithHomeWifi(2);
+            var wifi = WifiDatabase.GetDatabase().getList(home.Id_Home).Single();
+            Assert.Equal(("CasaWifi", "f4:f2:6d:10:20:30", "clave-casa-1"), (wifi.SSID, wifi.BSSID, wifi.Pass));
+            Assert.False(Phone.View("BtnNext").Enabled);
+            Phone.Pick("recView", 0);
+            Assert.True(Phone.View("BtnNext").Enabled);
+        }
+
+        [Fact]
+        public void CompactSslJoinsTheHomeThroughTheWizard()
+        {
+            var home = WizardWithHomeWifi(2);
+            Phone.Pick("recView", 0);
+            Phone.Tap("BtnNext");
+            Phone.Tap("buttonNext");
+            // The user opens the Wi-Fi settings, joins the device's access point and comes back.
+            Phone.Tap("BtnConnectAP");
+            Assert.Contains("ACTIVITY: android.settings.WIFI_SETTINGS", Output.Take());
+            Radio.Join("BralaLia Compact SSL");
+            Phone.Return();
+            Phone.Tap("BtnVinculation");
+
+            Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
+            var d = Stand.Device(Compact);
+            Assert.Equal((home.HomeKey, "CasaWifi", "clave-casa-1"), ((string)d["HomeToken"], (string)d["Ssid"], (string)d["Psk"]));
+            Assert.Contains(Output.Lines, l => l.StartsWith("NOTIFICATION: ") && l.Contains("CPT0A0B0C"));
+        }
+    }
+}
