@@ -50,7 +50,7 @@ namespace Bralalia.Tests.Device
             clsVAssistant.clear();
             clsVAssistant.addWifi("aa:bb:cc:dd:ee:01", "Casa-5G", "clave wifi", false);
             clsEnvironment.Ip_Ap_Esp32 = "127.0.0.3";
-            Assert.True(clsVAssistant.vinculationAp("192.168.4.1", clsEnvironment.HomeToken));
+            Assert.True(clsVAssistant.vinculationAp(clsEnvironment.Ip_Ap_Esp32, clsEnvironment.HomeToken));
 
             var d = Stand.Device("127.0.0.3");
             Assert.Equal(h.HomeKey, (string)d["HomeToken"]);
