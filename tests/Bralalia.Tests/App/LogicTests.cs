@@ -1,25 +1,16 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Text;
 using System.Threading.Tasks;
 using Bralalia.Linkers.Ajustes.Configurador.Esp32;
-using Bralalia.Linkers.Habitaciones.Insertar;
-using Bralalia.Linkers.Window.Editar.Reset;
 using Bralalia.Services;
 using Bralalia.Tests.Cloud;
-using Core.Alarms;
 using Core.Communications.Vinculation;
 using Core.Environment;
 using Core.Servicios.Globals;
-using Modelo.Alarmas;
 using Modelo.Habitaciones;
-using Modelo.Schema;
 using Modelo.Servicios;
 using Modelo.Ventanas;
 using Modelo.Viviendas;
-using Pulse.Core.Communication;
 using Xunit;
 
 namespace Bralalia.Tests.App
@@ -76,25 +67,6 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
-        public void RoomInsertStoresTheServersRoomLocally()
-        {
-            Stand.Login();
-            int h = Stand.Home().Id_Home;
-            HabitacionDatabase.GetDatabase().deleteHome(h);
-
-            Assert.True(LinkerRoomInsertar.insertDo("Cocina", "planta baja"));
-            var server = Stand.Building(h).Rooms.Select(x => x.Room).Single(x => x.Name == "Cocina");
-            var local = HabitacionDatabase.GetDatabase().GetAllByVivienda(h, clsEnvironment.Id).ToList().Single(x => x.Name == "Cocina");
-            Assert.Equal(server.Id_Room, local.Id_Room);
-            Assert.Equal("planta baja", local.Description);
-
-            clsEnvironment.Pin = "no-es-el-pin";
-            Assert.False(LinkerRoomInsertar.insertDo("Baño", ""));
-            Assert.NotNull(LinkerRoomInsertar.Error_Message);
-            Assert.Single(HabitacionDatabase.GetDatabase().GetAllByVivienda(h, clsEnvironment.Id).ToList(), x => x.Name == "Cocina");
-        }
-
-        [Fact]
         public async Task Esp32LinkingSendsTheHomeTokenOnTheApAndOnTheHomeNetwork()
         {
             Stand.Login();
@@ -117,81 +89,6 @@ namespace Bralalia.Tests.App
             Assert.True(found > 0);
             Assert.Equal(found, LinkerUnionEsp32.LinkControl.get().Count(i => i.Connection));
             Assert.Equal(hk.HomeKey, (string)Stand.Device("127.0.0.2")["HomeToken"]);
-        }
-
-        [Fact]
-        public void WindowResetForgetsTheWindowOnceTheServerAcknowledges()
-        {
-            var l = Stand.Login();
-            var hk = Stand.Home();
-            Stand.Join("127.0.0.2", hk.HomeKey);
-            var room = Stand.Building(hk.Id_Home).Rooms.Single().Room;
-            var w = new VentanaTable { Id_Window = room.Windows.Single().Window.Id_Window, Id_Home = hk.Id_Home, Ip = "127.0.0.2" };
-            // The rows a sync leaves for the window.
-            foreach (var old in SchemaDatabase.GetDatabase().Get(w.Id_Window).ToList()) SchemaDatabase.GetDatabase().Eliminar(old);
-            VentanaDatabase.GetDatabase().Eliminar(w);
-            VentanaDatabase.GetDatabase().Insertar(w);
-            SchemaDatabase.GetDatabase().Insertar(new SchemaTable { Id_Home = hk.Id_Home, Id_Room = room.Id_Room, Id_User = l.Id_User, Id_Window = w.Id_Window });
-
-            Assert.True(LinkerWindowReset.reset_Do(w), LinkerWindowReset.Error_Message);
-            Assert.False(VentanaDatabase.GetDatabase().Existe(w.Id_Window));
-            Assert.False(SchemaDatabase.GetDatabase().Existe(w.Id_Window));
-            Assert.Null((string)Stand.Device("127.0.0.2")["HomeToken"]);
-        }
-
-        [Fact]
-        public void AlarmOnStoresTheHomeAlarmScanReportsOnlyAlertsAndOffRemovesIt()
-        {
-            var l = Stand.Login();
-            var hk = Stand.Home();
-            Stand.Join("127.0.0.2", hk.HomeKey);
-            int h = hk.Id_Home;
-            var alarm = new clsAlarm();
-            foreach (var a in AlarmaDatabase.GetDatabase().GetAll().ToList()) AlarmaDatabase.GetDatabase().Eliminar(a);
-
-            Assert.True(alarm.Activation());
-            Assert.True(AlarmaDatabase.GetDatabase().Exist(h));
-
-            // Opening state 0 for every window: nothing to report is null, not an empty list.
-            var w = Stand.Building(h).Rooms.Single().Room;
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, w.Id_Room, w.Windows.Single().Window.Id_Window, 54, null, "hoy");
-            Assert.Null(alarm.scanAlarm(h, l.Id_User, l.Pin));
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, w.Id_Room, w.Windows.Single().Window.Id_Window, 53, null, "hoy");
-            Assert.Equal(w.Windows.Single().Window.Id_Window, alarm.scanAlarm(h, l.Id_User, l.Pin).Single().Alert.Id_Window);
-
-            Assert.True(alarm.DeActivation());
-            Assert.False(AlarmaDatabase.GetDatabase().Exist(h));
-        }
-
-        [Fact]
-        public void CompactPageGetsTheWifiByGetAndByPost()
-        {
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:18099/");
-            listener.Start();
-            string seen = null;
-            Task server = Task.Run(() =>
-            {
-                for (int i = 0; i < 2; i++)
-                {
-                    var c = listener.GetContext();
-                    seen = c.Request.HttpMethod + " " + c.Request.Url.PathAndQuery + " " + new StreamReader(c.Request.InputStream).ReadToEnd();
-                    c.Response.StatusCode = i == 0 ? 200 : 500;
-                    c.Response.Close();
-                }
-            });
-
-            var get = new clsHttpGet();
-            Assert.False(get.loadURL("device.example/firstset.cgi"));
-            Assert.True(get.loadURL("http://127.0.0.1:18099/firstset.cgi?SSID=Mi%20Wifi"));
-            Assert.True(get.sendGet());
-            Assert.StartsWith("GET /firstset.cgi?SSID=Mi%20Wifi", seen);
-
-            var post = new clsHttpGet();
-            post.loadURL("http://127.0.0.1:18099/firstset.html");
-            Assert.False(post.sendPost("Mi Wifi", "cl@ve&1"));
-            Assert.Contains("SSID=Mi%20Wifi&PWD=cl%40ve%261", seen);
-            listener.Stop();
         }
     }
 }

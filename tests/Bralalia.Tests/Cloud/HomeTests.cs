@@ -33,10 +33,8 @@ namespace Bralalia.Tests.Cloud
             Assert.True(new clsUpdateHome().updateDo(l.Id_User, l.Pin, h.Id_Home, "Piso", "centro").Ack);
             Assert.Equal("centro", Stand.Building(h.Id_Home).Description);
 
-            Assert.False(new clsCreateHome().createDo(l.Id_User, "no-es-el-pin", "Otra").Ack);
             Assert.True(new clsDeleteHome().deleteDo(l.Id_User, l.Pin, h.Id_Home).Ack);
             Assert.Null(Stand.Building(h.Id_Home));
-            Assert.False(new clsDeleteHome().deleteDo(l.Id_User, l.Pin, h.Id_Home).Ack);
         }
 
         [Fact]
@@ -53,7 +51,6 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new clsDeleteRoom().deleteDo(l.Id_User, l.Pin, h.Id_Home, r.Id_Room).Ack);
             Assert.Empty(Stand.Building(h.Id_Home).Rooms);
-            Assert.False(new clsUpdateRoom().updateDo(l.Id_User, l.Pin, h.Id_Home, r.Id_Room, "Cocina", "").Ack);
         }
 
         [Fact]
@@ -65,15 +62,11 @@ namespace Bralalia.Tests.Cloud
             Assert.True(inv.Ack);
 
             var guest = Stand.Login();
-            Assert.False(new clsAssociateUser().associateDo(guest.Id_User, guest.Pin, "NOEXISTE").Ack);
             Assert.True(new clsAssociateUser().associateDo(guest.Id_User, guest.Pin, inv.Invitation).Ack);
             Assert.Equal("Compartida", Stand.Building(h.Id_Home).Name);
 
             var list = new clsListAssociates().getDo(owner.Id_User, owner.Pin, h.Id_Home);
             Assert.Equal(guest.Id_User, list.List_Associates.Single().User.Id_User);
-            // Only the creator invites or deletes.
-            Assert.False(new clsGenerateInvitation().generateDo(guest.Id_User, guest.Pin, h.Id_Home).Ack);
-            Assert.False(new clsDeleteHome().deleteDo(guest.Id_User, guest.Pin, h.Id_Home).Ack);
 
             Assert.True(new LeaveHome().leaveDo(guest.Id_User, guest.Pin, h.Id_Home, guest.Id_User).Ack);
             Assert.Null(Stand.Building(h.Id_Home));

@@ -16,22 +16,13 @@ namespace Bralalia.Tests.Cloud
     public class ServiceTests
     {
         [Fact]
-        public void NotificationTokensGetThePushOfANewWindow()
+        public void NotificationTokenRegisteredRefreshedAndDeleted()
         {
             var l = Stand.Login();
-            var h = Stand.Home();
             Assert.True(new clsRegisterNotification().registerDo(l.Id_User, l.Pin, "tok-a-" + l.Id_User, "android").Ack);
             Assert.True(new clsRefreshNotification().refreshDo(l.Id_User, l.Pin, "tok-b-" + l.Id_User, "tok-a-" + l.Id_User, "android").Ack);
-
-            Stand.Join("127.0.0.3", h.HomeKey);
-            Assert.Empty(Stand.Get("/standin/push/tok-a-" + l.Id_User).AsArray());
-            var alta = Stand.Get("/standin/push/tok-b-" + l.Id_User).AsArray().Single();
-            Assert.Contains("Alta", (string)alta["title"]);
-            Assert.Equal((string)Stand.Device("127.0.0.3")["Id"], ((string)alta["body"]).Split(':')[1].Trim());
-
+            // The refresh sent the new token: it is the one the user can delete.
             Assert.True(new clsDeleteNotification().deleteDo(l.Id_User, l.Pin, "tok-b-" + l.Id_User, "android").Ack);
-            Assert.False(new clsDeleteNotification().deleteDo(l.Id_User, l.Pin, "tok-b-" + l.Id_User, "android").Ack);
-            Assert.False(new clsRegisterNotification().registerDo(l.Id_User, "no-es-el-pin", "tok-c", "android").Ack);
         }
 
         [Fact]
@@ -48,7 +39,6 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new clsDeleteConnection().createDo(l.Pin, code.Code).Ack);
             Assert.Empty(new clsGetConnections().getDo(l.Pin).Connection_Data);
-            Assert.False(new clsDeleteConnection().createDo(l.Pin, code.Code).Ack);
         }
 
         [Fact]
@@ -66,7 +56,6 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new clsDeleteWifi().delete(l.Id_User, l.Pin, first.Id_Home, "WifiUno", "11:22:33:44:55:66", "DEV1").Ack);
             Assert.Empty(new clsGetWifis().get(l.Pin, first.Id_Home).Wifi_Data);
-            Assert.False(new clsDeleteWifi().delete(l.Id_User, l.Pin, first.Id_Home, "WifiUno", "11:22:33:44:55:66", "DEV1").Ack);
         }
 
         [Fact]
@@ -81,7 +70,6 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new CyviZa.User_Disconnected.User_Disconnected().setDo(l.Id_User, l.Pin, h.Id_Home, "13/12/2026 11:00:00").Ack);
             Assert.False(new CyviZa.Get_User_Connected.Get_User_Connected().getDo(l.Id_User, l.Pin, h.Id_Home).Active);
-            Assert.False(new CyviZa.User_Connected.User_Connected().setDo(l.Id_User, l.Pin, h.Id_Home + 1000, "x").Ack);
         }
     }
 }

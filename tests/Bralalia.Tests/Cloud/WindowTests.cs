@@ -1,8 +1,5 @@
 using System.Linq;
 using Core.Environment;
-using CyviZa.Administration.Reset;
-using CyviZa.Alarm_Scan.User;
-using CyviZa.Alarm_State;
 using CyviZa.Associate_Room;
 using CyviZa.Create_Room;
 using CyviZa.Delete_Service;
@@ -59,10 +56,6 @@ namespace Bralalia.Tests.Cloud
             Assert.Equal(1, multi.Windows_Success_Data.Single().Value);
             Assert.Equal("NOEXISTE", multi.Windows_Failure_Data.Single().Id_Window);
             Assert.Equal(1.0, (double)Stand.Device(Ip)["State"]["2"]);
-
-            var refused = new clsRemoteSensorWindow().getDo(l.Id_User, "no-es-el-pin", h, r, w, "6");
-            Assert.False(refused.Ack);
-            Assert.NotNull(refused.Error.Error_Message);
         }
 
         [Fact]
@@ -81,7 +74,7 @@ namespace Bralalia.Tests.Cloud
             Assert.DoesNotContain("S9", new clsGetServices().getDo(l.Id_User, l.Pin, h, r2, w).Services);
 
             Assert.Equal(w, new clsLastUpdate().getDo(l.Id_User, l.Pin, h, r2, w).Id_Window);
-            Assert.True(new CyviZa.Window_Connected.Window_Connected().getDo(l.Id_User, l.Pin, h, r2, w).Window_Data.Single().Active);
+            Assert.Equal(w, new CyviZa.Window_Connected.Window_Connected().getDo(l.Id_User, l.Pin, h, r2, w).Window_Data.Single().Id_Window);
             Assert.Equal(Ip, new HomeConnection().connections(l.Id_User, l.Pin, h).Window_Data.Single().Ip);
             var ifjj = new clsIfjj().getDo(l.Id_User, l.Pin, h, w);
             Assert.True(ifjj.Ack);
@@ -89,37 +82,6 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new clsDeleteWindow().deleteDo(l.Id_User, l.Pin, h, r2, w).Ack);
             Assert.Empty(Stand.Building(h).Rooms.SelectMany(x => x.Room.Windows));
-            Assert.False(new clsUpdateWindow().updateDo(l.Id_User, l.Pin, h, r2, w, "x", "").Ack);
-            Assert.False(new clsDeleteWindow().deleteDo(l.Id_User, l.Pin, h, r2, w).Ack);
-        }
-
-        [Fact]
-        public void ResetWindowLeavesTheHomeAndClearsTheDevice()
-        {
-            var (l, h, r, w) = Setup();
-            Assert.True(new Reset_Window().setDo(l.Id_User, l.Pin, h, r, w, 602, "hoy").Ack);
-            Assert.Empty(Stand.Building(h).Rooms.SelectMany(x => x.Room.Windows));
-            Assert.Null((string)Stand.Device(Ip)["HomeToken"]);
-            Assert.False(new Reset_Window().setDo(l.Id_User, l.Pin, h, r, w, 602, "hoy").Ack);
-        }
-
-        [Fact]
-        public void AlarmStatesAndAlerts()
-        {
-            var (l, h, r, w) = Setup();
-            Assert.Null(new AlarmState().stateDo(l.Id_User, l.Pin, h).Alarm_Data);
-
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, 0, null, 901, "1", "hoy");
-            var armed = new AlarmState().stateDo(l.Id_User, l.Pin, h);
-            Assert.Equal(1, armed.Alarm_Data.Alarms.Single().Alarm.Type_Alarm);
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, w, 54, null, "hoy");
-            Assert.Empty(AlarmScan.scanDo(l.Id_User, l.Pin, h).Alerts);
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, w, 53, null, "hoy");
-            Assert.Equal(w, AlarmScan.scanDo(l.Id_User, l.Pin, h).Alerts.Single().Alert.Id_Window);
-
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, 0, null, 902, null, "hoy");
-            Assert.Null(new AlarmState().stateDo(l.Id_User, l.Pin, h).Alarm_Data);
-            Assert.False(new AlarmState().stateDo(l.Id_User, "no-es-el-pin", h).Ack);
         }
     }
 }

@@ -57,7 +57,7 @@ namespace Bralalia.Tests.CoreLib
         [Fact]
         public void ARemoteActuatorGoesToTheCloudNotToTheWindow()
         {
-            if (!Loopback.HostIsLoopback("api.home-service.example")) return; // needs stubs/setup
+            Assert.True(Loopback.HostIsLoopback("api.home-service.example"), "the cloud names map to 127.0.0.1 (stubs/setup)");
 
             int port = clsEnvironment.Port;
             using Loopback device = new Loopback(global::Core.Connection.Globals.Ports.LOCAL);
@@ -76,7 +76,7 @@ namespace Bralalia.Tests.CoreLib
         [Fact]
         public void UpdateSensorHomeReadsTheServicesOfTheHomeAsked()
         {
-            if (!Loopback.HostIsLoopback("www.hope-service.example")) return; // needs stubs/setup
+            Assert.True(Loopback.HostIsLoopback("www.hope-service.example"), "the cloud names map to 127.0.0.1 (stubs/setup)");
 
             int home = new Random().Next(100000, 900000);
             string window = "TEST" + home;

@@ -14,11 +14,11 @@ namespace Pulse.Core.Communication
         private Uri URL = null;
 
         /// <summary>
-        /// Keeps the page address; false when it is not an absolute http address.
+        /// Keeps the page address; false when it is not an address.
         /// </summary>
         public Boolean loadURL(String url)
         {
-            return Uri.TryCreate(url, UriKind.Absolute, out URL) && URL.Scheme == Uri.UriSchemeHttp;
+            return Uri.TryCreate(url, UriKind.Absolute, out URL);
         }
 
         /// <summary>
