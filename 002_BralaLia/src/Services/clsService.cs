@@ -60,6 +60,7 @@ namespace Bralalia.Services
                 case "S5": return new Window.Action.ServicesFragmentWindow(ventana);
                 case "S6": return new Window.Light.ServicesFragmentLight(ventana);
                 case "S7": return new Window.Co2.ServicesFragmentCo2(ventana);
+                case "S8": return new Window.Cerradura.ServicesFragmentCerradura(ventana);
                 default: return new Home.None.ServicesRoomFragmentNone();
             }
         }
@@ -73,6 +74,7 @@ namespace Bralalia.Services
                 case "S3": return new Room.Compact.Persiana.ServicesFragmentPersianaRoom(habitacion);
                 case "S6": return new Room.Light.ServicesFragmentLightRoom(habitacion);
                 case "S7": return new Room.Co2.ServicesFragmentCo2Room(habitacion);
+                case "S8": return new Window.Cerradura.ServicesFragmentCerraduraRoom(habitacion);
                 default: return new Home.None.ServicesRoomFragmentNone();
             }
         }
@@ -87,6 +89,7 @@ namespace Bralalia.Services
                 case "S5": return new Home.ServicesFragmentWindowActionHome(vivienda);
                 case "S6": return new Home.Light.ServicesFragmentLightHome(vivienda);
                 case "S7": return new Home.Co2.ServicesFragmentCo2Home(vivienda);
+                case "S8": return new Window.Cerradura.ServicesFragmentCerraduraHome(vivienda);
                 default: return new Home.None.ServicesHomeFragmentNone();
             }
         }

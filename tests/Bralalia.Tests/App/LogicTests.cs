@@ -54,12 +54,12 @@ namespace Bralalia.Tests.App
             AddServices(esp32.Id_Window, home, room, "S1", "S3", "S8");
             AddServices(compact.Id_Window, home, room, "S3");
 
-            // Tabs in catalogue order: S3 (1), S1 (2), S8 (6, inactive: it only changes drawings).
+            // Tabs in catalogue order: S3 (1), S1 (2), S8 (6, the lock).
             var s = new clsService(esp32);
             Assert.Equal(3, s.numTabs());
             Assert.IsType<Bralalia.Services.Window.Essential.Persiana.ServicesFragmentPersiana>(s.getFragmentService(0, esp32));
             Assert.IsType<Bralalia.Services.Window.Apertura.ServicesFragmentApertura>(s.getFragmentService(1, esp32));
-            Assert.IsType<Bralalia.Services.Home.None.ServicesRoomFragmentNone>(s.getFragmentService(2, esp32));
+            Assert.Equal("ServicesFragmentCerradura", s.getFragmentService(2, esp32).GetType().Name);
             Assert.IsType<Bralalia.Services.Window.Compact.Persiana.ServicesFragmentPersiana>(new clsService(compact).getFragmentService(0, compact));
 
             var h = new ViviendaTable { Id_Home = home };

@@ -215,6 +215,49 @@ namespace Bralalia.Tests.App
             new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 54, null, DateTime.Now.ToString());
         }
 
+        // Turns the lock tab's switch on and presses the lock.
+        static void Lock(string swtch, string button)
+        {
+            Tab(button);
+            Phone.Check(swtch);
+            Phone.Tap(button);
+        }
+
+        [Fact]
+        public void LockClosesS8WindowsFromWindowRoomAndHome()
+        {
+            // Remote offers S8 in devices.json; Local offers it for this test.
+            var room = RoomId;
+            void OpenBoth() { foreach (string ip in new[] { Local, Remote }) new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(ip), 53, null, DateTime.Now.ToString()); }
+            Assert.True(new CyviZa.Set_Services.clsSetServices().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Local), "S8").Ack);
+            try
+            {
+                Phone.Menu("action_update");
+                OpenBoth();
+                OpenWindow(Local);
+                Lock("switch_control", "img_control_open_lock");
+                Assert.Equal(0, State(Local, 2));
+                OpenWindow(Remote);
+                Lock("switch_control", "img_control_open_lock");
+                Assert.Equal(0, State(Remote, 2));
+
+                OpenBoth();
+                OpenRoom();
+                Lock("switch_control", "img_control_open_lock");
+                Assert.Equal(0, State(Local, 2) + State(Remote, 2));
+
+                OpenBoth();
+                OpenHome();
+                Lock("switchcontrol", "ControlOpenLock");
+                Assert.Equal(0, State(Local, 2) + State(Remote, 2));
+            }
+            finally
+            {
+                new CyviZa.Delete_Service.clsDeleteService().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Local), "S8");
+                Phone.Menu("action_update");
+            }
+        }
+
         // The window, room and home screens of one sensor each show what the device reads.
         void Readings(string[] window, string[] room, string[] home, params int[] ops)
         {

@@ -5,7 +5,7 @@ namespace Core.Servicios.Globals
     /// <summary>
     /// Catálogo de los servicios que puede tener una ventana, por código ("S1".."S8").
     /// GroupFragment dice qué pestaña de servicio muestra cada uno; Element es el tipo
-    /// (clsTypes). S8 no tiene pestaña propia: solo cambia los dibujos de la apertura.
+    /// (clsTypes). S8 abre la pestaña de la cerradura y cambia los dibujos de la apertura.
     /// </summary>
     public class clsServicios
     {
@@ -19,7 +19,7 @@ namespace Core.Servicios.Globals
                 case "S5": return Service("S5", "Motorizado", "drawable/add_services_img_motor", true, 2, clsTypes.TYPE_ACTUATOR, 0, "Motor");
                 case "S6": return Service("S6", "Luz", "drawable/services_img_light", true, 1, clsTypes.TYPE_SENSOR, 4, "Light");
                 case "S7": return Service("S7", "CO2", "drawable/services_img_co2", true, 1, clsTypes.TYPE_SENSOR, 5, "Co2");
-                case "S8": return Service("S8", "Ventana balconera", "drawable/services_img_apertura", false, 1, clsTypes.TYPE_INFORMATION, 6, "Apertura");
+                case "S8": return Service("S8", "Ventana balconera", "drawable/services_img_apertura", true, 1, clsTypes.TYPE_INFORMATION, 6, "Apertura");
                 default: return null;
             }
         }
