@@ -258,6 +258,20 @@ namespace Bralalia.Tests.App
             }
         }
 
+        [Fact]
+        public void HomeOpeningListShowsAWindowOpenedElsewhere()
+        {
+            string name = Name(Local);
+            OpenHome();
+            Tab("btnImagenVentana");
+            foreach (var (op, img) in new[] { (54, "window1_close"), (53, "window1_open") })
+            {
+                new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), op, null, DateTime.Now.ToString());
+                Assert.True(Phone.Until(() => RowImg("isFragment_apertura_home_list", "btnImagenVentana", name) == img, 12), img);
+            }
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 54, null, DateTime.Now.ToString());
+        }
+
         // The window, room and home screens of one sensor each show what the device reads.
         void Readings(string[] window, string[] room, string[] home, params int[] ops)
         {

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Home;
 using Bralalia.Services.Home.Test.Utils;
 using Core.Environment;
@@ -15,7 +18,7 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
 {
     /// <summary>
     /// Opening service of a home: an expandable list with one group per room and its windows as
-    /// open, closed or unknown, read from the local tables.
+    /// open, closed or unknown, read from the local tables and then refreshed from the cloud.
     /// </summary>
     public class ServicesFragmentAperturaHome : AndroidX.Fragment.App.Fragment
     {
@@ -23,6 +26,7 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
 
         private ExpandableListView expandableList;
         private TestExpandableAdapterHome adapter;
+        bool Is_Update, Stop;
 
         public ServicesFragmentAperturaHome()
         {
@@ -46,6 +50,7 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
             try
             {
                 base.OnDestroy();
+                Stop = true;
                 base.Dispose(true);
                 GC.Collect();
                 GC.SuppressFinalize(this);
@@ -75,6 +80,37 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
             {
                 expandableList.ExpandGroup(i);
             }
+
+            if (!Is_Update)
+            {
+                Is_Update = true;
+                Task.Run(() => runUpdate(parentItems));
+            }
+        }
+
+        /// <summary>
+        /// Every 3 s while the tab is shown, re-reads each room's windows as
+        /// ServicesFragmentAperturaRoom does (from the cloud; a push room from its cache) and
+        /// redraws the list.
+        /// </summary>
+        private void runUpdate(List<HabitacionTable> parentItems)
+        {
+            try
+            {
+                while (!Stop)
+                {
+                    Thread.Sleep(3000);
+                    if (!UserVisibleHint) continue;
+                    ComunicacionesClase.ComprobarComunicaciones();
+                    if (!ComunicacionesClase.isConexion()) continue;
+                    List<List<TestChildHome>> childItems = parentItems.Select(room => room.SensorPush ? LinkerAperturaHome.init(room) : LinkerAperturaHome.setChildData(room)).ToList();
+                    Activity.RunOnUiThread(() => adapter.UpdateAdapter(parentItems, childItems));
+                }
+            }
+            catch
+            {
+            }
+            Is_Update = false;
         }
 
         /// <summary>
