@@ -4,6 +4,7 @@ using System.Linq;
 using Bralalia.Tests.Cloud;
 using Core.Communications.Vinculation;
 using Core.Environment;
+using Modelo.Calibration;
 using Modelo.Usuarios;
 using StandIn;
 using Xunit;
@@ -270,6 +271,18 @@ namespace Bralalia.Tests.App
                 Assert.True(Phone.Until(() => RowImg("isFragment_apertura_home_list", "btnImagenVentana", name) == img, 12), img);
             }
             new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 54, null, DateTime.Now.ToString());
+        }
+
+        [Fact]
+        public void EssentialBlindCalibrationStartsEndsAndResets()
+        {
+            OpenWindow(Local);
+            Phone.Tap("calibrationStart");
+            Assert.False(CalibrationDatabase.GetDatabase().Get(Id(Local)).Calibrated);
+            Phone.Tap("calibrationEnd");
+            Assert.True(CalibrationDatabase.GetDatabase().Get(Id(Local)).Calibrated);
+            Phone.Tap("calibrationReset");
+            Assert.False(CalibrationDatabase.GetDatabase().isCalibrated(Id(Local)));
         }
 
         // The window, room and home screens of one sensor each show what the device reads.

@@ -528,6 +528,9 @@ namespace Bralalia.Services.Window.Essential.Persiana
                 // Stop is wired the same way in both directions.
                 ControlStop.Click += ControlStop_Click;
                 ControlStop.LongClick += ControlStop_LongClick;
+                view.FindViewById<Button>(Resource.Id.calibrationStart).Click += CalibrationStart_Click;
+                view.FindViewById<Button>(Resource.Id.calibrationEnd).Click += CalibrationEnd_Click;
+                view.FindViewById<Button>(Resource.Id.calibrationReset).Click += CalibrationReset_Click;
                 return true;
             }
             catch
