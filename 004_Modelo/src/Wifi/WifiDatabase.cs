@@ -66,14 +66,14 @@ namespace Modelo.Wifi
         }
 
         /// <summary>
-        /// Get looks up by primary key and throws when no row matches, which turns into null here.
-        /// WifiTable declares no [PrimaryKey].
+        /// The home's first network. First throws when the home has none, which turns into null
+        /// here.
         /// </summary>
         public WifiTable Get(int Id_Home)
         {
             try
             {
-                return connection.Get<WifiTable>(Id_Home);
+                return connection.Table<WifiTable>().Where(v => v.Id_Home == Id_Home).First();
             }
             catch (Exception e)
             {

@@ -204,6 +204,22 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void HomeWifiResetRemovesOnlyTheActiveHomesNetwork()
+        {
+            var other = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Playa");
+            Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = other.Id_Home, Name = "PlayaWifi", SSID = "PlayaWifi" });
+            Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = _phone.Home.Id_Home, Name = "CasaWifi", SSID = "CasaWifi" });
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelWifi");
+            Phone.Pick("listWifis", 0);
+            Phone.Tap("btnResetWifi");
+            Assert.True(Phone.Until(() => Toast(Resource.String.wifi_reset)));
+            Assert.Equal(Main.GetString(Resource.String.Wifi_NoConfig), ((Android.Widget.TextView)Phone.View("txtSsidActual")).Text);
+            Assert.Empty(Modelo.Wifi.WifiDatabase.GetDatabase().getList(_phone.Home.Id_Home).ToList());
+            Assert.Equal("PlayaWifi", Modelo.Wifi.WifiDatabase.GetDatabase().getList(other.Id_Home).Single().SSID);
+        }
+
+        [Fact]
         public void WholeHomeResetFromSettings()
         {
             Stand.Join("127.0.0.3", _phone.Home.HomeKey);
