@@ -291,4 +291,32 @@ namespace Bralalia.Tests.App
             finally { clsEnvironment.Ip_Internet = "127.0.0.1"; }
         }
     }
+
+    // A new phone whose home's window has no Wi-Fi record (version 1.5.0's migration).
+    [Collection("Server")]
+    public class WifiMigrationTests : IClassFixture<OwnerPhone>
+    {
+        readonly OwnerPhone _phone;
+
+        public WifiMigrationTests(OwnerPhone phone) => _phone = phone;
+
+        [Fact]
+        public void SyncOffersTheHomeWifiAndSavesItForTheWindow()
+        {
+            string window = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Id_Window;
+            Phone.Menu("action_update");
+            Assert.True(Phone.Until(() => Screen.Describe().Contains("DIALOG: \"" + Apk.String(Resource.String.Welcome) + "\"")), Screen.Describe());
+            Phone.Tap("positive");
+            Phone.Tap("btn_wifi_assistant2_scan");
+            Phone.Tap("btn_wifi_assistant2_next");
+            Phone.Type("tvPass", "clave-wifi");
+            Phone.Type("tvPassRep", "clave-wifi");
+            Phone.Tap("btnNextWNet3");
+            Phone.Tap("btnNextWNet3");
+
+            Assert.True(Phone.Until(() => Modelo.UpdateActions.UpdateActionsDatabase.GetDatabase().existByUser(clsEnvironment.Id)), Screen.Describe());
+            Assert.Equal("clave-wifi", Modelo.Wifi.WifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Pass);
+            Assert.Equal("CasaWifi", Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Single(w => w.Device_Id == window).Ssid);
+        }
+    }
 }

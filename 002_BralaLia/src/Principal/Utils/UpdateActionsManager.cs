@@ -292,7 +292,7 @@ namespace Bralalia.Principal.Utils
                         //WHERE I WANT TO GO
                         Fragment WhereIWantGo = UpdateFragmentManager.FindFragmentByTag(SupportFragmentId);
                         //WE NEED TO CHECK IF CurrentFragment IS NOT CURRENTY WifiAssistant2
-                        if (CurrentFragment.GetType() != UpdateWa2F.GetType())
+                        if (CurrentFragment?.GetType() != UpdateWa2F.GetType())
                         {
                             //WifiAssistant2 IS NOT CURRENT FRAGMENT - SO LAUNCH ALERT DIALOG AND GET USER PERMISSION TO CONTINUE
                             GoToConfigWifi(HomeIdToWifi, HomeNameToWifi);
