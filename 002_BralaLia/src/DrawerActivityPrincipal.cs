@@ -520,6 +520,7 @@ namespace Bralalia
                         // re-registers when a different user signs in.
                         editor.PutInt("OldUser", clsEnvironment.Id);
                         editor.Apply();
+                        clsEnvironment.reset();
 
                         // Pops every fragment added under the back stack name "Main", including
                         // the first one, before the login screen opens. This activity stays in the

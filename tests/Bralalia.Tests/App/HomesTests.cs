@@ -271,6 +271,22 @@ namespace Bralalia.Tests.App
     }
 
     [Collection("Server")]
+    public class LogoutTests : IClassFixture<HomesPhone>
+    {
+        public LogoutTests(HomesPhone phone) => Output.Take();
+
+        [Fact]
+        public void BackOnTheLoginScreenAfterLoggingOutClosesTheApp()
+        {
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Menu("action_logout");
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            Phone.Back();
+            Assert.True(Phone.Until(() => Screen.Current == null), Screen.Describe());
+        }
+    }
+
+    [Collection("Server")]
     public class DeleteUserTests : IClassFixture<HomesPhone>
     {
         readonly HomesPhone _phone;
