@@ -189,6 +189,16 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void WrongInvitationCodeIsRefusedWithItsText()
+        {
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelAssociate");
+            Phone.Type("txtInvitation", "ZZZZZZZZ");
+            ToolbarTo(Shown<AssociateFragment>(), "menu_associate");
+            Assert.True(Phone.Until(() => Output.Any(l => l == "TOAST: El código de invitación no es válido.")), string.Join("\n", Output.Lines));
+        }
+
+        [Fact]
         public void OwnerRemovesAnAssociateFromTheList()
         {
             string guest = Stand.NewUser();
