@@ -1062,6 +1062,7 @@ namespace Bralalia
             try
             {
                 AppVersion = new MyDeviceInfo(this).GetAppVersionInfo(false);
+                macaddress = ((Android.Net.Wifi.WifiManager)GetSystemService(WifiService)).ConnectionInfo.MacAddress;
             }
             catch
             {

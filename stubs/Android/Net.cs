@@ -27,6 +27,7 @@ namespace StandIn
             public bool WifiEnabled { get; set; } = true;
             public bool Mobile { get; set; }
             public string Joined { get; set; }
+            public string Mac { get; set; }
             public List<Network> InRange { get; set; } = new List<Network>();
         }
 
@@ -205,6 +206,7 @@ namespace Android.Net.Wifi
     {
         public string SSID { get; internal set; }
         public string BSSID { get; internal set; }
+        public string MacAddress { get; internal set; }
         public int IpAddress { get; internal set; }
         public int NetworkId { get; internal set; }
     }
@@ -236,10 +238,10 @@ namespace Android.Net.Wifi
             get
             {
                 var n = Radio.JoinedNetwork;
-                if (n == null) return new WifiInfo { SSID = "<unknown ssid>", BSSID = "02:00:00:00:00:00", NetworkId = -1 };
+                if (n == null) return new WifiInfo { SSID = "<unknown ssid>", BSSID = "02:00:00:00:00:00", MacAddress = Radio.Current.Mac, NetworkId = -1 };
                 WifiConfiguration c;
                 lock (_configured) c = _configured.FirstOrDefault(x => x.Ssid?.Trim('"') == n.Ssid);
-                return new WifiInfo { SSID = "\"" + n.Ssid + "\"", BSSID = n.Bssid, IpAddress = Radio.IpInt(Radio.Current.Ip), NetworkId = c?.NetworkId ?? -1 };
+                return new WifiInfo { SSID = "\"" + n.Ssid + "\"", BSSID = n.Bssid, MacAddress = Radio.Current.Mac, IpAddress = Radio.IpInt(Radio.Current.Ip), NetworkId = c?.NetworkId ?? -1 };
             }
         }
 

@@ -211,6 +211,14 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void AppInfoShowsThePhonesWifiMac()
+        {
+            Phone.Menu("app_info");
+            Assert.Contains(" MAC: 3c:28:6d:5e:7f:90", Screen.Describe());
+            Phone.Back();
+        }
+
+        [Fact]
         public void IntegrationCodeTabShowsAValidationCode()
         {
             Phone.Tap("NavItemInt");
