@@ -520,6 +520,7 @@ namespace Bralalia
                         // re-registers when a different user signs in.
                         editor.PutInt("OldUser", clsEnvironment.Id);
                         editor.Apply();
+                        clsEnvironment.reset();
 
                         // Pops every fragment added under the back stack name "Main", including
                         // the first one, before the login screen opens. This activity stays in the
@@ -1061,6 +1062,7 @@ namespace Bralalia
             try
             {
                 AppVersion = new MyDeviceInfo(this).GetAppVersionInfo(false);
+                macaddress = ((Android.Net.Wifi.WifiManager)GetSystemService(WifiService)).ConnectionInfo.MacAddress;
             }
             catch
             {
