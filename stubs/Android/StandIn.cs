@@ -394,7 +394,7 @@ namespace StandIn
             if (v is Google.Android.Material.Tabs.TabLayout tl) parts.Add("tabs=[" + tl.Describe() + "]");
             if (v is AndroidX.DrawerLayout.Widget.DrawerLayout dl) parts.Add(dl.IsOpen ? "open" : "closed");
             if (v is AndroidX.AppCompat.Widget.Toolbar tb && tb.Items.Any(i => i.Visible))
-                parts.Add("menu=[" + string.Join(", ", tb.Items.Where(i => i.Visible).Select(i => Apk.Name("Id", i.ItemId) ?? i.ItemId.ToString())) + "]");
+                parts.Add("menu=[" + string.Join(", ", tb.Items.Where(i => i.Visible).Select(i => (Apk.Name("Id", i.ItemId) ?? i.ItemId.ToString()) + (i.Enabled ? "" : " disabled"))) + "]");
             sb.AppendLine(indent + string.Join(" ", parts));
         }
     }
@@ -516,12 +516,13 @@ namespace StandIn
             Looper.Settle();
         }
 
-        // The user leaves the app for a system screen (e.g. Wi-Fi settings) and comes back to it.
+        // The user leaves the app for a system screen (e.g. Wi-Fi settings) and comes back to it;
+        // meanwhile none of the app's UI is shown.
         public static void Return()
         {
             var a = Screen.Current;
             if (a == null) return;
-            Looper.RunOnUi(() => { a.DoPause(); a.DoStop(); a.DoRestart(); a.DoStart(); a.DoResume(); });
+            Looper.RunOnUi(() => { a.DoPause(); a.DoStop(); a.OnTrimMemory(TrimMemory.UiHidden); a.DoRestart(); a.DoStart(); a.DoResume(); });
             Looper.Settle();
         }
 

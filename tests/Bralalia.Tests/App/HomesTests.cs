@@ -204,6 +204,28 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void ConnectionPassOnReturningToTheAppRefreshesTheOpenWindowListAndEditor()
+        {
+            Stand.Join("127.0.0.3", _phone.Home.HomeKey);
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemWindow");
+            var list = Phone.View("recView");
+            // Back from a system screen: the drawer's monitor makes its pass and rebuilds the list.
+            Phone.Return();
+            Assert.True(Phone.Until(() => Screen.Find("recView") is Android.Views.View v && v != list));
+
+            // Editor opened while the window's connection is stored as lost: delete is offered
+            // until the next pass finds the window.
+            var con = WindowConnectionDatabase.GetDatabase().Get("E32D4E5F60");
+            con.Active = false;
+            WindowConnectionDatabase.GetDatabase().Actualizar(con);
+            Phone.LongTap("recView", Row(VentanaDatabase.GetDatabase().Get("E32D4E5F60").Name));
+            Assert.Contains("mnu_delete,", Screen.Describe());
+            Phone.Return();
+            Assert.True(Phone.Until(() => Screen.Describe().Contains("mnu_delete disabled")));
+        }
+
+        [Fact]
         public void WholeHomeResetFromSettings()
         {
             Stand.Join("127.0.0.3", _phone.Home.HomeKey);

@@ -119,7 +119,7 @@ namespace Bralalia.Linkers.Login {
             }
         }
         static public void UpdateWindowList(FragmentManager fm) {
-            AndroidX.Fragment.App.Fragment MenuFragment = fm.FindFragmentById(Resource.Id.nav_host_fragment);
+            AndroidX.Fragment.App.Fragment MenuFragment = fm.FindFragmentById(Resource.Id.FragmentContainer);
             if (MenuFragment.GetType() == typeof(VentanasFragmentPrincipal)) {
                 VentanasFragmentPrincipal ListWinFragment = (VentanasFragmentPrincipal)MenuFragment;
                 MyMainActivity.RunOnUiThread(() => {
@@ -128,9 +128,9 @@ namespace Bralalia.Linkers.Login {
             }
         }
         static public void UpdateEditTB(FragmentManager fm) {
-            AndroidX.Fragment.App.Fragment MenuFragment = fm.FindFragmentById(Resource.Id.nav_host_fragment);
-            if (MenuFragment.GetType() == typeof(VentanasFragmentEditar)) {
-                VentanasFragmentEditar WinEdit = (VentanasFragmentEditar)MenuFragment;
+            AndroidX.Fragment.App.Fragment MenuFragment = fm.FindFragmentById(Resource.Id.FragmentContainer);
+            if (MenuFragment.GetType() == typeof(VentanasFragmentEditarPrincipal)) {
+                VentanasFragmentEditar WinEdit = (VentanasFragmentEditar)MenuFragment.ChildFragmentManager.FindFragmentById(Resource.Id.view_pager_ventanas_editar);
                 MyMainActivity.RunOnUiThread(() => {
                     WinEdit.UpdateTBDeleteItem();
                 });
