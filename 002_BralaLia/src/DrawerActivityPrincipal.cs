@@ -360,6 +360,18 @@ namespace Bralalia
 
                         // Arranca el servicio de monitor para el estado de Windows Desconectada
                         StartService(WinDiscServiceStart);
+
+                        // BlickService loops while Connection_Service is set; Dispose clears it.
+                        clsEnvironment.Connection_Service = true;
+                        StartService(new Intent(this, typeof(Core.Background.BlickState.BlickService)));
+                        StartService(new Intent(this, typeof(PingService)));
+
+                        // Alarm polling while the alarm is armed (AlarmasFragmentPrincipal sets the flag).
+                        if (clsEnvironment.Alarm_Service)
+                        {
+                            ServiceManager.startService(this);
+                            Linkers.Alarmas.LinkerAlarmManager.initAlarm(this, 30);
+                        }
                     }
                 }
             }

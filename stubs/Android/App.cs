@@ -409,6 +409,31 @@ namespace Android.App
             lock (_running) return _running.TryGetValue(type, out var s) ? s : null;
         }
 
+        // The service's own threads: its start commands and the tasks they start run each on a
+        // thread of their own (the service's task scheduler), which a force-stop ends.
+        readonly Threads _threads = new Threads();
+
+        sealed class Threads : System.Threading.Tasks.TaskScheduler
+        {
+            readonly List<Thread> _all = new List<Thread>();
+
+            protected override void QueueTask(System.Threading.Tasks.Task task)
+            {
+                var t = new Thread(() => TryExecuteTask(task)) { IsBackground = true, Name = "service task" };
+                lock (_all) { _all.RemoveAll(x => !x.IsAlive); _all.Add(t); }
+                t.Start();
+            }
+
+            protected override bool TryExecuteTaskInline(System.Threading.Tasks.Task task, bool taskWasPreviouslyQueued) => false;
+            protected override IEnumerable<System.Threading.Tasks.Task> GetScheduledTasks() => new System.Threading.Tasks.Task[0];
+
+            // A sleeping or waiting thread wakes with ThreadInterruptedException.
+            public void Interrupt()
+            {
+                lock (_all) foreach (var t in _all) if (t.IsAlive && t != Thread.CurrentThread) t.Interrupt();
+            }
+        }
+
         // OnCreate (first start) and OnStartCommand run on their own thread: the app's service
         // loops may never return.
         internal static ComponentName Start(Context context, Intent intent)
@@ -427,7 +452,7 @@ namespace Android.App
                 }
             }
             int id = Interlocked.Increment(ref _startId);
-            var t = new Thread(() =>
+            new System.Threading.Tasks.Task(() =>
             {
                 try
                 {
@@ -435,16 +460,20 @@ namespace Android.App
                     s.OnStartCommand(intent, StartCommandFlags.None, id);
                 }
                 catch (Exception e) { Console.Error.WriteLine("SERVICE EXCEPTION " + type.Name + ": " + e); }
-            }) { IsBackground = true, Name = type.Name };
-            t.Start();
+            }).Start(s._threads);
             return new ComponentName(type);
         }
 
+        // A force-stop: the services are stopped and their threads end.
         internal static void StopAll()
         {
-            List<Type> types;
-            lock (_running) types = _running.Keys.ToList();
-            foreach (var t in types) Stop(new Intent { Component = t });
+            List<Service> all;
+            lock (_running) all = _running.Values.ToList();
+            foreach (var s in all)
+            {
+                Stop(new Intent { Component = s.GetType() });
+                s._threads.Interrupt();
+            }
         }
 
         internal static bool Stop(Intent intent)

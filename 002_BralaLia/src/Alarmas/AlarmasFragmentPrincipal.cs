@@ -6,6 +6,7 @@ using Android.Widget;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using Bralalia.Linkers.Alarmas;
+using Core.Environment;
 
 namespace Bralalia.Alarmas
 {
@@ -76,6 +77,19 @@ namespace Bralalia.Alarmas
                 if (done)
                 {
                     LinkerAlarmState.Active = !Activated;
+                    // The alarm polling runs while Alarm_Service is set: AlarmService loops on it,
+                    // AlarmReceiver books itself again until its alarm is deleted.
+                    clsEnvironment.Alarm_Service = LinkerAlarmState.Active;
+                    if (clsEnvironment.Alarm_Service)
+                    {
+                        ServiceManager.startService(Activity);
+                        LinkerAlarmManager.initAlarm(Activity, 30);
+                    }
+                    else
+                    {
+                        ServiceManager.stopService(Activity);
+                        LinkerAlarmManager.deleteAlarm(Activity);
+                    }
                 }
                 Activity?.RunOnUiThread(() =>
                 {
