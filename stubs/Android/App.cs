@@ -410,7 +410,7 @@ namespace Android.App
         }
 
         // The service's own threads: its start commands and the tasks they start run each on a
-        // thread of their own (the service's task scheduler), which a force-stop ends.
+        // thread of their own (the service's task scheduler), which a force-stop interrupts.
         readonly Threads _threads = new Threads();
 
         sealed class Threads : System.Threading.Tasks.TaskScheduler
@@ -427,7 +427,6 @@ namespace Android.App
             protected override bool TryExecuteTaskInline(System.Threading.Tasks.Task task, bool taskWasPreviouslyQueued) => false;
             protected override IEnumerable<System.Threading.Tasks.Task> GetScheduledTasks() => new System.Threading.Tasks.Task[0];
 
-            // A sleeping or waiting thread wakes with ThreadInterruptedException.
             public void Interrupt()
             {
                 lock (_all) foreach (var t in _all) if (t.IsAlive && t != Thread.CurrentThread) t.Interrupt();
@@ -464,7 +463,8 @@ namespace Android.App
             return new ComponentName(type);
         }
 
-        // A force-stop: the services are stopped and their threads end.
+        // A force-stop: the services are stopped and their sleeping or waiting threads woken
+        // with ThreadInterruptedException, so that their loops end.
         internal static void StopAll()
         {
             List<Service> all;
