@@ -260,6 +260,20 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void BlickServiceOfTheDrawerReportsTheWindowsActivityAfterItsFirstDelay()
+        {
+            // The window is used from elsewhere after the sign-in's sync (stand-in: closed through
+            // the cloud); the service that the drawer started at sign-in stores what the server
+            // reports once its first delay (97 s) is over.
+            var room = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room;
+            string window = room.Windows.Single().Window.Id_Window;
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, window, 54, null, "hoy");
+            string date = new CyviZa.Window_Connected.Window_Connected().getDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, 0, null).Window_Data.Single().Date;
+            Assert.NotEqual(date, WindowConnectionDatabase.GetDatabase().Get(window).Date);
+            Assert.True(Phone.Until(() => WindowConnectionDatabase.GetDatabase().Get(window).Date == date, 100));
+        }
+
+        [Fact]
         public void DisconnectedWindowCheckFindsTheWindowOnTheHomeNetworkWithoutInternet()
         {
             string window = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Id_Window;
