@@ -365,7 +365,7 @@ namespace StandIn
             }
             foreach (var v in Walk(a.Content)) Line(sb, v, "  ");
             if (a.OptionsMenu != null && a.OptionsMenu.Items.Any(i => i.Visible))
-                sb.AppendLine("MENU: " + string.Join(", ", a.OptionsMenu.Items.Where(i => i.Visible).Select(i => Apk.Name("Id", i.ItemId) ?? i.ItemId.ToString())));
+                sb.AppendLine("MENU: " + string.Join(", ", a.OptionsMenu.Items.Where(i => i.Visible).Select(ItemName)));
             List<Dialog> dialogs;
             lock (Dialogs) dialogs = Dialogs.ToList();
             foreach (var d in dialogs)
@@ -394,9 +394,11 @@ namespace StandIn
             if (v is Google.Android.Material.Tabs.TabLayout tl) parts.Add("tabs=[" + tl.Describe() + "]");
             if (v is AndroidX.DrawerLayout.Widget.DrawerLayout dl) parts.Add(dl.IsOpen ? "open" : "closed");
             if (v is AndroidX.AppCompat.Widget.Toolbar tb && tb.Items.Any(i => i.Visible))
-                parts.Add("menu=[" + string.Join(", ", tb.Items.Where(i => i.Visible).Select(i => Apk.Name("Id", i.ItemId) ?? i.ItemId.ToString())) + "]");
+                parts.Add("menu=[" + string.Join(", ", tb.Items.Where(i => i.Visible).Select(ItemName)) + "]");
             sb.AppendLine(indent + string.Join(" ", parts));
         }
+
+        static string ItemName(Android.Views.MenuItem i) => (Apk.Name("Id", i.ItemId) ?? i.ItemId.ToString()) + (i.Enabled ? "" : " (disabled)");
     }
 }
 
@@ -504,6 +506,7 @@ namespace StandIn
             }
             var mi = (IMenuItem)a.OptionsMenu?.FindItem(id) ?? (id == HomeItemId ? new Android.Views.MenuItem { ItemId = id } : null);
             if (mi == null) throw new ArgumentException("no menu item " + itemId);
+            if (!((Android.Views.MenuItem)mi).Enabled) throw new ArgumentException("menu item " + itemId + " is disabled");
             if (!a.OnOptionsItemSelected(mi)) a.FragmentsMenu(a.OptionsMenu, mi);
             Looper.Settle();
         }
@@ -517,11 +520,19 @@ namespace StandIn
         }
 
         // The user leaves the app for a system screen (e.g. Wi-Fi settings) and comes back to it.
+        // Once the app's screen is hidden, Android tells its activities so (TRIM_MEMORY_UI_HIDDEN).
         public static void Return()
         {
             var a = Screen.Current;
             if (a == null) return;
-            Looper.RunOnUi(() => { a.DoPause(); a.DoStop(); a.DoRestart(); a.DoStart(); a.DoResume(); });
+            List<Activity> all;
+            lock (Screen.Activities) all = Screen.Activities.Where(x => !x.IsFinishing).ToList();
+            Looper.RunOnUi(() =>
+            {
+                a.DoPause(); a.DoStop();
+                foreach (var x in all) x.OnTrimMemory(Android.Content.TrimMemory.UiHidden);
+                a.DoRestart(); a.DoStart(); a.DoResume();
+            });
             Looper.Settle();
         }
 
