@@ -22,26 +22,65 @@ class Dev
     public string Ip { get; set; }
     public string Firmware { get; set; }
     public string[] Services { get; set; } = new string[0];
+    // Signal of the home Wi-Fi at the device, in dBm.
+    public int Rssi { get; set; }
+    // Switched off: it answers nothing on its ports and takes no request.
+    public bool Off { get; set; }
+    // The device's own sensors; a device reports only those it has.
+    public double? Temperature { get; set; }
+    public double? Humidity { get; set; }
+    public double? Light { get; set; }
+    public double? CO2 { get; set; }
+    public double? VOC { get; set; }
     public string HomeToken, HexaToken, Ssid, Psk, Name, Description, Session, Expire, Date = St.Now();
     public int Home, Room, HomeId;
+    // The services the device offers (devices.json); its window starts with them at each join.
+    public string[] Own;
+    // Requests the device has received (the cloud's request ids).
+    public List<string> Requests = new();
     // Keys are the operation codes: 2 opening, 6 blind position, 4 temperature, 5 humidity, 55 tilt, 57 light, 58 CO2, 59 VOC.
-    public Dictionary<string, double> State = Defaults();
-    public static Dictionary<string, double> Defaults() => new() { ["2"] = 0, ["6"] = 0, ["4"] = 21.5, ["5"] = 45, ["55"] = 0, ["57"] = 300, ["58"] = 600, ["59"] = 120 };
+    public Dictionary<string, double> State;
+    public Dictionary<string, double> Defaults()
+    {
+        var s = new Dictionary<string, double> { ["2"] = 0, ["6"] = 0, ["55"] = 0 };
+        foreach (var (op, v) in new[] { ("4", Temperature), ("5", Humidity), ("57", Light), ("58", CO2), ("59", VOC) })
+            if (v != null) s[op] = v.Value;
+        return s;
+    }
     public double Value(int op) => State.GetValueOrDefault(op.ToString());
 }
 
 static class Devices
 {
     static Dev LastCompact;
+    static X509Certificate2 Cert;
+    static readonly Dictionary<Dev, TcpListener[]> Ports = new();
 
     public static void Start(Dev d, X509Certificate2 cert)
     {
-        var ip = IPAddress.Parse(d.Ip);
-        Listen(new TcpListener(ip, 9500), s => Serve(d, s));
-        Listen(new TcpListener(ip, 443), s => { using var ssl = new SslStream(s); ssl.AuthenticateAsServer(cert); Serve(d, ssl); });
+        Cert = cert;
+        d.State = d.Defaults(); d.Own = d.Services;
+        Power(d, !d.Off);
     }
 
-    static void Listen(TcpListener l, Action<Stream> serve)
+    // Switches the device on (it listens on its ports) or off (its ports refuse).
+    public static void Power(Dev d, bool on)
+    {
+        lock (Ports)
+        {
+            d.Off = !on;
+            if (Ports.Remove(d, out var old)) foreach (var l in old) l.Stop();
+            if (!on) return;
+            var ip = IPAddress.Parse(d.Ip);
+            Ports[d] = new[]
+            {
+                Listen(d, new TcpListener(ip, 9500), s => Serve(d, s)),
+                Listen(d, new TcpListener(ip, 443), s => { using var ssl = new SslStream(s); ssl.AuthenticateAsServer(Cert); Serve(d, ssl); })
+            };
+        }
+    }
+
+    static TcpListener Listen(Dev d, TcpListener l, Action<Stream> serve)
     {
         l.Start();
         new Thread(() =>
@@ -53,9 +92,10 @@ static class Devices
                     var c = l.AcceptTcpClient();
                     new Thread(() => { try { using (c) serve(c.GetStream()); } catch { } }) { IsBackground = true }.Start();
                 }
-                catch { }
+                catch { lock (Ports) if (!Ports.TryGetValue(d, out var ls) || !ls.Contains(l)) return; }
             }
         }) { IsBackground = true }.Start();
+        return l;
     }
 
     // Messages end with CRLF (HELLO, tokens, commands) or '$' (state request); replies end with CRLF.
@@ -73,6 +113,7 @@ static class Devices
                 string msg = sb.ToString(0, i).Trim();
                 sb.Remove(0, i + 1);
                 if (msg.Length == 0) continue;
+                if (d.Off) return;
                 string reply;
                 St.Gate.Wait();
                 try { reply = Handle(d, msg); } finally { St.Gate.Release(); }
@@ -90,7 +131,7 @@ static class Devices
             if (j["User_Data"] is JsonNode u)
             {
                 d.HomeId = (int?)u["Id_Home"] ?? 0; d.HomeToken = (string)u["HomeToken"]; d.HexaToken = (string)u["HexaToken"];
-                if (d.Type == "Compact") LastCompact = d;
+                if (d.Type.StartsWith("Compact")) LastCompact = d;
                 St.Join(d);
                 return "{\"Device_Data\":{\"Ack\":true}}";
             }
@@ -104,7 +145,10 @@ static class Devices
             if (j["Operation_Data"] is JsonNode o)
             {
                 int sop = (int)o["Op"];
-                return JsonSerializer.Serialize(new { Remote_Data = new { Id_Request = (string)j["Remote_Data"]?["Id_Request"], State = sop >= 1001 || d.Value(sop) != 0, d.Date, Ack = true } });
+                string id = (string)j["Remote_Data"]?["Id_Request"];
+                // 1001 received, 1002 completed (a request is done as it arrives); else the reading of that op.
+                bool state = sop >= 1001 ? d.Requests.Contains(id) : d.Value(sop) != 0;
+                return JsonSerializer.Serialize(new { Remote_Data = new { Id_Request = id, State = state, d.Date, Ack = true } });
             }
             if (j["Op"] is JsonValue v)
             {
@@ -129,12 +173,15 @@ static class Devices
     }
 
     // The Compact device's configuration page: the device that last took a home token gets the home Wi-Fi.
-    public static IResult FirstSet(string ssid, string pwd)
+    // A V1 device restarts as it takes it, so its page never answers.
+    public static IResult FirstSet(HttpContext c, string ssid, string pwd)
     {
         var d = LastCompact ?? St.Devices.FirstOrDefault(x => x.Type == "Compact");
+        if (d != null && d.Off) { c.Abort(); return Results.Empty; }
         if (d == null || string.IsNullOrEmpty(ssid)) return Results.BadRequest();
         d.Ssid = ssid; d.Psk = pwd;
         St.Join(d);
+        if (d.Type == "CompactV1") { c.Abort(); return Results.Empty; }
         return Results.Content("<html><body>OK</body></html>", "text/html");
     }
 }

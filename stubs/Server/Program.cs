@@ -40,17 +40,25 @@ app.MapGet("/standin/push/{token}", (string token) =>
 app.MapPost("/standin/smartconfig", async (HttpContext c) =>
 {
     var s = JsonSerializer.Deserialize<SmartConfig>(await new StreamReader(c.Request.Body).ReadToEndAsync(), JsonSerializerOptions.Web);
-    return Results.Json(St.Devices.Where(d => d.Type == "Esp32").Select(d =>
+    return Results.Json(St.Devices.Where(d => d.Type == "Esp32" && !d.Off).Select(d =>
     {
         d.Ssid = s.Ssid; d.Psk = s.Password; St.Join(d);
         return new { d.Ip, d.Bssid };
     }).ToList());
 });
-app.MapGet("/standin/devices", () => Results.Json(St.Devices.Select(d => new { d.Id, d.Ip, d.Bssid, d.Type, d.HomeToken, d.Ssid, d.Psk, d.State })));
+app.MapGet("/standin/devices", () => Results.Json(St.Devices.Select(d => new { d.Id, d.Ip, d.Bssid, d.Type, d.Off, d.HomeToken, d.Ssid, d.Psk, d.State })));
+// A run switches a device off or on: POST /standin/devices/127.0.0.3/off.
+app.MapPost("/standin/devices/{ip}/{power}", (string ip, string power) =>
+{
+    var d = St.Devices.FirstOrDefault(x => x.Ip == ip);
+    if (d == null || (power != "on" && power != "off")) return Results.NotFound();
+    Devices.Power(d, power == "on");
+    return Results.Ok();
+});
 
 // ---- Compact device page (device.example:80) ----
-app.MapGet("/firstset.cgi", (HttpContext c) => Devices.FirstSet(c.Request.Query["SSID"], c.Request.Query["PWD"]));
-app.MapPost("/firstset.html", async (HttpContext c) => { var f = await c.Request.ReadFormAsync(); return Devices.FirstSet(f["SSID"], f["PWD"]); });
+app.MapGet("/firstset.cgi", (HttpContext c) => Devices.FirstSet(c, c.Request.Query["SSID"], c.Request.Query["PWD"]));
+app.MapPost("/firstset.html", async (HttpContext c) => { var f = await c.Request.ReadFormAsync(); return Devices.FirstSet(c, f["SSID"], f["PWD"]); });
 
 // ---- cloud API ----
 var g = app.MapGroup("/hope/{v}");
@@ -75,7 +83,8 @@ g.MapGet("/authentication", (HttpContext c) =>
     var u = St.Users.FirstOrDefault(x => up.Length == 2 && x.Name == up[0] && x.Pass == up[1]);
     return R(u == null ? Fail(100, "Usuario o contraseña incorrectos") : St.Session(u));
 });
-g.MapPut("/users/refresh", (HttpContext c) => A(c, u => St.Session(u)));
+// A refresh renews the caller's session: its Pin gives way to the new one.
+g.MapPut("/users/refresh", (HttpContext c) => A(c, u => { u.Pins.Remove(c.Request.Headers.Authorization.ToString()[7..]); return St.Session(u); }));
 g.MapPut("/users/passwords", (HttpContext c, string newpass) => A(c, u => { if (string.IsNullOrEmpty(newpass)) return Fail(106, "Contraseña no válida"); u.Pass = newpass; return Ok; }));
 g.MapDelete("/users/deletion", (HttpContext c) => A(c, u =>
 {
@@ -175,7 +184,7 @@ g.MapPut("/homes/{h}/rooms/{r}/windows/{w}/updatings", (HttpContext c, int h, in
 g.MapDelete("/homes/{h}/rooms/{r}/windows/{w}/deletions", (HttpContext c, int h, int r, string w) => W(c, h, w, (u, x, d) => { St.Leave(d); return Ok; }));
 g.MapPost("/homes/{h}/rooms/{r}/windows/{w}/resets", (HttpContext c, int h, int r, string w) => W(c, h, w, (u, x, d) =>
 {
-    St.Leave(d); d.HomeToken = d.Ssid = d.Psk = null; d.State = Dev.Defaults(); return Ok;
+    St.Leave(d); d.HomeToken = d.Ssid = d.Psk = null; d.State = d.Defaults(); return Ok;
 }));
 g.MapGet("/homes/{h}/rooms/{r}/windows/{w}/states", (HttpContext c, int h, int r, string w) => W(c, h, w, (u, x, d) => new { Id_Window = d.Id, d.Date, Ack = true }));
 g.MapGet("/homes/{h}/rooms/{r}/windows/{w}/services/abilities", (HttpContext c, int h, int r, string w) => W(c, h, w, (u, x, d) => new { Id_Window = d.Id, d.Services, Ack = true }));
@@ -216,15 +225,15 @@ g.MapGet("/homes/{h}/windows/{w}/requests/multisensors", (HttpContext c, int h, 
     };
 }));
 
-// alarms
+// alarms: what was armed, and the windows that opened past its threshold while armed
 g.MapGet("/homes/{h}/alarms/states", (HttpContext c, int h) => H(c, h, (u, x) => new
 {
-    Alarm_Data = x.Alarm == 0 ? null : new { Id_Alarm = x.Alarm, Alarms = new[] { new { Alarm = new { Type_Alarm = x.AlarmType, Umbral = 0 } } } },
+    Alarm_Data = x.Alarm == 0 ? null : new { Id_Alarm = x.Alarm, Alarms = new[] { new { Alarm = new { Type_Alarm = x.AlarmType, x.Umbral } } } },
     Ack = true
 }));
 g.MapGet("/homes/{h}/alarms/alerts", (HttpContext c, int h) => H(c, h, (u, x) => new
 {
-    Alerts = x.Alarm == 0 ? new List<object>() : St.Windows(h, 0, null).Where(d => d.Value(2) != 0).Select(d => (object)new { Alert = new { Type_Alarm = 1, Id_Window = d.Id } }).ToList(),
+    Alerts = St.Windows(h, 0, x.Opened.ToArray()).Select(d => (object)new { Alert = new { Type_Alarm = x.AlarmType, Id_Window = d.Id } }).ToList(),
     Ack = true
 }));
 
@@ -290,11 +299,11 @@ partial class Program
     static object Fail(int code, string msg) => new { Ack = false, Error = new { Code = code, Error_Message = msg } };
     static IResult R(object data) => Results.Json(new { Remote_Data = data });
 
-    // Bearer must be the Pin that the user's last login/registration/refresh gave.
+    // Bearer must be a Pin that a login/registration/refresh of the user gave and that has not expired.
     static IResult A(HttpContext c, Func<User, object> f)
     {
         string a = c.Request.Headers.Authorization.ToString();
-        var u = a.StartsWith("Bearer ") ? St.Users.FirstOrDefault(x => x.Pin == a[7..]) : null;
+        var u = a.StartsWith("Bearer ") ? St.Users.FirstOrDefault(x => x.Pins.TryGetValue(a[7..], out var e) && e > DateTime.Now) : null;
         return R(u == null ? Fail(101, "Token no válido o caducado") : f(u));
     }
     static IResult H(HttpContext c, int h, Func<User, Home, object> f) => A(c, u =>
@@ -317,10 +326,11 @@ partial class Program
         var ds = St.Windows(h, r, w?.Split(','));
         if (ds.Count == 0 && (w != null || r > 0)) return Fail(103, "Ventana no encontrada");
         if (op == 901 || op == 902) St.Alarm(x, op, args);
-        foreach (var d in ds) St.Apply(d, op, args);
-        return Ok;
+        var ids = ds.Select(d => St.Hex(4)).ToList();
+        for (int i = 0; i < ds.Count; i++) St.Apply(ds[i], op, args, ids[i]);
+        return new { Requests = ids.Select(i => new { Id_Request = i }).ToList(), Ack = true };
     });
-    static object Connections(List<Dev> ds) => new { Window_Data = ds.Select(d => new { Id_Window = d.Id, Active = true, d.Ip, d.Date }).ToList(), Ack = true };
+    static object Connections(List<Dev> ds) => new { Window_Data = ds.Select(d => new { Id_Window = d.Id, Active = !d.Off, d.Ip, d.Date }).ToList(), Ack = true };
     static List<object> Sensors(List<Dev> ds, string ops) => ds.Select(d => (object)new
     {
         Id_Window = d.Id,
@@ -330,13 +340,14 @@ partial class Program
 }
 
 record SmartConfig(string Ssid, string Bssid, string Password);
-class User { public int Id; public string Name, Pass, Pin, Puk; public List<string> DeviceTokens = new(); }
+class User { public int Id; public string Name, Pass; public Dictionary<string, DateTime> Pins = new(); public List<string> DeviceTokens = new(); }
 class Room { public int Id; public string Name, Description; }
 class Wifi { public string DeviceId { get; set; } public string Bssid { get; set; } public string Ssid { get; set; } }
 class OAuth { public int User, Home; public string Code, Name; }
 class Home
 {
-    public int Id, Owner, Alarm, AlarmType;
+    public int Id, Owner, Alarm, AlarmType, Umbral;
+    public List<string> Opened = new();
     public string Key, Master, Name, Description;
     public List<int> Associates = new();
     public List<Room> Rooms = new();
@@ -360,10 +371,14 @@ static class St
     public static string Hex(int bytes) => Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(bytes)).ToLowerInvariant();
     public static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
     public static string NewToken(string user) { string t = Hex(8); Tokens[t] = user; return t; }
+    // A new session: its Pin stays valid until it expires, beside the user's other sessions.
     public static object Session(User u)
     {
-        u.Pin = Hex(16); u.Puk = Hex(16);
-        return new { Id_User = u.Id, u.Pin, Expires_in = DateTime.Now.AddDays(1).ToString("s"), u.Puk, Ack = true };
+        string pin = Hex(16);
+        var expires = DateTime.Now.AddDays(1);
+        foreach (var p in u.Pins.Where(p => p.Value <= DateTime.Now).ToList()) u.Pins.Remove(p.Key);
+        u.Pins[pin] = expires;
+        return new { Id_User = u.Id, Pin = pin, Expires_in = expires.ToString("s"), Puk = Hex(16), Ack = true };
     }
     public static List<Dev> Windows(int h, int r, string[] ids) =>
         Devices.Where(d => d.Home == h && h != 0 && (r == 0 || d.Room == r) && (ids == null || ids.Contains(d.Id))).ToList();
@@ -377,7 +392,8 @@ static class St
                 Id_Room = r.Id, r.Name, r.Description, PushSensors = false,
                 Windows = Windows(h.Id, r.Id, null).Select(d => new
                 {
-                    Window = new { Id_Window = d.Id, d.Ip, d.Name, d.Description, Active = 1, Last_Connection = d.Date, d.Services, Rssi = -50, d.Ssid, d.Firmware, PushSensors = false }
+                    // Rssi as the app stores it: the dBm without its sign; 0 (no signal) while off.
+                    Window = new { Id_Window = d.Id, d.Ip, d.Name, d.Description, Active = d.Off ? 0 : 1, Last_Connection = d.Date, d.Services, Rssi = d.Off ? 0 : -d.Rssi, d.Ssid, d.Firmware, PushSensors = false }
                 }).ToList()
             }
         }).ToList()
@@ -389,15 +405,21 @@ static class St
     }
     public static void Leave(Dev d) { d.Home = d.Room = 0; d.Session = null; }
 
+    // Armed: the type given (1, tampering, by default), tripped by any opening above Umbral.
     public static void Alarm(Home h, int op, string args)
     {
+        h.Opened.Clear();
         if (op == 902) { h.Alarm = 0; return; }
         h.Alarm = NextAlarm++;
         h.AlarmType = int.TryParse(args, out int t) && t > 0 ? t : 1;
+        h.Umbral = 0;
     }
-    // One command to one window, from the cloud or from the device's own port.
-    public static void Apply(Dev d, int op, string args)
+    // One command to one window, from the cloud (with its request id) or from the device's own port.
+    // A device that is off takes nothing.
+    public static void Apply(Dev d, int op, string args, string id = null)
     {
+        if (d.Off) return;
+        if (id != null) d.Requests.Add(id);
         int.TryParse(args, out int a);
         switch (op)
         {
@@ -408,6 +430,8 @@ static class St
             case 54: d.State["2"] = 0; break;
         }
         d.Date = Now();
+        var h = Homes.FirstOrDefault(x => x.Id == d.Home);
+        if (op == 53 && h != null && h.Alarm != 0 && d.Value(2) > h.Umbral && !h.Opened.Contains(d.Id)) h.Opened.Add(d.Id);
     }
     public static void Local(Dev d, int op, string args)
     {
@@ -422,7 +446,7 @@ static class St
         var h = Homes.FirstOrDefault(x => x.Key == d.HomeToken) ?? Homes.FirstOrDefault(x => x.Id == d.HomeId);
         if (h == null || d.Home == h.Id) return;
         if (h.Rooms.Count == 0) h.Rooms.Add(new Room { Id = NextId++, Name = "General" });
-        d.Home = h.Id; d.Room = h.Rooms[0].Id; d.Session = null; d.Name ??= d.Type + " " + d.Id; d.Date = Now();
+        d.Home = h.Id; d.Room = h.Rooms[0].Id; d.Session = null; d.Name ??= d.Type + " " + d.Id; d.Date = Now(); d.Services = d.Own;
         foreach (var t in Users.Where(u => u.Id == h.Owner || h.Associates.Contains(u.Id)).SelectMany(u => u.DeviceTokens))
         {
             if (!Push.ContainsKey(t)) Push[t] = new();
