@@ -2,8 +2,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using StandIn;
 
 static class Program
@@ -34,10 +36,12 @@ static class Program
                     case "menu": Phone.Menu(w[1]); break;
                     case "back": Phone.Back(); break;
                     case "wifi": Radio.Join(line.Trim().Substring(5)); Phone.Return(); break;
-                    case "push": Phone.Push(line.Trim().Split(' ').Skip(1).Select(p => p.Split('=', 2)).ToDictionary(p => p[0], p => p.Length > 1 ? p[1] : "")); break;
+                    // A value runs up to the next " key=": push title=Alta body=Nueva ventana: X
+                    case "push": Phone.Push(Regex.Matches(line.Trim().Substring(4), @"([^\s=]+)=(.*?)(?=\s+[^\s=]+=|$)").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value)); break;
+                    case "device": Power(w[1], w[2]); break;
                     case "wait": Phone.Wait(w.Length > 1 ? double.Parse(w[1], System.Globalization.CultureInfo.InvariantCulture) : 1); break;
                     case "quit": return;
-                    default: Console.WriteLine("commands: tap|longtap|type|check|pick|menu|back|wifi <ssid> (joined in the system settings)|push|wait|quit"); continue;
+                    default: Console.WriteLine("commands: tap|longtap|type|check|pick|menu|back|wifi <ssid> (joined in the system settings)|push|device <ip> on|off|wait|quit"); continue;
                 }
             }
             catch (Exception e) { Console.WriteLine("ERROR: " + e.Message); }
@@ -53,15 +57,30 @@ static class Program
         Core.Environment.clsEnvironment.Ip_Union = "127.0.0.1";
         Core.Environment.clsEnvironment.Ip_Configurador = "127.0.0.1";
         string esp = null, compact = null;
+        var all = new System.Collections.Generic.List<JsonElement>();
         if (devicesJson != null && File.Exists(devicesJson))
         {
-            var all = JsonDocument.Parse(File.ReadAllText(devicesJson)).RootElement.EnumerateArray().ToList();
+            all = JsonDocument.Parse(File.ReadAllText(devicesJson)).RootElement.EnumerateArray().ToList();
             esp = all.Where(d => d.GetProperty("Type").GetString() == "Esp32").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
             compact = all.Where(d => d.GetProperty("Type").GetString() == "Compact").Select(d => d.GetProperty("Ip").GetString()).FirstOrDefault();
         }
         Core.Environment.clsEnvironment.Ip_Ap_Esp32 = esp ?? "127.0.0.2";
         // The Compact's access point: the device the phone joins in the wizard.
         if (compact != null) Core.Environment.clsEnvironment.Ip_Union = compact;
+        // On a Compact's access point (V1 or SSL) the code's access-point address is that device.
+        Radio.Changed += () =>
+        {
+            var ap = all.FirstOrDefault(d => d.GetProperty("Bssid").GetString() == Radio.JoinedNetwork?.Bssid);
+            if (ap.ValueKind == JsonValueKind.Object && ap.GetProperty("Type").GetString().StartsWith("Compact"))
+                Core.Environment.clsEnvironment.Ip_Union = ap.GetProperty("Ip").GetString();
+        };
+    }
+
+    // Switches a device of devices.json on or off (the server stand-in's /standin/devices/<ip>/on|off).
+    static void Power(string ip, string power)
+    {
+        using var http = new HttpClient();
+        http.PostAsync("https://api.service.example:22222/standin/devices/" + ip + "/" + power, null).Result.EnsureSuccessStatusCode();
     }
 
     static string Repo()
