@@ -183,12 +183,19 @@ namespace Bralalia.Tests.App
         [Fact]
         public void WindowDeletedOnItsEditScreen()
         {
-            OpenWindowEditor(_phone.Home.HomeKey);
-            Phone.Menu("mnu_delete");
-            Phone.Tap("positive");
-            Assert.True(Phone.Until(() => Toast(Resource.String.message_data_send_correct), 20));
-            Assert.Null(Window(_phone.Home.Id_Home));
-            Assert.True(Phone.Until(() => VentanaDatabase.GetDatabase().Get("E32D4E5F60") == null && Shown<VentanasFragmentEditar>() == null));
+            // Delete is offered for a disconnected window: the device is off.
+            Stand.Join("127.0.0.3", _phone.Home.HomeKey);
+            Stand.Power("127.0.0.3", false);
+            try
+            {
+                OpenWindowEditor(_phone.Home.HomeKey);
+                Phone.Menu("mnu_delete");
+                Phone.Tap("positive");
+                Assert.True(Phone.Until(() => Toast(Resource.String.message_data_send_correct), 20));
+                Assert.Null(Window(_phone.Home.Id_Home));
+                Assert.True(Phone.Until(() => VentanaDatabase.GetDatabase().Get("E32D4E5F60") == null && Shown<VentanasFragmentEditar>() == null));
+            }
+            finally { Stand.Power("127.0.0.3", true); }
         }
 
         [Fact]

@@ -113,11 +113,13 @@ namespace Bralalia.Tests.App
             Assert.Equal(0, State(Local, 6));
             Phone.Tap("controlStop");
             OpenWindow(Remote);
+            Tab("controlUp");
             Phone.Tap("controlUp");
             Assert.Equal(100, State(Remote, 6));
             Assert.True(NoToast(), string.Join("\n", Output.Lines));
 
             OpenRoom();
+            Tab("OffButton");
             Phone.Tap("OffButton");
             Assert.Equal(0, State(Local, 6) + State(Remote, 6));
             Phone.Tap("OnButton");
@@ -125,6 +127,7 @@ namespace Bralalia.Tests.App
             Phone.Tap("StopButton");
 
             OpenHome();
+            Tab("control_down");
             Phone.Tap("control_down");
             Assert.Equal(0, State(Local, 6) + State(Remote, 6));
             Phone.Tap("control_up");

@@ -16,7 +16,7 @@ namespace Bralalia.Tests.App
     [Collection("Server")]
     public class VinculationTests : IDisposable
     {
-        const string Compact = "127.0.0.4";
+        const string Compact = "127.0.0.4", CompactV1 = "127.0.0.5";
 
         public void Dispose()
         {
@@ -94,6 +94,26 @@ namespace Bralalia.Tests.App
             var d = Stand.Device(Compact);
             Assert.Equal((home.HomeKey, "CasaWifi", "clave-casa-1"), ((string)d["HomeToken"], (string)d["Ssid"], (string)d["Psk"]));
             Assert.Contains(Output.Lines, l => l.StartsWith("NOTIFICATION: ") && l.Contains("CPT0A0B0C"));
+        }
+
+        [Fact]
+        public void CompactV1JoinsTheHomeThroughTheWizard()
+        {
+            var home = WizardWithHomeWifi(1);
+            Phone.Pick("recView", 0);
+            Phone.Tap("BtnNext");
+            Phone.Tap("buttonNext");
+            Phone.Tap("BtnConnectAP");
+            Radio.Join("BralaLia Compact");
+            clsEnvironment.Ip_Union = CompactV1;
+            Phone.Return();
+            Phone.Tap("BtnVinculation");
+
+            // The V1 device restarts as it takes the Wi-Fi, so its page gives no answer.
+            Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
+            var d = Stand.Device(CompactV1);
+            Assert.Equal(("CasaWifi", "clave-casa-1"), ((string)d["Ssid"], (string)d["Psk"]));
+            Assert.Equal(CompactV1, Stand.Building(home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Ip);
         }
     }
 }

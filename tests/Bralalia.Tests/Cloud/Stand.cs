@@ -70,5 +70,12 @@ namespace Bralalia.Tests.Cloud
         }
 
         public static JsonNode Device(string ip) => Get("/standin/devices").AsArray().First(d => (string)d["Ip"] == ip);
+
+        // Switches a device of devices.json on or off.
+        public static void Power(string ip, bool on)
+        {
+            using var http = new HttpClient();
+            http.PostAsync(Base + "/standin/devices/" + ip + (on ? "/on" : "/off"), null).Result.EnsureSuccessStatusCode();
+        }
     }
 }
