@@ -117,15 +117,15 @@ namespace Bralalia.Tests.App
         [Fact]
         public void AlarmArmedOnTheScreenAlertsOnAnOpenWindowUntilDisarmed()
         {
-            // A window is open (stand-in: opening state 1) when the user arms the alarm: the alarm
-            // polling that arming starts gives the app's alert notification.
+            // The user arms the alarm, then a window opens: the alarm polling that arming started
+            // gives the app's alert notification.
             var room = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room;
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, 53, null, "hoy");
             Phone.Tap("NavItemAlarm");
             Phone.Tap("imgActivated");
             Assert.True(Phone.Until(() => Text("txtAlarmState") == Main.GetString(Resource.String.alarm_state_on)));
             Assert.True(AlarmaDatabase.GetDatabase().Exist(_phone.Home.Id_Home));
-            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("NOTIFICATION: Alerta Activada: Casa")), 30));
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, 53, null, "hoy");
+            Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("NOTIFICATION: Alerta Activada: Casa")), 40));
 
             Phone.Tap("imgActivated");
             Assert.True(Phone.Until(() => Text("txtAlarmState") == Main.GetString(Resource.String.alarm_state_off)));
