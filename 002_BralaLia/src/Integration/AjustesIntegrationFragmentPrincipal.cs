@@ -90,6 +90,11 @@ namespace Bralalia.Integration
                 }
                 catch (Exception ex) { Console.WriteLine(ex.ToString()); }
             }
+            else
+            {
+                // La pantalla de edición de una conexión está en containerIntegration
+                (FragmentManager.FindFragmentById(Resource.Id.containerIntegration) as IToolBarListener)?.ToolbarBottom_MenuItemClick(sender, e);
+            }
         }
 
         /// <summary>

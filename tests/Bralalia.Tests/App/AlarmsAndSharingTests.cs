@@ -216,11 +216,7 @@ namespace Bralalia.Tests.App
             var list = (RecyclerView)Phone.View("recycler1");
             Assert.Contains(Rows(list), r => r.Contains("Casa"));
             Phone.Pick("recycler1", 0);
-            // The integration screen in FragmentContainer takes the toolbar's items itself, so the
-            // edit screen above it is handed its item directly (a gap left in the app).
-            var bar = Main.BottomToolbar;
-            Shown<AjustesConnectionsFragmentEdit>().ToolbarBottom_MenuItemClick(bar, new AndroidX.AppCompat.Widget.Toolbar.MenuItemClickEventArgs(true, bar.Menu.FindItem(Apk.Id("Id", "deleteConnection"))));
-            Looper.Settle();
+            ToolbarTo(Shown<AjustesConnectionsFragmentEdit>(), "deleteConnection");
             Phone.Tap("positive");
             Assert.True(Phone.Until(() => Toast(Resource.String.Information_DeleteConnection)));
             Assert.True(Bralalia.Linkers.OAuth2.LinkerGetConnection.get_do());
