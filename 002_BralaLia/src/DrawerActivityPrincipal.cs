@@ -605,9 +605,11 @@ namespace Bralalia
         /// Define la acción a realizar al cliquear un ítem de la toolbar inferior
         public void ToolbarBottom_MenuItemClick(object sender, Toolbar.MenuItemClickEventArgs e)
         {
-            var actual = SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer); // obtengo el fragment actual
+            var actual = SupportFragmentManager.FindFragmentById(Resource.Id.frliHomeContentFast) == null
+                ? SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) : null; // obtengo el fragment actual
             // A screen made of pages (window editor) passes the items to its page; a sub-screen that
-            // a settings screen opens in its own container gets them too.
+            // a settings screen opens in its own container gets them too, and so does the step on
+            // screen of the wizard opened over any screen (frliHomeContentFast).
             var fragment = actual as IToolBarListener ?? actual?.ChildFragmentManager.Fragments.OfType<IToolBarListener>().LastOrDefault()
                 ?? SupportFragmentManager.Fragments.OfType<IToolBarListener>().LastOrDefault();
             if (fragment != null)

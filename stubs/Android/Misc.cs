@@ -93,15 +93,29 @@ namespace Android.Webkit
 
     internal sealed class Settings : WebSettings { }
 
-    // Shows which page it would load; pages are not fetched.
+    // Shows which page it would load; pages from the network are not fetched. An app asset
+    // (file:///android_asset/, the app's Assets folder) is read: its title, or that it is missing.
     public class WebView : Android.Widget.AbsoluteLayout
     {
+        const string AssetUrl = "file:///android_asset/";
+
         public WebView(Context context) : base(context) { }
         public WebView(Context context, Android.Util.IAttributeSet attrs) : base(context, attrs) { }
 
         public WebSettings Settings { get; } = new Webkit.Settings();
         public string Url { get; private set; }
-        public void LoadUrl(string url) => Url = url;
+        internal string Page { get; private set; }
+
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Page = null;
+            if (url == null || !url.StartsWith(AssetUrl)) return;
+            var file = System.IO.Path.Combine(Apk.Dir, "Assets", url.Substring(AssetUrl.Length));
+            if (!System.IO.File.Exists(file)) { Page = "(not found)"; return; }
+            var title = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(file), "<title>(.*?)</title>", System.Text.RegularExpressions.RegexOptions.Singleline);
+            Page = title.Success ? "\"" + title.Groups[1].Value.Trim() + "\"" : "(loaded)";
+        }
         public void ClearCache(bool includeDiskFiles) { }
         public void GoBack() { }
         public void SetWebViewClient(WebViewClient client) { }

@@ -390,7 +390,7 @@ namespace StandIn
             if (v is Android.Widget.CompoundButton cb) parts.Add(cb.Checked ? "checked" : "unchecked");
             if (v is Android.Widget.AdapterView av && av.Count > 0) parts.Add("items=" + av.Count);
             if (v is AndroidX.RecyclerView.Widget.RecyclerView rv && rv.GetAdapter() != null) parts.Add("items=" + rv.GetAdapter().ItemCount);
-            if (v is Android.Webkit.WebView wv && wv.Url != null) parts.Add("url=" + wv.Url);
+            if (v is Android.Webkit.WebView wv && wv.Url != null) parts.Add("url=" + wv.Url + (wv.Page == null ? "" : " page=" + wv.Page));
             if (v is Google.Android.Material.Tabs.TabLayout tl) parts.Add("tabs=[" + tl.Describe() + "]");
             if (v is AndroidX.DrawerLayout.Widget.DrawerLayout dl) parts.Add(dl.IsOpen ? "open" : "closed");
             if (v is AndroidX.AppCompat.Widget.Toolbar tb && tb.Items.Any(i => i.Visible))

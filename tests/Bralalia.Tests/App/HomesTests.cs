@@ -4,6 +4,7 @@ using System.Linq;
 using AndroidX.RecyclerView.Widget;
 using Bralalia.Conditions;
 using Bralalia.Login;
+using Bralalia.Principal.Utils;
 using Bralalia.Services.Home;
 using Bralalia.Tests.Cloud;
 using Bralalia.Ventanas;
@@ -116,6 +117,17 @@ namespace Bralalia.Tests.App
             Assert.NotNull(Shown<ServicesFragmentPrincipalHome>());
             Phone.Back();
             Assert.NotNull(Shown<ViviendasFragmentRecycler>());
+        }
+
+        [Fact]
+        public void WizardOpenedFromTheHomesListShowsItsHelp()
+        {
+            Phone.Tap("NavItemHome");
+            Phone.Tap("FBWizard");
+            Assert.Contains("url=file:///android_asset/Help/wizard_start.html page=\"Asistente de vinculación\"", Screen.Describe());
+            Phone.Tap("fragment_help_window_wizard_start_btn_open");
+            Phone.Menu("action_help");
+            Assert.NotNull(Shown<DialogFragmentHelp>());
         }
 
         [Fact]
