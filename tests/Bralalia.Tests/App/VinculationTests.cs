@@ -94,6 +94,51 @@ namespace Bralalia.Tests.App
             var d = Stand.Device(Compact);
             Assert.Equal((home.HomeKey, "CasaWifi", "clave-casa-1"), ((string)d["HomeToken"], (string)d["Ssid"], (string)d["Psk"]));
             Assert.Contains(Output.Lines, l => l.StartsWith("NOTIFICATION: ") && l.Contains("CPT0A0B0C"));
+
+            // Back on the home Wi-Fi, the wizard ends on the window list.
+            Phone.Tap("mod_vincassistant5_back_wifi");
+            Radio.Join("CasaWifi");
+            Phone.Return();
+            Phone.Tap("mod_vincassistant5_next");
+            Assert.True(Phone.Until(() => WindowListShows("CPT0A0B0C"), 20), Screen.Describe());
+        }
+
+        static bool WindowListShows(string window) =>
+            ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) is Bralalia.Ventanas.VentanasFragmentPrincipal
+            && Screen.Describe().Contains(window);
+
+        [Fact]
+        public void DualNetworkWizardJoinsThroughTheAccessPointAndEndsOnTheWindowList()
+        {
+            var home = WizardWithHomeWifi(2);
+            // A dual-band home network (no screen marks one) sends the Essential wizard through the
+            // window's access point.
+            var wifi = WifiDatabase.GetDatabase().getList(home.Id_Home).Single();
+            wifi.Dual = true;
+            WifiDatabase.GetDatabase().Eliminar(wifi);
+            WifiDatabase.GetDatabase().Insertar(wifi);
+            clsEnvironment.Ip_Ap_Esp32 = "127.0.0.2";
+            Phone.Back();
+            Phone.Pick("expandableListView", 3);
+            Phone.Pick("expandableListView", 4);
+            Phone.Pick("recView", 0);
+            Phone.Tap("BtnNext");
+            Phone.Check("switch_control");
+            int errors = Looper.Errors.Count;
+            Phone.Tap("btn_ok");
+            Assert.DoesNotContain(Looper.Errors.Skip(errors), e => e is InvalidCastException);
+            Phone.Tap("btn_next");
+            Phone.Tap("btnconnectap");
+            Radio.Join("BDSmart");
+            Phone.Return();
+            Phone.Tap("btnvinculation");
+            Assert.True(Phone.Until(() => Screen.Find("BtnEnd") != null, 60), Screen.Describe());
+
+            Phone.Tap("BtnConnectWifi");
+            Radio.Join("CasaWifi");
+            Phone.Return();
+            Phone.Tap("BtnEnd");
+            Assert.True(Phone.Until(() => WindowListShows("E32A1B2C3D"), 20), Screen.Describe());
         }
     }
 }

@@ -229,7 +229,7 @@ namespace Bralalia.Ajustes.Vinculation
                 // it stays visible.
                 Dm.SetDialogProgressBar(false, DialogProgressBar);
                 fragmentTransaction.SetCustomAnimations(Resource.Animation.animation_slide_fade_in, Resource.Animation.animation_slide_fade_out, Resource.Animation.animation_slide_fade_in, Resource.Animation.animation_slide_fade_out);
-                fragmentTransaction.Replace(Resource.Id.fragment_container, newFragment);
+                fragmentTransaction.Replace(Resource.Id.FragmentContainer, newFragment);
                 fragmentTransaction.AddToBackStack("Main");
                 fragmentTransaction.Commit();
 

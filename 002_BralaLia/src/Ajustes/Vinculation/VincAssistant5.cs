@@ -290,7 +290,7 @@ namespace Bralalia.Ajustes.Vinculation
             // stay open over the main screen.
             Dm.SetDialogProgressBar(false, DialogProgressBar);
 
-            fm.Replace(Resource.Id.fragmentprincipal, fragment);
+            fm.Replace(Resource.Id.FragmentContainer, fragment);
             fm.AddToBackStack("Main");
             fm.Commit();
         }

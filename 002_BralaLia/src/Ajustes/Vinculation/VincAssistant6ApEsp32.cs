@@ -281,7 +281,7 @@ namespace Bralalia.Ajustes.Vinculation
             FragmentTransaction fm = fm2.BeginTransaction();
             Dm.SetDialogProgressBar(false, DialogProgressBar);
             fm.SetCustomAnimations(Resource.Animation.no_animation_push_right_to_left, Resource.Animation.no_animation_push_right_to_left_out, Resource.Animation.no_animation_push_right_to_left, Resource.Animation.no_animation_push_right_to_left_out);
-            fm.Replace(Resource.Id.content_frame, fragnav);
+            fm.Replace(Resource.Id.FragmentContainer, fragnav);
             fm.AddToBackStack("Main");
             fm.Commit();
         }
