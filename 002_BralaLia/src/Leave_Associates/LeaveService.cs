@@ -74,7 +74,7 @@ namespace Bralalia.Leave_Associates
             // operations.
             Fragment.FragmentManager.PopBackStack("Main", (int)Android.App.PopBackStackFlags.Inclusive);
            
-            transaction.Replace(Resource.Id.drawer_layout_frame, detailFragment);
+            transaction.Replace(Resource.Id.FragmentContainer, detailFragment);
             // The new list goes on the back stack under "AsociatesList", so Back leaves it.
             transaction.AddToBackStack("AsociatesList");
             transaction.Commit();

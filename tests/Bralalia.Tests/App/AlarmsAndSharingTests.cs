@@ -205,6 +205,9 @@ namespace Bralalia.Tests.App
             var left = new clsListAssociates().getDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home);
             Assert.True(left.Ack);
             Assert.DoesNotContain(left.List_Associates ?? new Associates[0], a => a.User.User == guest);
+            // The reloaded list is the drawer's screen: the next one replaces it.
+            Phone.Tap("NavItemAjustes");
+            Assert.Null(Screen.Find("recyclerViewLeave"));
         }
 
         [Fact]
