@@ -127,11 +127,6 @@ namespace Bralalia.Habitaciones
 
         void Adaptador_ItemLongClick(object sender, int e)
         {
-            if (MainActivity.BottomToolbar.Menu.FindItem(Resource.Id.bottom_menu_device) != null)
-            {
-                MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.grupo_room);
-            }
-
             HabitacionTable h = adaptador.GetItem(e);
 
             // The adapter is handed to the edit screen, so the update and delete services can

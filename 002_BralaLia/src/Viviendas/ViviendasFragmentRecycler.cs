@@ -155,10 +155,10 @@ namespace Bralalia.Viviendas
 
         private void ViviendasListview_ItemClick(object sender, int e)
         {
-            MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.menuGroupViviendaPrincipalNoAdmin);
             ViviendaTable vivienda = adaptador.GetItem(e);
             if (vivienda.Id_Home == clsEnvironment.Home)
             {
+                MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.menuGroupViviendaPrincipalNoAdmin);
                 ServicesFragmentPrincipalHome frag = new ServicesFragmentPrincipalHome();
                 Bundle bundle = new Bundle();
                 bundle.PutString("home", JsonConvert.SerializeObject(vivienda));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using AndroidX.RecyclerView.Widget;
 using Bralalia.Conditions;
+using Bralalia.Habitaciones;
 using Bralalia.Login;
 using Bralalia.Principal.Utils;
 using Bralalia.Services.Home;
@@ -128,6 +129,31 @@ namespace Bralalia.Tests.App
             Phone.Tap("fragment_help_window_wizard_start_btn_open");
             Phone.Menu("action_help");
             Assert.NotNull(Shown<DialogFragmentHelp>());
+        }
+
+        [Fact]
+        public void BottomToolbarKeepsTheItemsOfTheScreenShown()
+        {
+            static bool OnBar(string item) => Main.BottomToolbar.Menu.FindItem(Apk.Id("Id", item)) != null;
+            new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Playa");
+            new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, "Salon", "");
+            Phone.Menu("action_update");
+            Phone.Tap("NavItemHome");
+            Phone.Pick("recView", Row("Playa"));
+            Assert.True(OnBar("actCrearCasSin") && OnBar("actActualizarView"));
+
+            Phone.Tap("NavItemRoom");
+            Phone.LongTap("recView", 0);
+            Assert.NotNull(Shown<HabitacionesFragmentEditar>());
+            Phone.Back();
+            Assert.True(OnBar("bottom_menu_device"));
+
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelemail");
+            Phone.Back();
+            Phone.Tap("panelAssociate");
+            Phone.Back();
+            Assert.False(OnBar("menu_associate") || OnBar("menu_generate_invitation"));
         }
 
         [Fact]

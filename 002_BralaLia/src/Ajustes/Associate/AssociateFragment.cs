@@ -83,6 +83,7 @@ namespace Bralalia.Ajustes.Associate
                 // Removes the menu group that this screen added to the shared bottom toolbar, so
                 // it does not carry over to the next screen.
                 MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.associate_toolbar);
+                MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.generate_invitation_toolbar);
 
                 Dispose();
 

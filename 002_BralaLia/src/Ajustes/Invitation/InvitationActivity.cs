@@ -82,6 +82,7 @@ namespace Bralalia.Ajustes.Invitation
             // Removes this screen's group from the shared bottom toolbar. If OnCreateView never
             // set MainActivity, this throws, and nothing here catches it.
             MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.generate_invitation_toolbar);
+            MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.associate_toolbar);
             Dispose();
 
         }
