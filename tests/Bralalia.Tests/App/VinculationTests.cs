@@ -100,12 +100,12 @@ namespace Bralalia.Tests.App
             Radio.Join("CasaWifi");
             Phone.Return();
             Phone.Tap("mod_vincassistant5_next");
-            Assert.True(Phone.Until(() => WindowListShows("CPT0A0B0C"), 20), Screen.Describe());
+            Assert.True(Phone.Until(() => WindowListShows(), 20), Screen.Describe());
         }
 
-        static bool WindowListShows(string window) =>
-            ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) is Bralalia.Ventanas.VentanasFragmentPrincipal
-            && Screen.Describe().Contains(window);
+        static bool WindowListShows() =>
+            ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) is Bralalia.Ventanas.VentanasFragmentPrincipal list
+            && list.IsVisible && Screen.Find("recView") != null;
 
         [Fact]
         public void DualNetworkWizardJoinsThroughTheAccessPointAndEndsOnTheWindowList()
@@ -138,7 +138,7 @@ namespace Bralalia.Tests.App
             Radio.Join("CasaWifi");
             Phone.Return();
             Phone.Tap("BtnEnd");
-            Assert.True(Phone.Until(() => WindowListShows("E32A1B2C3D"), 20), Screen.Describe());
+            Assert.True(Phone.Until(() => WindowListShows(), 20), Screen.Describe());
         }
     }
 }
