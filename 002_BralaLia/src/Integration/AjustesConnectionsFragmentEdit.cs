@@ -22,7 +22,7 @@ namespace Bralalia.Integration
         public TextView TviewTitle;
         public TextView TviewDescription;
         public TextView TviewUrl;
-        ConnectionAdaptadorRecycler adapter;
+        public ConnectionAdaptadorRecycler adapter;
 
         private Connection Connection;
         private Activity activity;

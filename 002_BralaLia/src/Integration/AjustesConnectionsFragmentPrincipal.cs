@@ -80,7 +80,7 @@ namespace Bralalia.Integration
         {
             try
             {
-                AjustesConnectionsFragmentEdit frag = new AjustesConnectionsFragmentEdit(this.adaptador, ConnectionData[e]);
+                AjustesConnectionsFragmentEdit frag = new AjustesConnectionsFragmentEdit(this.adaptador, adaptador.GetItem(e));
                 // Uses the parent's manager, so the edit screen replaces the whole integration
                 // container and Back returns to it.
                 FragmentTransaction ft = ParentFragment.FragmentManager.BeginTransaction();

@@ -117,6 +117,9 @@ namespace Bralalia.Integration
                     _context.RunOnUiThread(() =>
                         Toast.MakeText(this._context, Fragment.GetString(Resource.String.Information_DeleteConnection), ToastLength.Long).Show()
                     );
+                    // Refreshes the list the connection was picked from, as the rooms' delete does.
+                    if (LinkerGetConnection.get_do())
+                        _context.RunOnUiThread(() => Fragment.adapter.UpdateList(LinkerGetConnection.Data.Connection_Data ?? new Connection[0]));
 
                     return true;
                 }

@@ -224,8 +224,8 @@ namespace Bralalia.Tests.App
             ToolbarTo(Shown<AjustesConnectionsFragmentEdit>(), "deleteConnection");
             Phone.Tap("positive");
             Assert.True(Phone.Until(() => Toast(Resource.String.Information_DeleteConnection)));
-            Assert.True(Bralalia.Linkers.OAuth2.LinkerGetConnection.get_do());
-            Assert.Null(Bralalia.Linkers.OAuth2.LinkerGetConnection.Data.Connection_Data?.FirstOrDefault());
+            Assert.True(Phone.Until(() => list.GetAdapter().ItemCount == 0), string.Join("\n", Rows(list)));
+            Assert.DoesNotContain(Rows((RecyclerView)Phone.View("recycler1")), r => r.Contains("Casa"));
         }
 
         [Fact]

@@ -25,6 +25,17 @@ namespace Bralalia.Integration.Utils
             get { return ConnectionData.Length; }
         }
 
+        public Connection GetItem(int position)
+        {
+            return ConnectionData[position];
+        }
+
+        public void UpdateList(Connection[] connectionData)
+        {
+            ConnectionData = connectionData;
+            NotifyDataSetChanged();
+        }
+
         public override RecyclerView.ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType)
         {
             View itemView = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.connection_item_recycler, parent, false);
