@@ -61,7 +61,7 @@ namespace Bralalia.Tests.App
             Phone.Tap("btnNextWNet3");
             Assert.Equal("Guardar", ((Android.Widget.TextView)Phone.View("btnNextWNet3")).Text);
             Phone.Tap("btnNextWNet3");
-            Assert.True(Phone.Until(() => Phone.View("txtSsidVinculation") is Android.Widget.TextView t && t.Text == "CasaWifi", 10));
+            Assert.True(Phone.Until(() => Phone.View("txtSsidVinculation") is Android.Widget.TextView t && t.Text == "CasaWifi", 10), Screen.Describe());
             return home;
         }
 
