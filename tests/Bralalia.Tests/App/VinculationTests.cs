@@ -80,17 +80,7 @@ namespace Bralalia.Tests.App
         public void CompactSslJoinsTheHomeThroughTheWizard()
         {
             var home = WizardWithHomeWifi(2);
-            Phone.Pick("recView", 0);
-            Phone.Tap("BtnNext");
-            Phone.Tap("buttonNext");
-            // The user opens the Wi-Fi settings, joins the device's access point and comes back.
-            Phone.Tap("BtnConnectAP");
-            Assert.Contains("ACTIVITY: android.settings.WIFI_SETTINGS", Output.Take());
-            Radio.Join("BralaLia Compact SSL");
-            Phone.Return();
-            Phone.Tap("BtnVinculation");
-
-            Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
+            JoinThroughTheAccessPoint("BralaLia Compact SSL", Compact);
             var d = Stand.Device(Compact);
             Assert.Equal((home.HomeKey, "CasaWifi", "clave-casa-1"), ((string)d["HomeToken"], (string)d["Ssid"], (string)d["Psk"]));
             Assert.Contains(Output.Lines, l => l.StartsWith("NOTIFICATION: ") && l.Contains("CPT0A0B0C"));
@@ -101,6 +91,22 @@ namespace Bralalia.Tests.App
             Phone.Return();
             Phone.Tap("mod_vincassistant5_next");
             Assert.True(Phone.Until(() => WindowListShows(), 20), Screen.Describe());
+        }
+
+        // The Compact steps: the home Wi-Fi picked, then the user opens the Wi-Fi settings, joins
+        // the device's access point and comes back; the wizard pairs it.
+        static void JoinThroughTheAccessPoint(string ssid, string ip)
+        {
+            Phone.Pick("recView", 0);
+            Phone.Tap("BtnNext");
+            Phone.Tap("buttonNext");
+            Phone.Tap("BtnConnectAP");
+            Assert.Contains("ACTIVITY: android.settings.WIFI_SETTINGS", Output.Take());
+            Radio.Join(ssid);
+            clsEnvironment.Ip_Union = ip;
+            Phone.Return();
+            Phone.Tap("BtnVinculation");
+            Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
         }
 
         static bool WindowListShows() =>
@@ -145,17 +151,8 @@ namespace Bralalia.Tests.App
         public void CompactV1JoinsTheHomeThroughTheWizard()
         {
             var home = WizardWithHomeWifi(1);
-            Phone.Pick("recView", 0);
-            Phone.Tap("BtnNext");
-            Phone.Tap("buttonNext");
-            Phone.Tap("BtnConnectAP");
-            Radio.Join("BralaLia Compact");
-            clsEnvironment.Ip_Union = CompactV1;
-            Phone.Return();
-            Phone.Tap("BtnVinculation");
-
             // The V1 device restarts as it takes the Wi-Fi, so its page gives no answer.
-            Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
+            JoinThroughTheAccessPoint("BralaLia Compact", CompactV1);
             var d = Stand.Device(CompactV1);
             Assert.Equal(("CasaWifi", "clave-casa-1"), ((string)d["Ssid"], (string)d["Psk"]));
             Assert.Equal(CompactV1, Stand.Building(home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Ip);
