@@ -25,6 +25,21 @@ namespace StandIn
         public static long Now => Environment.TickCount64;
         public static bool IsUiThread => UiThreadId == -1 || Thread.CurrentThread.ManagedThreadId == UiThreadId;
 
+        // As on Android's main thread, an await in a UI callback comes back to the UI thread.
+        sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => Looper.Post(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
+        static readonly UiContext Context = new UiContext();
+
+        // The calling thread becomes the UI thread.
+        public static void Enter()
+        {
+            UiThreadId = Thread.CurrentThread.ManagedThreadId;
+            SynchronizationContext.SetSynchronizationContext(Context);
+        }
+
         public static void Post(Action action, long delayMs = 0)
         {
             lock (_lock) { _items.Add((Now + Math.Max(0, delayMs), _seq++, action)); Monitor.PulseAll(_lock); }
@@ -77,7 +92,7 @@ namespace StandIn
         // Runs the queue for the given time.
         public static void RunFor(double seconds)
         {
-            UiThreadId = Thread.CurrentThread.ManagedThreadId;
+            Enter();
             long end = Now + (long)(seconds * 1000);
             while (Now < end)
             {
@@ -92,7 +107,7 @@ namespace StandIn
         // for quietMs in a row, or until maxSeconds have passed.
         public static void Settle(double maxSeconds = 15, double horizonSeconds = 1, int quietMs = 300)
         {
-            UiThreadId = Thread.CurrentThread.ManagedThreadId;
+            Enter();
             long end = Now + (long)(maxSeconds * 1000);
             long quietSince = Now;
             while (Now < end)
@@ -299,6 +314,7 @@ namespace StandIn
         // Starts the app: its MainLauncher activity.
         public static void Launch()
         {
+            Looper.Enter();
             var main = Apk.Types().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, main));
         }
@@ -421,7 +437,7 @@ namespace StandIn
         public static void Start(string dataDir)
         {
             Install(dataDir);
-            Looper.UiThreadId = Thread.CurrentThread.ManagedThreadId;
+            Looper.Enter();
             Firebase.Messaging.FirebaseMessagingService.Start();
             Screen.Launch();
             Looper.Settle(20, 6);
@@ -453,6 +469,7 @@ namespace StandIn
 
         public static void Tap(string id)
         {
+            Looper.Enter();
             var d = Screen.Dialog;
             if (d != null && d.Press(id)) { Looper.Settle(); return; }
             Touchable(id).PerformClick();
@@ -461,6 +478,7 @@ namespace StandIn
 
         public static void LongTap(string id, int index = -1)
         {
+            Looper.Enter();
             var v = Touchable(id);
             if (index >= 0 && v is Android.Widget.AdapterView av) av.LongPick(index);
             else if (index >= 0 && v is AndroidX.RecyclerView.Widget.RecyclerView rv) rv.GetChildAt(index)?.PerformLongClick();
@@ -470,6 +488,7 @@ namespace StandIn
 
         public static void Type(string id, string text)
         {
+            Looper.Enter();
             if (!(Touchable(id) is Android.Widget.EditText e)) throw new ArgumentException("#" + id + " is not a text field");
             e.Text = text;
             Looper.Settle();
@@ -483,6 +502,7 @@ namespace StandIn
 
         public static void Pick(string id, int index)
         {
+            Looper.Enter();
             switch (Touchable(id))
             {
                 case Android.Widget.AdapterView av: av.Pick(index); break;
@@ -497,6 +517,7 @@ namespace StandIn
         // A toolbar item on the screen, else the options menu ("home": the app bar's home button).
         public static void Menu(string itemId)
         {
+            Looper.Enter();
             int id = itemId == "home" ? HomeItemId : Apk.Id("Id", itemId);
             var a = Screen.Current ?? throw new InvalidOperationException("no activity");
             foreach (var tb in Screen.Walk(a.Content).OfType<AndroidX.AppCompat.Widget.Toolbar>().Where(Screen.Shown))
@@ -513,6 +534,7 @@ namespace StandIn
 
         public static void Back()
         {
+            Looper.Enter();
             var d = Screen.Dialog;
             if (d != null) d.Back();
             else Screen.Current?.OnBackPressed();
@@ -523,6 +545,7 @@ namespace StandIn
         // Once the app's screen is hidden, Android tells its activities so (TRIM_MEMORY_UI_HIDDEN).
         public static void Return()
         {
+            Looper.Enter();
             var a = Screen.Current;
             if (a == null) return;
             List<Activity> all;
@@ -538,6 +561,7 @@ namespace StandIn
 
         public static void Push(IDictionary<string, string> data)
         {
+            Looper.Enter();
             Firebase.Messaging.FirebaseMessagingService.Deliver(data);
             Looper.Settle();
         }

@@ -105,6 +105,8 @@ namespace Bralalia.Tests.App
             Radio.Join(ssid);
             clsEnvironment.Ip_Union = ip;
             Phone.Return();
+            // The step checks the Wi-Fi as it resumes; the user waits for the button.
+            Assert.True(Phone.Until(() => Phone.View("BtnVinculation").Enabled, 10), Screen.Describe());
             Phone.Tap("BtnVinculation");
             Assert.True(Phone.Until(() => ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager.Fragments.Any(f => f is VincAssistant5 && f.IsVisible), 60), Screen.Describe());
         }
