@@ -76,11 +76,10 @@ namespace AndroidX.AppCompat.Widget
 
         public event EventHandler<MenuItemClickEventArgs> MenuItemClick;
 
-        // Host "menu": a tap on one of this toolbar's items; a disabled item takes no touch.
+        // Host "menu": a tap on one of this toolbar's items.
         internal bool Click(IMenuItem item)
         {
             if (MenuItemClick == null) return false;
-            if (!((Android.Views.MenuItem)item).Enabled) throw new ArgumentException("menu item " + Apk.Name("Id", item.ItemId) + " is disabled");
             MenuItemClick(this, new MenuItemClickEventArgs(true, item));
             return true;
         }

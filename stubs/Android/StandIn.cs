@@ -523,14 +523,17 @@ namespace StandIn
             foreach (var tb in Screen.Walk(a.Content).OfType<AndroidX.AppCompat.Widget.Toolbar>().Where(Screen.Shown))
             {
                 var item = tb.Menu.FindItem(id);
-                if (item is Android.Views.MenuItem m && m.Visible && tb.Click(item)) { Looper.Settle(); return; }
+                if (item is Android.Views.MenuItem m && m.Visible && tb.Click(Touchable(m, itemId))) { Looper.Settle(); return; }
             }
             var mi = (IMenuItem)a.OptionsMenu?.FindItem(id) ?? (id == HomeItemId ? new Android.Views.MenuItem { ItemId = id } : null);
             if (mi == null) throw new ArgumentException("no menu item " + itemId);
-            if (!((Android.Views.MenuItem)mi).Enabled) throw new ArgumentException("menu item " + itemId + " is disabled");
-            if (!a.OnOptionsItemSelected(mi)) a.FragmentsMenu(a.OptionsMenu, mi);
+            if (!a.OnOptionsItemSelected(Touchable(mi, itemId))) a.FragmentsMenu(a.OptionsMenu, mi);
             Looper.Settle();
         }
+
+        // A disabled menu item takes no touch.
+        static IMenuItem Touchable(IMenuItem item, string itemId) =>
+            ((Android.Views.MenuItem)item).Enabled ? item : throw new ArgumentException("menu item " + itemId + " is disabled");
 
         public static void Back()
         {

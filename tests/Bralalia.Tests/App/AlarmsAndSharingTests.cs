@@ -322,12 +322,7 @@ namespace Bralalia.Tests.App
             Phone.Menu("action_update");
             Assert.True(Phone.Until(() => Screen.Describe().Contains("DIALOG: \"" + Apk.String(Resource.String.Welcome) + "\"")), Screen.Describe());
             Phone.Tap("positive");
-            Phone.Tap("btn_wifi_assistant2_scan");
-            Phone.Tap("btn_wifi_assistant2_next");
-            Phone.Type("tvPass", "clave-wifi");
-            Phone.Type("tvPassRep", "clave-wifi");
-            Phone.Tap("btnNextWNet3");
-            Phone.Tap("btnNextWNet3");
+            VinculationTests.SaveScannedWifi("clave-wifi");
 
             Assert.True(Phone.Until(() => Modelo.UpdateActions.UpdateActionsDatabase.GetDatabase().existByUser(clsEnvironment.Id)), Screen.Describe());
             Assert.Equal("clave-wifi", Modelo.Wifi.WifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Pass);

@@ -54,15 +54,22 @@ namespace Bralalia.Tests.App
             Phone.Tap("BtnSetWifi");
             Phone.Tap("btnAddWifi");
             Phone.Tap("btn_next");
+            SaveScannedWifi("clave-casa-1");
+            Assert.True(Phone.Until(() => Phone.View("txtSsidVinculation") is Android.Widget.TextView t && t.Text == "CasaWifi", 10), Screen.Describe());
+            return home;
+        }
+
+        // The Wi-Fi assistant's steps (WifiAssistant2 -> 3): the scanned network, its password
+        // typed twice, then saved.
+        internal static void SaveScannedWifi(string password)
+        {
             Phone.Tap("btn_wifi_assistant2_scan");
             Phone.Tap("btn_wifi_assistant2_next");
-            Phone.Type("tvPass", "clave-casa-1");
-            Phone.Type("tvPassRep", "clave-casa-1");
+            Phone.Type("tvPass", password);
+            Phone.Type("tvPassRep", password);
             Phone.Tap("btnNextWNet3");
             Assert.Equal("Guardar", ((Android.Widget.TextView)Phone.View("btnNextWNet3")).Text);
             Phone.Tap("btnNextWNet3");
-            Assert.True(Phone.Until(() => Phone.View("txtSsidVinculation") is Android.Widget.TextView t && t.Text == "CasaWifi", 10), Screen.Describe());
-            return home;
         }
 
         [Fact]
