@@ -205,6 +205,15 @@ namespace Bralalia
 
             // Inicialización de los controles de esta activity.
             init();
+
+            // Alarm polling while the alarm is armed (the flag is stored at exit and loaded by
+            // initDatabase): started once here, as each start command starts another scan loop,
+            // and when the alarm is armed (AlarmasFragmentPrincipal).
+            if (clsEnvironment.Alarm_Service)
+            {
+                ServiceManager.startService(this);
+                Linkers.Alarmas.LinkerAlarmManager.initAlarm(this, 30);
+            }
         }
 
         /// <summary>
@@ -365,13 +374,6 @@ namespace Bralalia
                         clsEnvironment.Connection_Service = true;
                         StartService(new Intent(this, typeof(Core.Background.BlickState.BlickService)));
                         StartService(new Intent(this, typeof(PingService)));
-
-                        // Alarm polling while the alarm is armed (AlarmasFragmentPrincipal sets the flag).
-                        if (clsEnvironment.Alarm_Service)
-                        {
-                            ServiceManager.startService(this);
-                            Linkers.Alarmas.LinkerAlarmManager.initAlarm(this, 30);
-                        }
                     }
                 }
             }
@@ -1021,6 +1023,9 @@ namespace Bralalia
         {
             try
             {
+                // No user is loaded while the login screen is open, so this resume skips the
+                // ecosystem load and Back from the login screen still closes the app.
+                ActiveUser = null;
                 SupportFragmentManager.PopBackStack("Main",
                     Convert.ToInt32(PopBackStackFlags.Inclusive));
                 Intent ILogin = new Intent(this, typeof(LoginActivityPreferencias));

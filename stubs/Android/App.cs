@@ -409,6 +409,9 @@ namespace Android.App
             lock (_running) return _running.TryGetValue(type, out var s) ? s : null;
         }
 
+        // The live threads of a running service: the loops its start commands started.
+        public static int LiveThreads(Type type) => Running(type)?._threads.Alive ?? 0;
+
         // The service's own threads: its start commands and the tasks they start run each on a
         // thread of their own (the service's task scheduler), which a force-stop interrupts.
         readonly Threads _threads = new Threads();
@@ -426,6 +429,11 @@ namespace Android.App
 
             protected override bool TryExecuteTaskInline(System.Threading.Tasks.Task task, bool taskWasPreviouslyQueued) => false;
             protected override IEnumerable<System.Threading.Tasks.Task> GetScheduledTasks() => new System.Threading.Tasks.Task[0];
+
+            public int Alive
+            {
+                get { lock (_all) return _all.Count(t => t.IsAlive); }
+            }
 
             public void Interrupt()
             {

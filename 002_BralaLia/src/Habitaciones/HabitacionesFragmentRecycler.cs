@@ -120,7 +120,9 @@ namespace Bralalia.Habitaciones
             // Pops the earlier "Rooms" entry, including it, before adding a new one under the same
             // name, so repeated taps do not stack up room screens.
             Activity.SupportFragmentManager.PopBackStack("Rooms", System.Convert.ToInt32(Android.App.PopBackStackFlags.Inclusive));
-            ft.Replace(Resource.Id.fragment_container, fragment);
+            // In the drawer's container, as the window list opens a window's services: Back
+            // builds the rooms screen again, with its toolbar items.
+            ft.Replace(Resource.Id.FragmentContainer, fragment);
             ft.AddToBackStack("Rooms");
             ft.Commit();
         }

@@ -72,6 +72,7 @@ namespace Bralalia.Services
                 case "S1": return new Room.Apertura.ServicesFragmentAperturaRoom(habitacion);
                 case "S2": return new Room.Temperatura.ServicesFragmentTemperaturaRoom(habitacion);
                 case "S3": return new Room.Compact.Persiana.ServicesFragmentPersianaRoom(habitacion);
+                case "S5": return new Room.ServicesFragmentWindowActionRoom(habitacion);
                 case "S6": return new Room.Light.ServicesFragmentLightRoom(habitacion);
                 case "S7": return new Room.Co2.ServicesFragmentCo2Room(habitacion);
                 case "S8": return new Window.Cerradura.ServicesFragmentCerraduraRoom(habitacion);

@@ -111,7 +111,7 @@ namespace Bralalia.Tests.App
             Looper.Settle();
         }
 
-        static List<string> Rows(RecyclerView list) =>
+        internal static List<string> Rows(RecyclerView list) =>
             Enumerable.Range(0, list.ChildCount).Select(i => string.Join(" ", Screen.Walk(list.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
 
         [Fact]
@@ -124,6 +124,10 @@ namespace Bralalia.Tests.App
             Phone.Tap("imgActivated");
             Assert.True(Phone.Until(() => Text("txtAlarmState") == Main.GetString(Resource.String.alarm_state_on)));
             Assert.True(AlarmaDatabase.GetDatabase().Exist(_phone.Home.Id_Home));
+            // Returning to the app keeps the one scan loop that arming started.
+            for (int i = 0; i < 3; i++) Phone.Return();
+            Phone.Wait(1);
+            Assert.Equal(1, Android.App.Service.LiveThreads(typeof(AlarmService)));
             new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, 53, null, "hoy");
             Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("NOTIFICATION: Alerta Activada: Casa")), 40));
 
@@ -307,7 +311,8 @@ namespace Bralalia.Tests.App
         }
     }
 
-    // A new phone whose home's window has no Wi-Fi record (version 1.5.0's migration).
+    // A new phone whose home's window has no Wi-Fi record (version 1.5.0's migration), while
+    // another home is the active one.
     [Collection("Server")]
     public class WifiMigrationTests : IClassFixture<OwnerPhone>
     {
@@ -315,18 +320,34 @@ namespace Bralalia.Tests.App
 
         public WifiMigrationTests(OwnerPhone phone) => _phone = phone;
 
+        static bool Welcome() => Screen.Describe().Contains("DIALOG: \"" + Apk.String(Resource.String.Welcome) + "\"");
+
         [Fact]
-        public void SyncOffersTheHomeWifiAndSavesItForTheWindow()
+        public void SyncOffersTheHomeWifiAndSavesItForTheWindowOfThatHome()
         {
             string window = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room.Windows.Single().Window.Id_Window;
+            var other = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Otra");
             Phone.Menu("action_update");
-            Assert.True(Phone.Until(() => Screen.Describe().Contains("DIALOG: \"" + Apk.String(Resource.String.Welcome) + "\"")), Screen.Describe());
+            Assert.True(Phone.Until(Welcome), Screen.Describe());
+            Phone.Tap("negative");
+            Phone.Tap("NavItemHome");
+            Phone.LongTap("recView", AlarmsAndSharingTests.Rows((RecyclerView)Phone.View("recView")).FindIndex(r => r.StartsWith("Otra")));
+            Phone.Check("swtActiveHome");
+            Phone.Menu("actSaveMenuItem");
+            Assert.True(Phone.Until(() => clsEnvironment.Home == other.Id_Home), Screen.Describe());
+
+            // The active home has no windows, so the wizard is offered too; the user closes it.
+            Phone.Menu("action_update");
+            Assert.True(Phone.Until(() => Welcome() && Screen.Find("fragment_help_window_btn_close") != null), Screen.Describe());
+            Phone.Tap("fragment_help_window_btn_close");
             Phone.Tap("positive");
             VinculationTests.SaveScannedWifi("clave-wifi");
 
             Assert.True(Phone.Until(() => Modelo.UpdateActions.UpdateActionsDatabase.GetDatabase().existByUser(clsEnvironment.Id)), Screen.Describe());
             Assert.Equal("clave-wifi", Modelo.Wifi.WifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Pass);
             Assert.Equal("CasaWifi", Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Single(w => w.Device_Id == window).Ssid);
+            Phone.Menu("action_update");
+            Assert.False(Phone.Until(Welcome, 5));
         }
     }
 }

@@ -57,6 +57,16 @@ namespace Bralalia.Tests.App
             Phone.Tap("btnLogin");
         }
 
+        // The app force-stopped and started again, in a new process: no session in memory.
+        public static void Restart()
+        {
+            Phone.Reset();
+            clsEnvironment.reset();
+            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
+            global::Firebase.Messaging.FirebaseMessagingService.Start();
+            Screen.Launch();
+        }
+
         public void Dispose()
         {
             Phone.Reset();
@@ -132,6 +142,17 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
+        public void ExitFromTheWizardShowsSettings()
+        {
+            Phone.Tap("FBWizard");
+            Phone.Tap("fragment_help_window_wizard_start_btn_open");
+            Phone.Pick("expandableListView", 0);
+            Phone.Pick("expandableListView", 2);
+            Phone.Tap("BtnExit");
+            Assert.True(Phone.Until(() => Main.SupportFragmentManager.FindFragmentById(Resource.Id.FragmentContainer) is Bralalia.Ajustes.AjustesFragmentPrincipal a && a.IsVisible), Screen.Describe());
+        }
+
+        [Fact]
         public void BottomToolbarKeepsTheItemsOfTheScreenShown()
         {
             static bool OnBar(string item) => Main.BottomToolbar.Menu.FindItem(Apk.Id("Id", item)) != null;
@@ -147,6 +168,10 @@ namespace Bralalia.Tests.App
             Assert.NotNull(Shown<HabitacionesFragmentEditar>());
             Phone.Back();
             Assert.True(OnBar("bottom_menu_device"));
+            Phone.Pick("recView", 0);
+            Assert.NotNull(Shown<Bralalia.Services.Room.ServicesFragmentPrincipalRoom>());
+            Phone.Back();
+            Assert.True(OnBar("bottom_menu_device") && OnBar("bottom_menu_room_update"));
 
             Phone.Tap("NavItemAjustes");
             Phone.Tap("panelemail");
@@ -324,11 +349,7 @@ namespace Bralalia.Tests.App
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
             int id = clsEnvironment.Id;
 
-            Phone.Reset();
-            clsEnvironment.reset();
-            clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
-            global::Firebase.Messaging.FirebaseMessagingService.Start();
-            Screen.Launch();
+            HomesPhone.Restart();
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home == _phone.Home.Id_Home, 30), Screen.Describe());
             Assert.Equal(id, clsEnvironment.Id);
             while (Screen.Dialog != null) Phone.Back();
@@ -340,16 +361,63 @@ namespace Bralalia.Tests.App
     [Collection("Server")]
     public class LogoutTests : IClassFixture<HomesPhone>
     {
-        public LogoutTests(HomesPhone phone) => Output.Take();
+        readonly HomesPhone _phone;
+
+        public LogoutTests(HomesPhone phone)
+        {
+            _phone = phone;
+            Output.Take();
+        }
 
         [Fact]
-        public void BackOnTheLoginScreenAfterLoggingOutClosesTheApp()
+        public void BackOnTheLoginScreenAfterLoggingOutOrAtStartClosesTheApp()
         {
             while (Screen.Dialog != null) Phone.Back();
             Phone.Menu("action_logout");
             Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
             Phone.Back();
             Assert.True(Phone.Until(() => Screen.Current == null), Screen.Describe());
+
+            // Signed in without "Recordar", the user gets the login screen at the next start, and
+            // Back there closes the app too.
+            Screen.Launch();
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity, 20), Screen.Describe());
+            HomesPhone.SignIn(_phone.User, _phone.Pass);
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home > 0, 30));
+            HomesPhone.Restart();
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity, 20), Screen.Describe());
+            Phone.Back();
+            Assert.True(Phone.Until(() => Screen.Current == null), Screen.Describe());
+        }
+    }
+
+    [Collection("Server")]
+    public class PasswordTests : IClassFixture<HomesPhone>
+    {
+        readonly HomesPhone _phone;
+
+        public PasswordTests(HomesPhone phone)
+        {
+            _phone = phone;
+            Output.Take();
+        }
+
+        [Fact]
+        public void PasswordChangedOnItsScreenLogsInAndTheOldOneIsRefused()
+        {
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelAcceso");
+            Phone.Type("txtPasswordAcceso", "Nueva2");
+            Phone.Type("txtPasswordAcceso2", "Nueva2");
+            Phone.Tap("btnSaveAcceso");
+            Assert.True(Phone.Until(() => Output.Lines.Contains("TOAST: " + Apk.String(Resource.String.password_changed))), Screen.Describe());
+
+            Phone.Menu("action_logout");
+            Assert.True(Phone.Until(() => Screen.Current is LoginActivity));
+            HomesPhone.SignIn(_phone.User, "Nueva2");
+            Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal && clsEnvironment.Home == _phone.Home.Id_Home, 30), Screen.Describe());
+            Assert.False(new clsLogin().loginDo(_phone.User, _phone.Pass).Ack);
         }
     }
 

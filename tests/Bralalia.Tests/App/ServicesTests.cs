@@ -166,10 +166,14 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
-        public void WindowOpenedAndClosedFromWindowAndHome()
+        public void WindowOpenedAndClosedFromWindowRoomAndHome()
         {
             var room = RoomId;
             Assert.True(new CyviZa.Set_Services.clsSetServices().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Remote), "S5").Ack);
+            // The local window, closed, in a room of its own.
+            int patio = new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, "Patio", "").Id_Room;
+            Assert.True(new CyviZa.Associate_Room.clsAssociateRoom().associateDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local)).Ack);
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local), 54, null, DateTime.Now.ToString());
             try
             {
                 Phone.Menu("action_update");
@@ -182,6 +186,14 @@ namespace Bralalia.Tests.App
                 Assert.Equal(0, State(Remote, 2));
                 Assert.True(Toast(Resource.String.windows_closing));
 
+                // The room's screen moves the windows of that room only.
+                OpenRoom();
+                Tab("open_oscilo");
+                Phone.Tap("open_oscilo");
+                Assert.Equal((1.0, 0.0), (State(Remote, 2), State(Local, 2)));
+                Phone.Tap("close_oscilo");
+                Assert.Equal(0, State(Remote, 2));
+
                 OpenHome();
                 Tab("open_oscilo");
                 Phone.Tap("open_oscilo");
@@ -191,6 +203,8 @@ namespace Bralalia.Tests.App
             }
             finally
             {
+                new CyviZa.Associate_Room.clsAssociateRoom().associateDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Local));
+                new CyviZa.Delete_Room.clsDeleteRoom().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio);
                 new CyviZa.Delete_Service.clsDeleteService().deleteDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Remote), "S5");
                 Phone.Menu("action_update");
             }

@@ -27,8 +27,9 @@ namespace Bralalia.Tests.App
         }
 
         // Registers a new user on the screens, makes a home and syncs it, then opens the wizard
-        // and stores the home Wi-Fi from its second step (WifisFragmentList -> WifiAssistant1-3).
-        static Remote_Data WizardWithHomeWifi(int deviceRow)
+        // with the device of the list's group and row, and stores the home Wi-Fi from its second
+        // step (WifisFragmentList -> WifiAssistant1-3).
+        static Remote_Data WizardWithHomeWifi(int group, int deviceRow)
         {
             PhoneFixture.Fresh();
             clsEnvironment.Ip_Union = Compact;
@@ -49,7 +50,7 @@ namespace Bralalia.Tests.App
 
             Phone.Tap("FBWizard");
             Phone.Tap("fragment_help_window_wizard_start_btn_open");
-            Phone.Pick("expandableListView", deviceRow < 3 ? 0 : 1);
+            Phone.Pick("expandableListView", group);
             Phone.Pick("expandableListView", deviceRow);
             Phone.Tap("BtnSetWifi");
             Phone.Tap("btnAddWifi");
@@ -75,7 +76,7 @@ namespace Bralalia.Tests.App
         [Fact]
         public void HomeWifiStoredFromTheWizardIsOfferedForTheJoin()
         {
-            var home = WizardWithHomeWifi(2);
+            var home = WizardWithHomeWifi(0, 2);
             var wifi = WifiDatabase.GetDatabase().getList(home.Id_Home).Single();
             Assert.Equal(("CasaWifi", "f4:f2:6d:10:20:30", "clave-casa-1"), (wifi.SSID, wifi.BSSID, wifi.Pass));
             Assert.False(Phone.View("BtnNext").Enabled);
@@ -86,7 +87,7 @@ namespace Bralalia.Tests.App
         [Fact]
         public void CompactSslJoinsTheHomeThroughTheWizard()
         {
-            var home = WizardWithHomeWifi(2);
+            var home = WizardWithHomeWifi(0, 2);
             JoinThroughTheAccessPoint("BralaLia Compact SSL", Compact);
             var d = Stand.Device(Compact);
             Assert.Equal((home.HomeKey, "CasaWifi", "clave-casa-1"), ((string)d["HomeToken"], (string)d["Ssid"], (string)d["Psk"]));
@@ -125,7 +126,7 @@ namespace Bralalia.Tests.App
         [Fact]
         public void DualNetworkWizardJoinsThroughTheAccessPointAndEndsOnTheWindowList()
         {
-            var home = WizardWithHomeWifi(2);
+            var home = WizardWithHomeWifi(0, 2);
             // A dual-band home network (no screen marks one) sends the Essential wizard through the
             // window's access point.
             var wifi = WifiDatabase.GetDatabase().getList(home.Id_Home).Single();
@@ -152,14 +153,37 @@ namespace Bralalia.Tests.App
             Phone.Tap("BtnConnectWifi");
             Radio.Join("CasaWifi");
             Phone.Return();
+            Phone.Menu("action_help");
+            Assert.Contains("TOAST: " + Apk.String(Resource.String.settings_test_window_toolbar_action_help_toast), Output.Lines);
             Phone.Tap("BtnEnd");
             Assert.True(Phone.Until(() => WindowListShows(), 20), Screen.Describe());
         }
 
         [Fact]
+        public void Esp32WindowsJoinThroughSmartConfigAndAreListed()
+        {
+            var home = WizardWithHomeWifi(1, 2);
+            Phone.Pick("recView", 0);
+            Phone.Tap("BtnNext");
+            Phone.Tap("btnientorno");
+            Assert.True(Phone.Until(() => Phone.View("btnviniedo").Enabled, 60), Screen.Describe());
+            Phone.Tap("btnviniedo");
+            Assert.True(Phone.Until(() => Screen.Find("vinc_assitant4_btn_end") != null, 90), Screen.Describe());
+            Phone.Menu("menu_help_bottombar");
+            Assert.Contains("TOAST: " + Apk.String(Resource.String.vinc_assitant_message_parial_help), Output.Lines);
+            Phone.Tap("vinc_assitant4_btn_end");
+            Assert.True(Phone.Until(() => WindowListShows(), 20), Screen.Describe());
+            // The ESP32 devices that were on took the home network and joined the home.
+            var names = Stand.Building(home.Id_Home).Rooms.Where(r => r.Room.Windows != null).SelectMany(r => r.Room.Windows).Select(w => "\"" + w.Window.Name + "\"").ToList();
+            Assert.Equal(2, names.Count);
+            Phone.Menu("bottom_menu_window_update");
+            Assert.True(Phone.Until(() => names.All(Screen.Describe().Contains), 20), Screen.Describe());
+        }
+
+        [Fact]
         public void CompactV1JoinsTheHomeThroughTheWizard()
         {
-            var home = WizardWithHomeWifi(1);
+            var home = WizardWithHomeWifi(0, 1);
             // The V1 device restarts as it takes the Wi-Fi, so its page gives no answer.
             JoinThroughTheAccessPoint("BralaLia Compact", CompactV1);
             var d = Stand.Device(CompactV1);

@@ -250,7 +250,7 @@ namespace Bralalia.Ajustes.Vinculation
                 fm.PopBackStack("VincAssistant2", Convert.ToInt32(PopBackStackFlags.Inclusive));
                 FragmentTransaction ft = fm.BeginTransaction();
                 ft.SetCustomAnimations(Resource.Animation.enter_out, Resource.Animation.exit_out, Resource.Animation.enter_out, Resource.Animation.exit_out);
-                ft.Replace(Resource.Id.Content_Frame, fragment);
+                ft.Replace(Resource.Id.FragmentContainer, fragment);
                 ft.AddToBackStack("Ajustes");
                 ft.Commit();
             }

@@ -249,7 +249,7 @@ namespace Bralalia.Ajustes.Vinculation
             FT.SetCustomAnimations(Resource.Animation.abc_popup_enter, Resource.Animation.abc_popup_exit, Resource.Animation.abc_popup_enter, Resource.Animation.abc_popup_exit);
             // A new settings fragment is pushed under the "Ajustes" tag, which the first pop above
             // removes again on the next exit.
-            FT.Replace(Resource.Id.relative_layout_main, ajustesFragment);
+            FT.Replace(Resource.Id.FragmentContainer, ajustesFragment);
             FT.AddToBackStack("Ajustes");
             FT.Commit();
 

@@ -154,7 +154,7 @@ namespace Bralalia.Ajustes.Vinculation
             // The exit uses the right-enter and left-exit pair for both directions, unlike the
             // forward steps.
             transaction.SetCustomAnimations(Resource.Animation.Enter_Rihgt_Animation, Resource.Animation.Exit_Left_Animation, Resource.Animation.Enter_Rihgt_Animation, Resource.Animation.Exit_Left_Animation);
-            transaction.Replace(Resource.Id.fragment_container, fragAjustes);
+            transaction.Replace(Resource.Id.FragmentContainer, fragAjustes);
             transaction.AddToBackStack("Ajustes");
             transaction.Commit();
         }

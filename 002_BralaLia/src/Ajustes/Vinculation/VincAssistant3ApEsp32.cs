@@ -214,7 +214,7 @@ namespace Bralalia.Ajustes.Vinculation
             fmanager.PopBackStack("VincAssistant3ApEsp32", 1);
             var ft = fmanager.BeginTransaction();
             ft.SetCustomAnimations(Resource.Animation.slide_in_up, Resource.Animation.slide_out, Resource.Animation.slide_in_up, Resource.Animation.slide_out);
-            ft.Replace(Resource.Id.frame_container, ajustes);
+            ft.Replace(Resource.Id.FragmentContainer, ajustes);
             ft.AddToBackStack("Ajustes");
             ft.Commit();
         }

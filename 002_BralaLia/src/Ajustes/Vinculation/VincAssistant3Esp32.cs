@@ -756,7 +756,7 @@ namespace Bralalia.Ajustes.Vinculation
 
                 transaction.SetCustomAnimations(Resource.Animation.zoom_change_back_in, Resource.Animation.zoom_change_back_out, Resource.Animation.zoom_change_back_in, Resource.Animation.zoom_change_back_out);
 
-                transaction.Replace(Resource.Id.contentFrame, fragment);
+                transaction.Replace(Resource.Id.FragmentContainer, fragment);
                 transaction.AddToBackStack("Ajustes");
                 transaction.Commit();
             }

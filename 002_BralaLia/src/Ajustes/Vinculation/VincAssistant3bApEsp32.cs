@@ -218,7 +218,7 @@ namespace Bralalia.Ajustes.Vinculation
 
             AndroidX.Fragment.App.FragmentTransaction FT = FM.BeginTransaction();
             FT.SetCustomAnimations(Resource.Animation.abc_popup_enter, Resource.Animation.abc_popup_exit, Resource.Animation.abc_popup_enter, Resource.Animation.abc_popup_exit);
-            FT.Replace(Resource.Id.relative_layout_main, ajustesFragment);
+            FT.Replace(Resource.Id.FragmentContainer, ajustesFragment);
             FT.AddToBackStack("Ajustes");
             FT.Commit();
 

@@ -1160,7 +1160,7 @@ namespace Bralalia.Ajustes.Vinculation
                 Dm.SetDialogProgressBar(false, DialogProgressBar);
                 FragmentTransaction fragmentTransaction = Manager.BeginTransaction();
                 fragmentTransaction.SetCustomAnimations(Resource.Animation.fragment_slide_in_left, Resource.Animation.fragment_slide_out_right, Resource.Animation.fragment_slide_in_left, Resource.Animation.fragment_slide_out_right);
-                fragmentTransaction.Replace(Resource.Id.content_frame, Ajustes);
+                fragmentTransaction.Replace(Resource.Id.FragmentContainer, Ajustes);
                 fragmentTransaction.AddToBackStack("Ajustes");
                 fragmentTransaction.Commit();
             }

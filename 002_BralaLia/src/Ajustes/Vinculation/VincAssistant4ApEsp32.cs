@@ -1180,7 +1180,7 @@ namespace Bralalia.Ajustes.Vinculation
                 // Replace me...
                 FragmentTransaction fragmentTransaction = fragmentManager.BeginTransaction();
                 fragmentTransaction.SetCustomAnimations(Resource.Animation.slide_in_left, Resource.Animation.slide_out_right, Resource.Animation.slide_in_left, Resource.Animation.slide_out_right);
-                fragmentTransaction.Replace(Resource.Id.activity_container, Nextfragment);
+                fragmentTransaction.Replace(Resource.Id.FragmentContainer, Nextfragment);
                 // Settings is pushed again under the "Ajustes" name, so a later exit can pop it
                 // the same way.
                 fragmentTransaction.AddToBackStack("Ajustes");

@@ -22,7 +22,7 @@ namespace Bralalia.Ajustes.Vinculation
     /// Final wizard step: links the Wi-Fi devices collected earlier, shows how many windows
     /// registered out of DeviceCount, then returns to the main windows screen.
     /// </summary>
-    public class VincAssistant4Esp32 : AndroidX.Fragment.App.Fragment
+    public class VincAssistant4Esp32 : AndroidX.Fragment.App.Fragment, IToolBarListener
     {
         #region UI widgets
         public LinearLayout LlyInfo;

@@ -792,7 +792,7 @@ namespace Bralalia.Ajustes.Vinculation
 
                 FragmentTransaction fragmentTransaction = fragmentManager.BeginTransaction();
                 fragmentTransaction.SetCustomAnimations(Resource.Animation.right_in, Resource.Animation.right_out, Resource.Animation.right_in, Resource.Animation.right_out);
-                fragmentTransaction.Replace(Resource.Id.frame_container, fragment2);
+                fragmentTransaction.Replace(Resource.Id.FragmentContainer, fragment2);
                 // Re-added under "Ajustes" so a later exit can pop it by the same name.
                 fragmentTransaction.AddToBackStack("Ajustes");
                 fragmentTransaction.Commit();

@@ -33,7 +33,7 @@ namespace Bralalia.Ajustes.Vinculation
     /// the phone is back on the wizard's Wi-Fi, then saves each link and goes back to the main
     /// window list.
     /// </summary>
-    public class VincAssistant6ApEsp32 : Fragment
+    public class VincAssistant6ApEsp32 : Fragment, IToolBarListener
     {
         public View rootview;
         public LinearLayout LlyInfo, LlyContent, LlyButtons;

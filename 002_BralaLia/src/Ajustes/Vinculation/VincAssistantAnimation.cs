@@ -143,7 +143,7 @@ namespace Bralalia.Ajustes.Vinculation
             // The same slide pair is used for enter/exit and for pop enter/pop exit, so going back
             // animates like coming in.
             ft.SetCustomAnimations(Resource.Animation.slide_in_up, Resource.Animation.slide_out, Resource.Animation.slide_in_up, Resource.Animation.slide_out);
-            ft.Replace(Resource.Id.frame_container, ajustes);
+            ft.Replace(Resource.Id.FragmentContainer, ajustes);
             ft.AddToBackStack("Ajustes");
             ft.Commit();
         }

@@ -270,9 +270,10 @@ namespace Bralalia.Ajustes.Wifi
                 // text.
                 if (clsEditWifi.setPsk(Psk.Text))
                 {
-                    // The row is tied to the current home. The name and SSID both come from the
-                    // trimmed scanned SSID, and the stored password is trimmed too.
-                    var Wifi = new WifiTable { Id_Home = clsEnvironment.Home,
+                    // The row is tied to the home the update asked for, else to the current
+                    // home. The name and SSID both come from the trimmed scanned SSID, and the
+                    // stored password is trimmed too.
+                    var Wifi = new WifiTable { Id_Home = UpdateHomeId != -1 ? UpdateHomeId : clsEnvironment.Home,
                                                Name = clsEditWifi.Ssid.Trim(),
                                                SSID = clsEditWifi.Ssid.Trim(),
                                                BSSID = clsEditWifi.Bssid.Trim(),
