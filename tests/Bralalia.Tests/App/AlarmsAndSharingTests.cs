@@ -88,6 +88,8 @@ namespace Bralalia.Tests.App
                 OwnerPhone.SignIn(phone.User, phone.Pass);
             }
             Assert.Equal(phone.Home.Id_Home, clsEnvironment.Home);
+            // Each return to the app syncs, and the sync offers the 1.5.0 migration's dialog.
+            while (Screen.Dialog != null) Phone.Back();
             Phone.Menu("action_cover");
             Output.Take();
         }
@@ -336,10 +338,11 @@ namespace Bralalia.Tests.App
             Phone.Menu("actSaveMenuItem");
             Assert.True(Phone.Until(() => clsEnvironment.Home == other.Id_Home), Screen.Describe());
 
-            // The active home has no windows, so the wizard is offered too; the user closes it.
             Phone.Menu("action_update");
-            Assert.True(Phone.Until(() => Welcome() && Screen.Find("fragment_help_window_btn_close") != null), Screen.Describe());
-            Phone.Tap("fragment_help_window_btn_close");
+            Assert.True(Phone.Until(Welcome), Screen.Describe());
+            // The active home has no windows, so the sync may offer the wizard over it first
+            // (unless a wizard is marked open); the user closes it.
+            if (Screen.Find("fragment_help_window_btn_close") != null) Phone.Tap("fragment_help_window_btn_close");
             Phone.Tap("positive");
             VinculationTests.SaveScannedWifi("clave-wifi");
 
