@@ -314,7 +314,7 @@ namespace Bralalia.Tests.App
     }
 
     // A new phone whose home's window has no Wi-Fi record (version 1.5.0's migration), while
-    // another home is the active one.
+    // another home, with a network of the same name, is the active one.
     [Collection("Server")]
     public class WifiMigrationTests : IClassFixture<OwnerPhone>
     {
@@ -337,6 +337,8 @@ namespace Bralalia.Tests.App
             Phone.Check("swtActiveHome");
             Phone.Menu("actSaveMenuItem");
             Assert.True(Phone.Until(() => clsEnvironment.Home == other.Id_Home), Screen.Describe());
+            // The active home already holds a network of the same name.
+            Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = other.Id_Home, Name = "CasaWifi", SSID = "CasaWifi", BSSID = "f4:f2:6d:10:20:30", Pass = "otra" });
 
             Phone.Menu("action_update");
             Assert.True(Phone.Until(Welcome), Screen.Describe());
@@ -348,9 +350,11 @@ namespace Bralalia.Tests.App
 
             Assert.True(Phone.Until(() => Modelo.UpdateActions.UpdateActionsDatabase.GetDatabase().existByUser(clsEnvironment.Id)), Screen.Describe());
             Assert.Equal("clave-wifi", Modelo.Wifi.WifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Pass);
-            Assert.Equal("CasaWifi", Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Single(w => w.Device_Id == window).Ssid);
             Phone.Menu("action_update");
             Assert.False(Phone.Until(Welcome, 5));
+            // The window's Wi-Fi is in the cloud, and so back from the sync, under its own home.
+            Assert.Contains(new CyviZa.Wifis.Get.clsGetWifis().get(clsEnvironment.Pin, _phone.Home.Id_Home).Wifi_Data, w => w.DeviceId == window);
+            Assert.Equal("CasaWifi", Modelo.DeviceWifi.DeviceWifiDatabase.GetDatabase().Get(_phone.Home.Id_Home).Single(w => w.Device_Id == window).Ssid);
         }
     }
 }

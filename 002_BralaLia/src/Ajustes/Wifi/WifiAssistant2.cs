@@ -218,7 +218,7 @@ namespace Bralalia.Ajustes.Wifi
             // disabled in that case.
             if (clsEditWifi.setSsid(SpinScan.SelectedItem.ToString(), clsEditWifi.Bssids[SpinScan.SelectedItem.ToString()]))
             {
-                if (!(WifiDatabase.GetDatabase().Existe(clsEditWifi.Ssid, clsEnvironment.Home)))
+                if (!(WifiDatabase.GetDatabase().Existe(clsEditWifi.Ssid, UpdateHomeId != -1 ? UpdateHomeId : clsEnvironment.Home)))
                 {
                     // Dual is reset for every new selection so an earlier run of the wizard does
                     // not carry the flag forward.
@@ -241,7 +241,7 @@ namespace Bralalia.Ajustes.Wifi
                 else
                 {
                     // The same prebuilt alert is reused whenever the SSID already exists for the
-                    // current home; the transition does not happen.
+                    // home being configured; the transition does not happen.
                     Dm.SetMyAlertDialog(true, MyAlertDialog);
                 }
             }
@@ -274,7 +274,7 @@ namespace Bralalia.Ajustes.Wifi
 
             // This check runs on every selection, including the one the spinner fires when an
             // adapter is first set, so a registered first network shows the alert straight away.
-            if (WifiDatabase.GetDatabase().Existe(spinner.SelectedItem.ToString(), clsEnvironment.Home))
+            if (WifiDatabase.GetDatabase().Existe(spinner.SelectedItem.ToString(), UpdateHomeId != -1 ? UpdateHomeId : clsEnvironment.Home))
             {
                 Dm.SetMyAlertDialog(true, MyAlertDialog);
             }

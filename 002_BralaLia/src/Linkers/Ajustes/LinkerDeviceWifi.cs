@@ -33,7 +33,7 @@ namespace Bralalia.Linkers.Ajustes
                     DeviceWifiDatabase.GetDatabase().insert(deviceWifi);
                 }
 
-                Remote_Data data = new clsAddWifi().add(clsEnvironment.Pin, clsEnvironment.Home, deviceWifi.Ssid, deviceWifi.Bssid, deviceWifi.Device_Id);
+                Remote_Data data = new clsAddWifi().add(clsEnvironment.Pin, deviceWifi.Id_Home, deviceWifi.Ssid, deviceWifi.Bssid, deviceWifi.Device_Id);
 
                 if (data == null) 
                 {
