@@ -333,7 +333,7 @@ namespace Bralalia.Tests.App
             Assert.True(Phone.Until(Welcome), Screen.Describe());
             Phone.Tap("negative");
             Phone.Tap("NavItemHome");
-            Phone.LongTap("recView", AlarmsAndSharingTests.Rows((RecyclerView)Phone.View("recView")).FindIndex(r => r.StartsWith("Otra")));
+            Phone.LongTap("recView", HomesTests.Row("Otra"));
             Phone.Check("swtActiveHome");
             Phone.Menu("actSaveMenuItem");
             Assert.True(Phone.Until(() => clsEnvironment.Home == other.Id_Home), Screen.Describe());

@@ -99,13 +99,9 @@ namespace Bralalia.Tests.App
 
         static bool Toast(int text) => Output.Any(l => l == "TOAST: " + Main.GetString(text));
 
-        static List<string> Rows(string list = "recView")
-        {
-            var rv = (RecyclerView)Phone.View(list);
-            return Enumerable.Range(0, rv.ChildCount).Select(i => string.Join(" ", Screen.Walk(rv.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
-        }
+        static List<string> Rows(string list = "recView") => AlarmsAndSharingTests.Rows((RecyclerView)Phone.View(list));
 
-        static int Row(string start) => Rows().FindIndex(r => r.StartsWith(start));
+        internal static int Row(string start) => Rows().FindIndex(r => r.StartsWith(start));
 
         // The window E32D4E5F60 (device 127.0.0.3) joined to the home and synced, its edit screen open.
         static void OpenWindowEditor(string homeKey)

@@ -81,8 +81,7 @@ namespace Bralalia.Tests.App
 
         static bool Toast(int text) => Output.Any(l => l == "TOAST: " + Main.GetString(text));
 
-        static List<string> Rows(RecyclerView list) =>
-            Enumerable.Range(0, list.ChildCount).Select(i => string.Join(" ", Screen.Walk(list.GetChildAt(i)).OfType<Android.Widget.TextView>().Select(t => t.Text))).ToList();
+        static List<string> Rows(RecyclerView list) => AlarmsAndSharingTests.Rows(list);
 
         [Fact]
         public void DrawerItemsOpenTheirScreensOnTheActiveHome()
