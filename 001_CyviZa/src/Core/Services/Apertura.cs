@@ -127,7 +127,7 @@ namespace Core.Services
 
                 using (clsRemoteSensorHome Home = new clsRemoteSensorHome())
                 {
-                    RT = Home.getDo(Id, Pin, clsEnvironment.Home, Convert.ToString(clsOperations.OP_APERTURA));
+                    RT = Home.getDo(Id, Pin, Id_Home, Convert.ToString(clsOperations.OP_APERTURA));
                 }
 
                 if (RT != null)
