@@ -15,8 +15,8 @@ namespace Core.Services
     public class BlindDefault : Actuator, IDisposable
     {
         /// <summary>
-        /// Only one instance exists. The getter refreshes the window and Local, but Args and the
-        /// ids keep the values from the first call.
+        /// Only one instance exists. The getter refreshes the window, Local, Args and the home and
+        /// room ids.
         /// </summary>
         private static BlindDefault instance;
         private int Code = clsOperations.OP_BLIND_DEFAULT;
@@ -38,6 +38,9 @@ namespace Core.Services
             //por si hubieran cambios de ajustes
             instance.Window = window;
             instance.Local = Local;
+            instance.Args = Args;
+            instance.Id_Home = id_home;
+            instance.Id_Room = id_room;
             return instance;
         }
 
