@@ -43,6 +43,8 @@ namespace Core.Services
             {
                 instance.Window = window;
                 instance.Local = Local;
+                instance.Id_Home = id_home;
+                instance.Id_Room = id_room;
                 return instance;
             }
         }
@@ -116,8 +118,8 @@ namespace Core.Services
 
 
         /// <summary>
-        /// A reused instance keeps the Args it was created with; only Window and Local are
-        /// refreshed.
+        /// A reused instance has its Window, Local, Args and home and room ids refreshed from the
+        /// given arguments.
         /// </summary>
         public static CalibrationReset GetBlindDefault(int id_home, int id_room, VentanaTable window, int Args, bool Local)
         {
@@ -129,7 +131,10 @@ namespace Core.Services
             else
             {
                 instance.Window = window;
+                instance.Args = Args;
                 instance.Local = Local;
+                instance.Id_Home = id_home;
+                instance.Id_Room = id_room;
                 return instance;
             }
         }
@@ -197,6 +202,8 @@ namespace Core.Services
             {
                 instance.Window = window;
                 instance.Local = Local;
+                instance.Id_Home = id_home;
+                instance.Id_Room = id_room;
                 return instance;
             }
         }
