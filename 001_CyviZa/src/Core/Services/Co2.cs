@@ -83,6 +83,7 @@ namespace Core.Services
                     Error_Code = 0;
                     Error_Message = clsErrorCode.getErrorMessage(750);
                     Date = DateTime.Now.ToString();
+                    Ppm = 777;
                     return 777;
                 }
 
