@@ -12,8 +12,8 @@ using static Core.Controls.Actuator;
 namespace Core.Services
 {
     /// <summary>
-    /// Single shared instance per operation type; the getters refresh Window and Local on an
-    /// existing instance, while home and room keep the values from first creation.
+    /// Single shared instance per operation type; the getters refresh Window, Local, home and room
+    /// on an existing instance.
     /// </summary>
     public class clsCalibration : Actuator, IDisposable
     {
@@ -34,6 +34,8 @@ namespace Core.Services
             {
                 instance.Window = window;
                 instance.Local = Local;
+                instance.Id_Home = id_home;
+                instance.Id_Room = id_room;
                 return instance;
             }
         }
@@ -85,6 +87,8 @@ namespace Core.Services
             {
                 instance.Window = Window;
                 instance.Local = Local;
+                instance.Id_Home = Id_Home;
+                instance.Id_Room = Id_Room;
                 return instance;
             }
         }
@@ -141,6 +145,8 @@ namespace Core.Services
             {
                 instance.Window = Window;
                 instance.Local = Local;
+                instance.Id_Home = Id_Home;
+                instance.Id_Room = Id_Room;
                 return instance;
             }
         }
@@ -202,6 +208,8 @@ namespace Core.Services
             {
                 instance.Window = Window;
                 instance.Local = Local;
+                instance.Id_Home = Id_Home;
+                instance.Id_Room = Id_Room;
                 instance.Args = args;
                 return instance;
             }
