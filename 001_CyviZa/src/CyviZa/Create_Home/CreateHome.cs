@@ -84,11 +84,11 @@ namespace CyviZa.Create_Home
 			}
 			catch (WebException e) {
 				// The flag is never reset, so one instance makes at most one retry.
-				if (!Reafirmation) 
+				if (!Reafirmation && e.Status == WebExceptionStatus.ConnectFailure) 
 				{
 					Reafirmation = true;
-					// Retries on any WebException; a POST that reached the server may create the
-					// home again.
+					// Retries only when no connection was made, so the POST never reached the
+					// server.
 					return createDo (Id_User, Bearer, Name);
 				}
 
