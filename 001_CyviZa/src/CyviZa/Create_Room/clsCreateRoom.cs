@@ -76,9 +76,9 @@ namespace CyviZa.Create_Room
             }
             catch (WebException WebExcepcion)
             {
-                // The first WebException of any kind, including HTTP error statuses, retries once;
-                // a repeated POST may reach the server twice.
-                if (!Reafirmation)
+                // Only a first connection failure, where the POST never reached the server, retries once;
+                // timeouts and HTTP error statuses are not resent.
+                if (!Reafirmation && WebExcepcion.Status == WebExceptionStatus.ConnectFailure)
                 {
                     Reafirmation = true;
 
