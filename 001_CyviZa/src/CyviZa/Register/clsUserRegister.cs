@@ -17,7 +17,7 @@ namespace CyviZa.Register
         {
             try
             {
-                String URL = String.Format("https://www.portal.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/registration?token={0}&pass={1}", Token, Pass);
+                String URL = String.Format("https://www.portal.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/registration?token={0}&pass={1}", Uri.EscapeDataString(Token ?? ""), Uri.EscapeDataString(Pass ?? ""));
 
                 HttpWebRequest Request = (HttpWebRequest)WebRequest.Create(URL);
 
