@@ -18,6 +18,11 @@ namespace CyviZa.Remote_Actuator
         /// </summary>
         private Remote_Data Data = new Remote_Data();
 
+        private static string Esc(string value)
+        {
+            return value == null ? "" : Uri.EscapeDataString(value);
+        }
+
         public Remote_Data setDo(int Id_User,
                                      String Bearer,
                                      int Id_Home,
@@ -34,12 +39,12 @@ namespace CyviZa.Remote_Actuator
                 // A window id takes precedence; with no window, an Id_Room above zero targets the
                 // room, otherwise the whole home. The room id is still in the window URL.
                 if (Id_Window != null)
-                    ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/rooms/" + Convert.ToString(Id_Room) + "/windows/" + Id_Window + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Args + "&date=" + Date;
+                    ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/rooms/" + Convert.ToString(Id_Room) + "/windows/" + Esc(Id_Window) + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Esc(Args) + "&date=" + Esc(Date);
                 else
                     if (Id_Room > 0)
-                        ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/rooms/" + Convert.ToString(Id_Room) + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Args + "&date=" + Date;
+                        ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/rooms/" + Convert.ToString(Id_Room) + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Esc(Args) + "&date=" + Esc(Date);
                     else
-                        ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Args + "&date=" + Date;
+                        ruta = "https://api.home-service.example:" + clsEnvironment.Port + "/hope/" + clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/requests/actuators?op=" + Convert.ToString(Op) + "&args=" + Esc(Args) + "&date=" + Esc(Date);
 
                 var request = WebRequest.Create(ruta) as HttpWebRequest;
 
