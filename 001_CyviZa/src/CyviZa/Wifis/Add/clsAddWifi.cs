@@ -21,10 +21,10 @@ namespace CyviZa.Wifis.Add
             try
             {
 
-                // Same unescaped query as the delete call; reserved characters in ssid or bssid
-                // alter it.
+                // Query values are escaped, so reserved characters in ssid or bssid
+                // stay within their parameter.
                 string url = "https://api.service.example:" + Core.Environment.clsEnvironment.Port + "/" + "hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home)
-                    + "/wifis?ssid=" + ssid + "&bssid=" + bssid + "&deviceid=" + device_id;
+                    + "/wifis?ssid=" + Uri.EscapeDataString(ssid ?? "") + "&bssid=" + Uri.EscapeDataString(bssid ?? "") + "&deviceid=" + Uri.EscapeDataString(device_id ?? "");
 
                 HttpWebRequest _HttpWebRequest = WebRequest.Create(url) as HttpWebRequest;
 
