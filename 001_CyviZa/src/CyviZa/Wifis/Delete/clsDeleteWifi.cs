@@ -24,10 +24,9 @@ namespace CyviZa.Wifis.Delete
             try
             {
 
-                // ssid, bssid and device_id are unescaped; an SSID with spaces, '&' or '#' changes
-                // the query.
+                // ssid, bssid and device_id are escaped as query values.
                 string url = "https://api.service.example:" + Core.Environment.clsEnvironment.Port + "/" + "hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home)
-                    + "/wifis?ssid=" + ssid + "&bssid=" + bssid+ "&deviceid=" + device_id;
+                    + "/wifis?ssid=" + Uri.EscapeDataString(ssid ?? "") + "&bssid=" + Uri.EscapeDataString(bssid ?? "") + "&deviceid=" + Uri.EscapeDataString(device_id ?? "");
 
                 HttpWebRequest _HttpWebRequest = WebRequest.Create(url) as HttpWebRequest;
 
