@@ -130,8 +130,8 @@ namespace Bralalia.Ajustes
             base.OnResume();
         }
         /// <summary>
-        /// If inflation throws, the catch calls this same method again with the same arguments. A
-        /// failure that keeps repeating therefore recurses with no limit.
+        /// If inflation throws, the catch returns no view instead of retrying, so a failure that
+        /// keeps repeating cannot recurse.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
@@ -142,7 +142,7 @@ namespace Bralalia.Ajustes
                 init(rootView);
                 return rootView;
             }
-            catch { return OnCreateView(inflater, container, savedInstanceState); }
+            catch { return null; }
         }
         /// <summary>
         /// Dispose runs after base.OnDestroy, so the panels are released only once the fragment
