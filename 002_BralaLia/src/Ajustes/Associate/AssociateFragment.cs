@@ -62,9 +62,8 @@ namespace Bralalia.Ajustes.Associate
 
             catch
             {
-                // Retries by calling itself. An error that repeats every time never ends this
-                // recursion.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // Returns the view if it was inflated, or null when inflation itself failed.
+                return rootview;
             }
 
 
