@@ -172,6 +172,11 @@ namespace Bralalia.Ajustes.Configurador
             }
             catch
             {
+                _context.RunOnUiThread(() =>
+                {
+                    Fragment.Message.SetHighlightColor(Android.Graphics.Color.Black);
+                    Fragment.Message.Text = "No se ha Enviado la Petición de Unión a " + System.Convert.ToString(clsConfigurador.Ssid);
+                });
                 Cancel(true);
                 return false;
             }
