@@ -920,8 +920,8 @@ namespace Bralalia.Ajustes.Configurador
         }
 
         /// <summary>
-        /// Joins an open network unless Connected is already set, in which case it returns true
-        /// without doing anything.
+        /// Joins the network, as an open one when psk is empty, unless Connected is already set,
+        /// in which case it returns true without doing anything.
         /// </summary>
         public static bool connectWifi(string ssid, string psk)
         {
@@ -936,6 +936,15 @@ namespace Bralalia.Ajustes.Configurador
                     int maxPriority = setMaxPriority();
                     wc.Ssid = string.Format("\"{0}\"", sSid);
                     wc.Priority = maxPriority;
+                    if (String.IsNullOrEmpty(psk))
+                    {
+                        wc.AllowedKeyManagement.Set((int)KeyManagementType.None);
+                    }
+                    else
+                    {
+                        wc.AllowedKeyManagement.Set((int)KeyManagementType.WpaPsk);
+                        wc.PreSharedKey = string.Format("\"{0}\"", psk);
+                    }
 
                     int newNetId = Manager.AddNetwork(wc);
 
