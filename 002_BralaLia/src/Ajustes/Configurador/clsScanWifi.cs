@@ -103,9 +103,10 @@ namespace Bralalia.Ajustes.Configurador
                 WiFiNetworks.Add(ssid);
 
                 string sBssid = item.Bssid;
-                // Bssid is not cleared here, so SSIDs that are already present throw, and that
-                // exception is not caught.
-                Bssid.Add(ssid, sBssid);
+                // Bssid is not cleared here, so SSIDs that are already present keep their
+                // earlier entry.
+                if (!Bssid.ContainsKey(ssid))
+                    Bssid.Add(ssid, sBssid);
 
             }
 
