@@ -61,9 +61,8 @@ namespace Bralalia.Ajustes.Invitation
 
             catch
             {
-                // Retries by calling itself. An error that repeats every time never ends this
-                // recursion.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // Returns whatever view was inflated before the error, if any.
+                return view;
             }
         }
 
