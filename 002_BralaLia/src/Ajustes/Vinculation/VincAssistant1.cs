@@ -64,9 +64,7 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch 
             {
-                // On any exception this calls itself with the same arguments; if the failure
-                // repeats, the recursion never ends.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 
@@ -189,8 +187,9 @@ namespace Bralalia.Ajustes.Vinculation
                 if (mAdapter != null)
                 {
                     MyExpandableListview.SetAdapter(mAdapter);
-                    // This subscription runs on every resume without removing the previous one, so
-                    // after n resumes a single child click fires DelegateHandler n times.
+                    // This subscription runs on every resume, so the previous one is removed first
+                    // and a single child click fires DelegateHandler once.
+                    MyExpandableListview.ChildClick -= DelegateHandler;
                     MyExpandableListview.ChildClick += DelegateHandler;
                 }
             }
