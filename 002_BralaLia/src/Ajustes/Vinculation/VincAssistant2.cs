@@ -113,9 +113,10 @@ namespace Bralalia.Ajustes.Vinculation
 
                 return rootview;
             }
-            catch
+            catch (Exception ex)
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                Console.WriteLine(ex.ToString());
+                return rootview;
             }
         }
 
