@@ -110,9 +110,8 @@ namespace Bralalia.Ajustes.Vinculation
                 return rootview;
             }
             catch {
-                // If creating the view fails, the method calls itself again with the same
-                // arguments. When the failure repeats each time, this recursion does not stop.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // If creating the view fails, whatever view was inflated so far is returned.
+                return rootview;
             }
         }
 
