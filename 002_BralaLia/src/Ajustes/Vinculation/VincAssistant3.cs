@@ -61,7 +61,7 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch 
             {
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 
