@@ -111,7 +111,7 @@ namespace Bralalia.Ajustes.Vinculation
             catch
             {
                 Toast.MakeText(Activity, Resource.String.vinc_titulo, ToastLength.Short).Show();
-                return OnCreateView(inflater, container, savedInstanceState);
+                return rootView;
             }
         }
 
