@@ -87,7 +87,7 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch
             {
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return rootview;
             }
         }
 
