@@ -143,7 +143,7 @@ namespace Bralalia.Ajustes.Vinculation
             catch
             {
                 Toast.MakeText(Activity, GetString(Resource.String.ajustes_CampoVinculacion), ToastLength.Long).Show();
-                return OnCreateView(inflater, container, savedInstanceState);
+                return rootView;
             }
         }
 
@@ -383,13 +383,15 @@ namespace Bralalia.Ajustes.Vinculation
                 });
 
                 CDialog.Create().Show();
-                // The flag is cleared only on the success path. The catch keeps it set, so
-                // OnResume keeps skipping the connection checks after a failure here.
+                // The catch clears the flag too, so OnResume runs the connection checks again
+                // after a failure here.
                 InVincProgress = false;
             }
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                Dm.SetDialogProgressBar(false, DialogProgressBar);
+                InVincProgress = false;
                 Toast.MakeText(Activity, clsErrorCode.getErrorMessage(751), ToastLength.Long).Show();
             }
         }
@@ -461,6 +463,7 @@ namespace Bralalia.Ajustes.Vinculation
             {
                 System.Console.WriteLine(ex.ToString());
                 Dm.SetDialogProgressBar(false, DialogProgressBar);
+                InVincProgress = false;
                 Toast.MakeText(Activity, clsErrorCode.getErrorMessage(751), ToastLength.Long).Show();
             }
         }
@@ -607,6 +610,9 @@ namespace Bralalia.Ajustes.Vinculation
             catch (System.Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                Dm.SetDialogProgressBar(false, DialogProgressBar);
+                InVincProgress = false;
+                Toast.MakeText(Activity, clsErrorCode.getErrorMessage(751), ToastLength.Long).Show();
             }
         }
         #endregion
