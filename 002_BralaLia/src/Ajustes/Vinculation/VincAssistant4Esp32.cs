@@ -98,9 +98,9 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch (Exception e)
             {
-                // On failure the method calls itself with the same inputs, so an error that
-                // repeats every time recurses without end.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On failure the error is logged and whatever view was inflated is returned.
+                System.Console.WriteLine(e.ToString());
+                return rootview;
             }
         }
         /// <summary>
