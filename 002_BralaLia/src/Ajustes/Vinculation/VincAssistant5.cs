@@ -82,8 +82,9 @@ namespace Bralalia.Ajustes.Vinculation
 
                 ToggleBadgeHelpItem(HelpActive);
                 return rootview;
-            } catch {
-                return OnCreateView(inflater, container, savedInstanceState);
+            } catch (Exception e) {
+                Console.WriteLine(e.ToString());
+                return rootview;
             }
         }
 
