@@ -99,8 +99,8 @@ namespace Bralalia.Ajustes.Vinculation
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
-                // On failure the inflation is tried again by calling this method once more.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On failure the view inflated so far, if any, is returned.
+                return rootview;
             }
         }
 
@@ -594,9 +594,9 @@ namespace Bralalia.Ajustes.Vinculation
             do
             {
                 MyNewPing = await Bralalia.Comunicaciones.ComunicacionesClase.TestPingAsync(clsEnvironment.Ip_Internet);
-                // This blocks the calling thread for 3 seconds on each pass, unlike the Task.Delay
-                // loops elsewhere in this class.
-                System.Threading.Thread.Sleep(3000);
+                // This waits 3 seconds on each pass without blocking the calling thread, like the
+                // Task.Delay loops elsewhere in this class.
+                await Task.Delay(3000);
                 i++;
             } while (i != ConTypeTimeOut && (MyNewPing == false));
 
@@ -646,7 +646,8 @@ namespace Bralalia.Ajustes.Vinculation
                 } while (i != ConTypeTimeOut && (MyNewProfile.Contains(ConnectionProfile.WiFi) == false));
 
                 // On timeout the UI returns the user to the connect step. Reaching Wi-Fi inside
-                // the loop only closes the dialog without calling FinishVinculation.
+                // the loop closes the dialog and goes on to FinishVinculation, unless a check
+                // started by OnResume meanwhile already did.
                 if (i == ConTypeTimeOut)
                 {
                     TVInfo.Text = GetString(Resource.String.VincDevConnectError3);
@@ -656,6 +657,11 @@ namespace Bralalia.Ajustes.Vinculation
                     SetButtonDisable(BtnVinculation);
                 }
                 Dm.SetDialogProgressBar(false, DialogProgressBar);
+                if (i < ConTypeTimeOut && InInternetChecking)
+                {
+                    InInternetChecking = false;
+                    await FinishVinculation();
+                }
             }
         }
         async Task ConnectToWifi(string ssid, string psk, bool previouslyConnected = true)
