@@ -81,9 +81,10 @@ namespace Bralalia.Ajustes.Vinculation
             ToggleBadgeHelpItem(HelpActive);
             return rootview;
             }
-        catch
+        catch (Exception e)
         {
-            return OnCreateView(inflater, container, savedInstanceState);
+            Console.WriteLine(e.ToString());
+            return rootview;
         }
     }
 
