@@ -67,7 +67,7 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch (System.Exception)
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
         #region Events
