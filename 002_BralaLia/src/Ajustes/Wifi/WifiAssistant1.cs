@@ -77,7 +77,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                return rootview;
             }
         }
 
