@@ -84,11 +84,11 @@ namespace Bralalia.Ajustes.Wifi
 
                 return rootview;
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                // On any exception the whole inflation is retried by calling itself, with no
-                // limit, so a failure that repeats keeps recursing.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any exception the error is logged and the view inflated so far is returned.
+                Console.WriteLine(e.ToString());
+                return rootview;
             }
         }
 
