@@ -88,9 +88,10 @@ namespace Bralalia.Ajustes.Wifi
 
                 return rootview;
             }
-            catch
+            catch (Exception ex)
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                Console.WriteLine(ex.ToString());
+                return rootview;
             }
         }
 
