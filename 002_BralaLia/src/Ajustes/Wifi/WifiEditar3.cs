@@ -374,8 +374,8 @@ namespace Bralalia.Ajustes.Wifi
             Boolean Okey = false;
 
             // setPsk rejects only null or empty text. Length and match with the repeated entry are
-            // enforced by the Finish button, which is enabled only after a successful check.
-            if (clsEditWifi.setPsk(Psk.Text.ToString()))
+            // checked again here, since the text may change after a successful check.
+            if (Psk.Text.Length >= 7 && Psk.Text.Equals(PskRep.Text) && clsEditWifi.setPsk(Psk.Text.ToString()))
             {
         
 
@@ -1027,7 +1027,7 @@ namespace Bralalia.Ajustes.Wifi
                 //Crea la Configuracion para el AP
                 WifiConfiguration configuration = new WifiConfiguration();
                 configuration.Priority = existingPriority;
-                configuration.Ssid = Ssid;               //Nombre del Wifi
+                configuration.Ssid = string.Format("\"{0}\"", Ssid);               //Nombre del Wifi
                 configuration.Bssid = Bssid;               //MAC del Wifi
                 configuration.StatusField = WifiStatus.Enabled;
                 configuration.AllowedKeyManagement.Set((int)KeyManagementType.WpaPsk);   //Protocolos del Wifi
@@ -1090,10 +1090,10 @@ namespace Bralalia.Ajustes.Wifi
 
                 if (wifiState == Android.Net.NetworkInfo.State.Connected)
                 {
-                    // The reported SSID is compared with its double quotes stripped, while
-                    // configuration.Ssid is stored as given, so this only returns true when Ssid
-                    // was set without surrounding quotes.
-                    if (Manager.ConnectionInfo.SSID.Replace("\"", "") == configuration.Ssid)
+                    // The reported SSID is compared with its double quotes stripped against Ssid
+                    // as given, so this only returns true when Ssid was set without surrounding
+                    // quotes.
+                    if (Manager.ConnectionInfo.SSID.Replace("\"", "") == Ssid)
                     {
                         return true;
                     }
