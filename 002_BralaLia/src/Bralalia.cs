@@ -181,7 +181,7 @@ namespace Bralalia {
 			}
 
 			/// <summary>
-			/// Adds up the UTF-16 values of every character. An empty string gives 0, and any
+			/// Combines the UTF-16 values of every character in order. An empty string gives 0, and any
 			/// exception (for example a null argument) also gives 0, which is the same code
 			/// setSound uses.
 			/// </summary>
@@ -193,7 +193,7 @@ namespace Bralalia {
 					var letters = Window.ToCharArray();
 					foreach (var chart in letters)
 					{
-						suma = suma + System.Convert.ToInt32(chart);
+						suma = unchecked(suma * 31 + System.Convert.ToInt32(chart));
 					}
 					return suma;
 				}
@@ -253,10 +253,10 @@ namespace Bralalia {
 			{
 				try
 				{
-					// The code is the sum of the character values of the window id followed by the
+					// The code is built from the character values of the window id followed by the
 					// alarm type, so one window and one type always reuse the same id and a repeat
 					// alert replaces the earlier notification instead of stacking. For example, id
-					// "12" with type 3 gives "123", which is 49 + 50 + 51 = 150.
+					// "12" with type 3 gives the code for "123".
 					var NotificationCode = notificationCode(Window.Id_Window + Alert.Type_Alarm.ToString());
 					manager = NotificationManagerCompat.From(Ctx);
 					var resultarIntent = new Intent(Ctx, typeof(DrawerActivityPrincipal));
@@ -317,9 +317,8 @@ namespace Bralalia {
 				}
 				catch
 				{
-					// Any exception makes the method try again with the same data, and the call
-					// returns only after a notification is posted.
-					return alarmDo();
+					// Any exception ends this attempt, and the call returns false.
+					return false;
 				}
 
 			}
@@ -330,6 +329,7 @@ namespace Bralalia {
 				{
 					manager = NotificationManagerCompat.From(Ctx);
 					var notification = new NotificationCompat.Builder(Ctx)
+						.SetSmallIcon(Resource.Drawable.BtOff)
 						.SetWhen(Java.Lang.JavaSystem.CurrentTimeMillis())
 						.SetAutoCancel(true)
 						.SetPriority(Convert.ToInt32(NotificationPriority.Max))
@@ -820,7 +820,7 @@ namespace Bralalia {
 						base.OnCreate(bundle);
 					}
 					catch
-					{ OnCreate(bundle); }
+					{ base.OnCreate(bundle); loadPrincipal(0); }
 				}
 
 				protected override void OnDestroy()
