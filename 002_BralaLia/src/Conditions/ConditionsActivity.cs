@@ -50,9 +50,8 @@ namespace Bralalia.Conditions
         }
 
         /// <summary>
-        /// The acceptance date is saved before leaving the screen. On any exception the method
-        /// calls itself again, so a failure that keeps repeating recurses until the stack
-        /// overflows.
+        /// The acceptance date is saved before leaving the screen. On any exception the screen
+        /// stays open so the user can tap the button again.
         /// </summary>
         private void BtnAcept_Click(object sender, EventArgs e)
         {
@@ -79,12 +78,12 @@ namespace Bralalia.Conditions
                 //Se finaliza la actividad actual
                 Finish();
             }
-            catch { BtnAcept_Click(sender, e); }
+            catch { }
         }
 
         /// <summary>
         /// FinishAffinity closes this activity and the ones under it in the task. A failure retries
-        /// by recursion, as with the accept button.
+        /// by recursion.
         /// </summary>
         private void BtnNoAcept_Click(object sender, EventArgs e)
         {
