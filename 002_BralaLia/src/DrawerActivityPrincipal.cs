@@ -429,7 +429,8 @@ namespace Bralalia
             try
             {
                 base.OnDestroy();
-                Dispose();
+                if (!IsChangingConfigurations)
+                    Dispose();
             }
             catch
             {

@@ -103,6 +103,7 @@ namespace Android.App
         public string Title { get; set; }
         public ScreenOrientation RequestedOrientation { get; set; }
         public bool IsFinishing { get; internal set; }
+        public bool IsChangingConfigurations { get; internal set; }
         public ActionBar ActionBar => _actionBar ??= new ActionBar();
         public Window Window => _window ??= new Window();
         public LayoutInflater LayoutInflater => new LayoutInflater(this);
