@@ -13,6 +13,7 @@ using Core.Environment;
 using Firebase.Messaging;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace Bralalia.Firebase
 {
@@ -67,7 +68,7 @@ namespace Bralalia.Firebase
                 data = message.Data;
                 if (data.Count > 0)
                 {
-                    data.TryGetValue("title", out title);
+                    if (!data.TryGetValue("title", out title)) { title = ""; }
                     data.TryGetValue("body", out body);
                 }
                 else
@@ -81,6 +82,8 @@ namespace Bralalia.Firebase
                 body = message.GetNotification().Body;
                 title = message.GetNotification().Title;
             }
+            // A notification without a title is handled as one with an empty title.
+            title ??= "";
 
             Console.WriteLine("El Título de la notificación es: {0}", title);
             Console.WriteLine("El Cuerpo de la notificación es: {0}", body);
@@ -93,11 +96,10 @@ namespace Bralalia.Firebase
                 lock (LockSensor)
                 {
                     // Expected body: device id, then readings as "index,value", separated by ';',
-                    // for example "D1;0,21.5;1,40". That example gives result = ["D1","0,21.5"]
-                    // and loses the last reading, because result holds one fewer entry than
-                    // new_data.
+                    // for example "D1;0,21.5;1,40". That example gives
+                    // result = ["D1","0,21.5","1,40"].
                     string[] new_data = body.Split(";");
-                    string[] result = new string[new_data.Length - 1];
+                    string[] result = new string[new_data.Length];
                     int j = 0;
                     // Empty pieces leave a null slot but still advance j, so later positions stay
                     // aligned with new_data.
@@ -110,9 +112,9 @@ namespace Bralalia.Firebase
                         try
                         {
                             string[] result_data = result[i].Split(",");
-                            // Parsing uses the device's current culture, so on a device that uses
-                            // a comma as decimal separator "21.5" may be read differently or fail.
-                            LinkerSensorUpdate.update_Data(result[0], Int32.Parse(result_data[0]), double.Parse(result_data[1]), DateTime.Now.ToString());
+                            // The value is parsed with the invariant culture, so "21.5" is read
+                            // the same on every device.
+                            LinkerSensorUpdate.update_Data(result[0], Int32.Parse(result_data[0]), double.Parse(result_data[1], CultureInfo.InvariantCulture), DateTime.Now.ToString());
                         }
                         catch { }
                     }
