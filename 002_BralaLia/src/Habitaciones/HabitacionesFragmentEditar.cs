@@ -82,7 +82,7 @@ namespace Bralalia.Habitaciones
             }
             catch
             {
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return null;
             }
         }
 
@@ -248,7 +248,7 @@ namespace Bralalia.Habitaciones
         {
 
             // The argument is required. A missing "habitacion" string throws, and OnCreateView
-            // then retries.
+            // then returns no view.
             habitacion = JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
 
             // These ids are the items this screen owns in the shared bottom bar. The check and
