@@ -78,9 +78,8 @@ namespace Bralalia.Habitaciones
             }
             catch
             {
-                // Retries by calling itself. If inflating or init keeps throwing, this recurses
-                // with no limit.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // Returns whatever view was inflated, or null if inflating failed.
+                return rootView;
             }
         }
 
