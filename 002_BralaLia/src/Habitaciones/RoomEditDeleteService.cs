@@ -60,7 +60,7 @@ namespace Bralalia.Habitaciones
         protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
         {
             // Runs on a worker thread. Toasts are posted through RunOnUiThread, but the adapter
-            // refresh and the back-stack pop that follow are called from this thread.
+            // refresh is posted there too; the back-stack pop that follows is called from this thread.
             Delete_Do(_context);
 
             // Una vez realizada la realizacion de la eliminacion de la habitacion, compruebo si hay pila para volver atras
@@ -127,7 +127,7 @@ namespace Bralalia.Habitaciones
                     // Reloads the rooms from the app's local database, not from the server
                     // response.
                     List<HabitacionTable> habitacionesList = HabitacionDatabase.GetDatabase().GetAllByVivienda(Fragment.Id_Home, Core.Environment.clsEnvironment.Id).ToList(); //Consultamos los datos nuevos en la BD de la app
-                    Fragment.adapter.UpdateList(habitacionesList); //Refrescamos la vista para mostrar en el Data Grid de la vista los datos nuevos de la habitacion
+                    _context.RunOnUiThread(() => Fragment.adapter.UpdateList(habitacionesList)); //Refrescamos la vista para mostrar en el Data Grid de la vista los datos nuevos de la habitacion
                     return true; //Retornamos que esta todo correcto
                 }
                 else
