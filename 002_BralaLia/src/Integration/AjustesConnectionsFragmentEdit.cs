@@ -32,7 +32,7 @@ namespace Bralalia.Integration
 
         /// <summary>
         /// Empty constructor for the system to rebuild the fragment; a fragment built this way has
-        /// a null Connection, so OnCreateView throws.
+        /// a null Connection, so OnCreateView shows no connection data.
         /// </summary>
         public AjustesConnectionsFragmentEdit() { }
 
@@ -50,7 +50,7 @@ namespace Bralalia.Integration
 
             init(view);
 
-            Activity.Title = Connection.Connection_Name;
+            Activity.Title = Connection?.Connection_Name;
 
             // Inflates the menu on every view creation, with no check for items already there;
             // group z is removed again in OnDestroy.
