@@ -13,6 +13,7 @@ using Bralalia.Principal.Utils;
 using CyviZa.OAuth2.Get_Connections;
 using Core.Errors;
 using System;
+using System.Threading.Tasks;
 using Bralalia.Linkers.Devices;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
@@ -91,7 +92,7 @@ namespace Bralalia.Integration
             catch (Exception ex) { Console.WriteLine(ex.ToString()); }
         }
 
-        public void Init(View view)
+        public async void Init(View view)
         {
             try
             {
@@ -101,9 +102,12 @@ namespace Bralalia.Integration
                 //Si hay conexión
                 if (ComunicacionesClase.isConexion() == true)
                 {
-                    // The fetch runs on the calling thread, which is the UI thread during view
-                    // creation.
-                    if (LinkerGetConnection.get_do())
+                    // The fetch runs on a worker thread; the results are applied back on the
+                    // UI thread.
+                    bool fetched = await Task.Run(() => LinkerGetConnection.get_do());
+                    // The screen may have been left during the fetch.
+                    if (Activity == null) return;
+                    if (fetched)
                     {
                         ConnectionData = LinkerGetConnection.Data.Connection_Data;
 
