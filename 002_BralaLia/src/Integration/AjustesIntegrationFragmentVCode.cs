@@ -49,14 +49,20 @@ namespace Bralalia.Integration
 
         public override void OnDestroy()
         {
+            base.OnDestroy();
+
             try
             {
-                base.OnDestroy();
-
                 MainActivity.BottomToolbar.Menu.RemoveGroup(Resource.Id.m);
-                Dispose();
             }
-            catch { }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.ToString());
+            }
+
+            RelativeLayoutMain = null;
+            TxtValidationCode = null;
+            view = null;
         }
 
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
