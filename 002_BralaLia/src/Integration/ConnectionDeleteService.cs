@@ -55,13 +55,16 @@ namespace Bralalia.Integration
         {
             Delete_Do(_context);
 
-            AndroidX.Fragment.App.FragmentManager mgr = Fragment.FragmentManager;
-            AndroidX.Fragment.App.FragmentTransaction trans = mgr.BeginTransaction();
-            if (mgr.BackStackEntryCount > 0)
+            _context.RunOnUiThread(() =>
             {
-                mgr.PopBackStack();
-                trans.Commit();
-            }
+                AndroidX.Fragment.App.FragmentManager mgr = Fragment.FragmentManager;
+                AndroidX.Fragment.App.FragmentTransaction trans = mgr.BeginTransaction();
+                if (mgr.BackStackEntryCount > 0)
+                {
+                    mgr.PopBackStack();
+                    trans.Commit();
+                }
+            });
 
             return true;
         }
