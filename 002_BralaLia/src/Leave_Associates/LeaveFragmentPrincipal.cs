@@ -25,8 +25,7 @@ namespace Bralalia.Leave_Associates
         View rootView;
 
         /// <summary>
-        /// The catch calls this method again with the same arguments. If inflating keeps failing,
-        /// the recursion has no limit.
+        /// If inflating fails, the catch falls back to the base implementation.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container,
                                           Bundle savedInstanceState)
@@ -43,7 +42,7 @@ namespace Bralalia.Leave_Associates
             }
             catch
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
 
         }
