@@ -242,10 +242,10 @@ namespace Bralalia.Linkers.Home
             {
                 lock (Lock)
                 {
-                    getDataCo2(ref ListCo2); //Obtenemos el valor de CO2
-                    getDataVoc(ref ListVoc); //Obtenemos el valor de VOCs
+                    bool co2Ok = getDataCo2(ref ListCo2); //Obtenemos el valor de CO2
+                    bool vocOk = getDataVoc(ref ListVoc); //Obtenemos el valor de VOCs
 
-                    return true;
+                    return co2Ok || vocOk;
                 }
             }
             catch
