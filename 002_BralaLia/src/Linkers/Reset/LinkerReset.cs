@@ -34,8 +34,10 @@ namespace Bralalia.Linkers.Reset
         public static void runAction()
         {
             WindowsDo = 0;
+            Exito = 0;
             foreach (SchemaTable item in SchemaDatabase.GetDatabase().GetAllByHome(clsEnvironment.Home))
             {
+                WindowsDo++;
                 // Looking up the window first makes a schema entry with no matching window throw
                 // here, before any request is sent.
                 runReset(VentanaDatabase.GetDatabase().Get(item.Id_Window).Id_Window);
@@ -48,7 +50,7 @@ namespace Bralalia.Linkers.Reset
             {
                 runAction();
 
-                return true;
+                return Exito == WindowsDo;
             }
             catch
             {
@@ -69,6 +71,7 @@ namespace Bralalia.Linkers.Reset
                 // Local records are only deleted after the device acknowledges the reset.
                 if (Data != null && Data.Ack)
                 {
+                    Exito++;
                     VentanaTable windowTable = VentanaDatabase.GetDatabase().Get(Id_Window);
                     // Schema, service and Wi-Fi records are removed only if deleting the window
                     // row succeeded.
