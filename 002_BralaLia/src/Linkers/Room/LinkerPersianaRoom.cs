@@ -213,8 +213,8 @@ namespace Bralalia.Linkers.Room
                 {
                     if (_Subir.run())
                     {
-                        // Exito++ runs outside the lock while several tasks can run it at once.
-                        Exito++;
+                        // Several tasks can run this at once, so the increment is atomic.
+                        Interlocked.Increment(ref Exito);
                         WindowConnectionTable myConnUpd = WindowConnectionDatabase.GetDatabase().Get(window.Id_Window);
                         if (!myConnUpd.Local)
                         {
@@ -242,7 +242,7 @@ namespace Bralalia.Linkers.Room
             }
             else
             {
-                Exito++;
+                Interlocked.Increment(ref Exito);
                 lock (Locked)
                 {
                     MyMutex--;
@@ -286,7 +286,7 @@ namespace Bralalia.Linkers.Room
                 {
                     if (_Bajar.run())
                     {
-                        Exito++;
+                        Interlocked.Increment(ref Exito);
                         WindowConnectionTable myConnUpd = WindowConnectionDatabase.GetDatabase().Get(window.Id_Window);
                         if (!myConnUpd.Local)
                         {
@@ -312,7 +312,7 @@ namespace Bralalia.Linkers.Room
             }
             else
             {
-                Exito++;
+                Interlocked.Increment(ref Exito);
                 lock (Locked)
                 {
                     MyMutex--;
@@ -355,7 +355,7 @@ namespace Bralalia.Linkers.Room
                 {
                     if (_Stop.run())
                     {
-                        Exito++;
+                        Interlocked.Increment(ref Exito);
                         WindowConnectionTable myConnUpd = WindowConnectionDatabase.GetDatabase().Get(window.Id_Window);
                         if (!myConnUpd.Local)
                         {
@@ -381,7 +381,7 @@ namespace Bralalia.Linkers.Room
             }
             else
             {
-                Exito++;
+                Interlocked.Increment(ref Exito);
                 lock (Locked)
                 {
                     MyMutex--;
