@@ -123,7 +123,8 @@ namespace Android.Views
         public void BuildDrawingCache() { }
         public void ClearAnimation() { }
         public void ClearFocus() { }
-        public void StartAnimation(Animation animation) { }
+        // Nothing is drawn, so an animation ends as soon as it starts.
+        public void StartAnimation(Animation animation) => Looper.Post(animation.End);
         public void SetBackgroundColor(Color color) { }
         public void SetBackgroundResource(int resid) { }
 
@@ -377,6 +378,8 @@ namespace Android.Views.Animations
         public long Duration { get; set; }
         public RepeatMode RepeatMode { get; set; }
         public void Reset() { }
+        public event EventHandler AnimationEnd;
+        internal void End() => AnimationEnd?.Invoke(this, EventArgs.Empty);
     }
 
     public class AnimationUtils : Java.Lang.Object

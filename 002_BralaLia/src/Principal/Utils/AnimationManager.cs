@@ -77,9 +77,9 @@ namespace Bralalia.Principal.Utils
 
         public void InitAnimationFadeOutContainer(LinearLayout linear)
         {
-            // Uses the fade_in resource despite the method name, so it behaves the same as
-            // InitAnimationFadeInContainer for a LinearLayout.
-            Animation animation = AnimationUtils.LoadAnimation(ActivityContext, Resource.Animation.fade_in);
+            // Uses the fade_out resource with the same duration as InitAnimationFadeInContainer
+            // for a LinearLayout.
+            Animation animation = AnimationUtils.LoadAnimation(ActivityContext, Resource.Animation.fade_out);
             animation.Reset();
             animation.Duration = 4000;
             linear.ClearAnimation();
@@ -108,15 +108,17 @@ namespace Bralalia.Principal.Utils
         {
             //OUT FIRST
             Animation animation = AnimationUtils.LoadAnimation(ActivityContext, Resource.Animation.fade_out);
-            // The fade-out is cancelled immediately by the ClearAnimation below, so only the
-            // fade-in is visible.
+            // The fade-in starts once the fade-out has ended.
             animation.Reset();
-            tv.ClearAnimation();
-            tv.StartAnimation(animation);
-            //IN SECOND
-            animation = AnimationUtils.LoadAnimation(ActivityContext, Resource.Animation.fade_in);
-            animation.Reset();
-            animation.RepeatMode = RepeatMode.Infinite;
+            animation.AnimationEnd += (sender, e) =>
+            {
+                //IN SECOND
+                Animation animationIn = AnimationUtils.LoadAnimation(ActivityContext, Resource.Animation.fade_in);
+                animationIn.Reset();
+                animationIn.RepeatMode = RepeatMode.Infinite;
+                tv.ClearAnimation();
+                tv.StartAnimation(animationIn);
+            };
             tv.ClearAnimation();
             tv.StartAnimation(animation);
         }
