@@ -507,8 +507,6 @@ namespace Bralalia.Services.Home.Co2
         {
             try
             {
-                this.Dispose(true);
-
                 try
                 {
                     this.view.Dispose();
@@ -534,7 +532,6 @@ namespace Bralalia.Services.Home.Co2
                 catch { }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch { }
         }
