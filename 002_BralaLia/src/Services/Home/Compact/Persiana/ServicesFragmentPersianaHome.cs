@@ -104,8 +104,8 @@ namespace Bralalia.Services.Home.Compact.Persiana
             , ViewGroup container
             , Bundle savedInstanceState)
         {
-            // The catch calls OnCreateView again, so a failure that keeps recurring, such as a
-            // null GetActive result, never returns.
+            // On failure, such as a null GetActive result, the base implementation's view is
+            // returned.
             try
             {
                 Inflater = inflater;
@@ -132,7 +132,7 @@ namespace Bralalia.Services.Home.Compact.Persiana
                 
                 return view;
             }
-            catch { return this.OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
 
         /// <summary>
