@@ -118,8 +118,8 @@ namespace Bralalia.Services.Home.Essential.Persiana
             }
             catch
             {
-                // On failure the whole method is called again, with no retry limit.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On failure no view is returned for this fragment.
+                return null;
             }
         }
         /// <summary>
