@@ -59,7 +59,7 @@ namespace Bralalia.Services.Home.Light
             }
             catch
             {
-                return OnCreateView(inflater, container, savedInstanceState);
+                return view;
             }
         }
 
