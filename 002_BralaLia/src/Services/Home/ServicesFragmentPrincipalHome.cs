@@ -27,8 +27,8 @@ namespace Bralalia.Services.Home
 
 
         /// <summary>
-        /// The catch calls OnCreateView again, so a failure that keeps recurring, such as a missing
-        /// "home" argument, never returns.
+        /// On failure, such as a missing "home" argument, the catch falls back to the base
+        /// implementation's view.
         /// </summary>
         public override View OnCreateView(LayoutInflater inflater
             , ViewGroup container
@@ -51,7 +51,7 @@ namespace Bralalia.Services.Home
 
                 return view;
             }
-            catch { return this.OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
 
         public override void OnDestroy()
