@@ -70,8 +70,7 @@ namespace Bralalia.Services.Home
             , ViewGroup container
             , Bundle savedInstanceState)
         {
-            // The catch calls OnCreateView again with the same arguments, so an inflate or init
-            // failure that keeps recurring never returns.
+            // If inflate or init fails, the catch returns null and the fragment shows no view.
             try
             {
 
@@ -87,7 +86,7 @@ namespace Bralalia.Services.Home
                 return view;
 
             }
-            catch { return this.OnCreateView(inflater, container, savedInstanceState); }
+            catch { return null; }
         }
 
         public override void OnDestroy()
