@@ -68,9 +68,8 @@ namespace Bralalia.Services.Home.Temperatura
             }
             catch
             {
-                // On any failure the inflate is retried by calling this method again, with no
-                // retry limit.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any failure no view is returned.
+                return null;
             }
         }
 
