@@ -72,9 +72,8 @@ namespace Bralalia.Services.Room.Apertura
             }
             catch
             {
-                // Self-call on failure; a failure that keeps happening recurses until the stack
-                // runs out.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // On failure the fragment is left without a view.
+                return null;
             }
         }
 
@@ -134,6 +133,8 @@ namespace Bralalia.Services.Room.Apertura
                 {
                     while (Semaphore)
                     {
+                        try
+                        {
                         if (this.UserVisibleHint)
                         {
                             if (!habitacion.SensorPush)
@@ -206,6 +207,10 @@ namespace Bralalia.Services.Room.Apertura
                                 }
                             }
                         }
+                        }
+                        catch
+                        {
+                        }
 
                         Thread.Sleep(sleep);
                     }
@@ -248,7 +253,7 @@ namespace Bralalia.Services.Room.Apertura
         /// <summary>
         /// Compares by position against the copy taken in init and updates only the first
         /// difference it finds, so changes to several windows are reported over several polls.
-        /// Windows beyond the copy's length throw, and the catch reports no change.
+        /// A window beyond the copy's length is appended to the copy and reported as a change.
         /// </summary>
         bool isChanged(List<TestChildRoom> Windows)
         {
@@ -257,6 +262,12 @@ namespace Bralalia.Services.Room.Apertura
                 int index = 0;
                 foreach (TestChildRoom window in Windows)
                 {
+                    if (index >= bckList_Windows.Count)
+                    {
+                        bckList_Windows.Add(window);
+                        return true;
+                    }
+
                     if (bckList_Windows[index].Estado != window.Estado)
                     {
                         // Writing into the copy keeps later polls from redrawing the same state;
@@ -439,8 +450,6 @@ namespace Bralalia.Services.Room.Apertura
             {
                 // Runs from OnDestroy. ui may still be null if no icon was ever chosen; the catch
                 // then skips the rest of that block, and the fields are nulled regardless.
-                base.Dispose(true);
-
                 try
                 {
                     this.expandableList.Dispose();
@@ -462,7 +471,6 @@ namespace Bralalia.Services.Room.Apertura
                 catch { }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch
             {
