@@ -57,9 +57,8 @@ namespace Bralalia.Services.Room.Co2
             }
             catch
             {
-                // Retries by calling itself with the same arguments; a failure that keeps
-                // happening recurses until the stack runs out.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // Returns no view when inflation fails.
+                return null;
             }
         }
 
@@ -441,7 +440,6 @@ namespace Bralalia.Services.Room.Co2
             {
                 // Runs from OnDestroy. lyCo2 is never assigned in this class, so its Dispose
                 // throws and the catch skips it; the fields are still nulled below.
-                base.Dispose(true);
 
                 try
                 {
@@ -467,7 +465,6 @@ namespace Bralalia.Services.Room.Co2
                 catch { }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch
             {
