@@ -110,7 +110,7 @@ namespace Bralalia.Services.Room.Compact.Essential
                 HasOptionsMenu = true;
                 // Any stored layout code other than "S3_AA", after trimming, falls back to S3_AB.
                 Code_View = ViewsDatabase.GetDatabase().GetActive();
-                if (Code_View.Trim() == "S3_AA")
+                if (Code_View != null && Code_View.Trim() == "S3_AA")
                 {
                     Code_View = "S3_AA";
                     view = Inflater.Inflate(Resource.Layout.Service_Persiana_aa, Container, false);
@@ -126,8 +126,8 @@ namespace Bralalia.Services.Room.Compact.Essential
             }
             catch
             {
-                // Retries by recursion on any exception, with no limit.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any exception the default (empty) view is returned.
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
             
         }
