@@ -111,7 +111,7 @@ namespace Bralalia.Services.Room.Compact.Persiana
                 HasOptionsMenu = true;
                 // Any stored layout code other than "S3_AA", after trimming, falls back to S3_AB.
                 Code_View = ViewsDatabase.GetDatabase().GetActive();
-                if (Code_View.Trim() == "S3_AA")
+                if (Code_View?.Trim() == "S3_AA")
                 {
                     Code_View = "S3_AA";
                     view = Inflater.Inflate(Resource.Layout.Service_Persiana_aa, Container, false);
@@ -127,8 +127,8 @@ namespace Bralalia.Services.Room.Compact.Persiana
             }
             catch
             {
-                // Retries by recursion on any exception, with no limit.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any exception no view is created.
+                return null;
             }
         }
 
