@@ -58,9 +58,8 @@ namespace Bralalia.Services.Room.Temperatura
             }
             catch
             {
-                // Self-call on failure; a failure that keeps happening recurses until the stack
-                // overflows.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // On failure the fragment is left without a view.
+                return null;
             }
         }
 
@@ -386,7 +385,6 @@ namespace Bralalia.Services.Room.Temperatura
             {
                 // Runs from OnDestroy. ControlTemperatura is never assigned here, so its Dispose
                 // throws and the second view Dispose is skipped; the nulling block still runs.
-                base.Dispose(true);
 
                 try
                 {
@@ -410,7 +408,6 @@ namespace Bralalia.Services.Room.Temperatura
                 catch { }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch
             {
