@@ -97,9 +97,8 @@ namespace Bralalia.Services.Window.Action
             }
             catch (Exception)
             {
-                // Retries by calling itself, so a failure that keeps happening recurses without
-                // bound.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On failure the fragment is left without a view.
+                return null;
             }
         }
 
