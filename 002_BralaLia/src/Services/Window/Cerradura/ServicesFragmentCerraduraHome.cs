@@ -65,8 +65,8 @@ namespace Bralalia.Services.Window.Cerradura
             }
             catch
             {
-                // Retries with identical arguments; a failure that repeats recurses without end.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // Falls back to the default view when inflating fails.
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
             
         }
