@@ -60,9 +60,8 @@ namespace Bralalia.Services.Window.Cerradura {
                 init(view);
                 return view;
             } catch {
-                // On failure this calls itself again with the same arguments, so an inflate or
-                // init error that keeps failing repeats with no limit.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // On failure the fragment shows no view instead of trying again.
+                return null;
             }
         }
 
