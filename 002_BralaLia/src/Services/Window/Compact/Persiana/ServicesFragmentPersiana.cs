@@ -158,9 +158,8 @@ namespace Bralalia.Services.Window.Compact.Persiana
             }
             catch (Exception e)
             {
-                // On failure the method calls itself with the same arguments, so a persistent
-                // inflate error recurses without limit.
-                this.OnCreateOptionsMenu(menu, inflater);
+                // On failure the default menu handling is used instead.
+                base.OnCreateOptionsMenu(menu, inflater);
             }
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -212,9 +211,8 @@ namespace Bralalia.Services.Window.Compact.Persiana
             catch (Exception e)
             {
 
-                // Retries by calling itself; a failure that repeats every time recurses without
-                // limit.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // On failure the default view creation is used instead.
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
         public override void OnResume()
