@@ -68,9 +68,8 @@ namespace Bralalia.Services.Window.Essential.Persiana
             }
             catch
             {
-                // Re-enters itself on failure with the same arguments, so an exception that keeps
-                // happening never returns.
-                OnCreateOptionsMenu(menu, inflater);
+                // Falls back to the base menu handling on failure.
+                base.OnCreateOptionsMenu(menu, inflater);
             }
         }
         public override bool OnOptionsItemSelected(IMenuItem item)
@@ -102,7 +101,7 @@ namespace Bralalia.Services.Window.Essential.Persiana
                 // Only the exact code S3_AA (ignoring surrounding spaces) picks the first layout;
                 // any other stored value is normalised to S3_AB.
                 Code_View = ViewsDatabase.GetDatabase().GetActive();
-                if (Code_View.Trim() == "S3_AA")
+                if (Code_View?.Trim() == "S3_AA")
                 {
                     Code_View = "S3_AA";
                     view = Inflater.Inflate(Resource.Layout.PersianaHomePageCyanFragment, Container, false); ;
@@ -117,9 +116,8 @@ namespace Bralalia.Services.Window.Essential.Persiana
             }
             catch
             {
-                // Retries with identical arguments; a failure that repeats recurses until the
-                // stack is exhausted.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // Falls back to the base view creation on failure.
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
 
         }
@@ -562,9 +560,6 @@ namespace Bralalia.Services.Window.Essential.Persiana
         {
             try
             {
-                // Releases the Java peer first; the later steps still run inside their own try
-                // blocks.
-                Dispose(true);
                 try
                 {
                     if (ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, clsEnvironment.Home))
@@ -622,7 +617,6 @@ namespace Bralalia.Services.Window.Essential.Persiana
 
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
 
             }
