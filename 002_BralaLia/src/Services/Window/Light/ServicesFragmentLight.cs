@@ -94,9 +94,8 @@ namespace Bralalia.Services.Window.Light
             }
             catch (Exception)
             {
-                // On failure this calls itself with the same arguments, so an error that keeps
-                // repeating recurses without limit.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On failure the fragment has no view.
+                return null;
             }
         }
 
