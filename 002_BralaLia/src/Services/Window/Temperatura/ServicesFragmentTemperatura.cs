@@ -88,9 +88,8 @@ namespace Bralalia.Services.Window.Temperatura
             }
             catch (Exception)
             {
-                // Retries by calling itself, so a failure that keeps happening recurses without
-                // bound.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // Without a layout the fragment shows no view.
+                return null;
             }
         }
 
