@@ -1,6 +1,8 @@
 using System;
 using Android.App;
 using AndroidX.Fragment.App;
+using Fragment = AndroidX.Fragment.App.Fragment;
+using FragmentManager = AndroidX.Fragment.App.FragmentManager;
 using Bralalia.Linkers.Window;
 using Modelo.Ventanas;
 
