@@ -69,8 +69,9 @@ namespace Bralalia
             catch
             {
                 // Retries once with clearAnimationResult set to false; if that attempt also fails,
-                // it recurses again with no limit.
-                iniciarAnimacion(false);
+                // the animation is skipped.
+                if (clearAnimationResult)
+                { iniciarAnimacion(false); }
             }
         }
 
