@@ -105,9 +105,8 @@ namespace Bralalia.Ventanas
             }
             catch 
             {
-                // Any exception in the body makes the method call itself again with the same
-                // arguments. It returns only once a later pass succeeds.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                // Any exception in the body returns the view as far as it was built.
+                return view;
             }
         }
 
