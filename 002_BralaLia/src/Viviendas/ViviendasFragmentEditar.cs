@@ -51,9 +51,8 @@ namespace Bralalia.Viviendas
         public DrawerActivityPrincipal MainActivity;
 
         /// <summary>
-        /// This is built when the fragment is created from the active home and user in
-        /// clsEnvironment, not from the home being edited. The reverse switch therefore always acts
-        /// on the active home.
+        /// This is built when the fragment is created from the user in clsEnvironment. init then
+        /// sets Id_Home to the home being edited, so the reverse switch acts on that home.
         /// </summary>
         public ControlTable ReverseTable = new ControlTable()
         {
@@ -95,9 +94,8 @@ namespace Bralalia.Viviendas
             }
             catch
             {
-                // On any failure this calls itself again, so a failure that happens every time
-                // repeats without end.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any failure no view is returned.
+                return null;
             }
         }
 
@@ -391,6 +389,7 @@ namespace Bralalia.Viviendas
         private void init(View view)
         {
             vivienda = JsonConvert.DeserializeObject<ViviendaTable>(Arguments.GetString("vivienda"));
+            ReverseTable.Id_Home = vivienda.Id_Home;
 
             IdMenuItemList.Add(Resource.Id.actDesvincularseCas);
             IdMenuItemList.Add(Resource.Id.actEliminarPerVoG);
@@ -414,7 +413,7 @@ namespace Bralalia.Viviendas
             // These values are set before the handlers are attached below, so loading the initial
             // state does not fire the handlers or write to the database.
             swtActiveHome.Checked = ViviendaDatabase.GetDatabase().isActive(vivienda.Id_Home);
-            swtReverseHome.Checked = ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, clsEnvironment.Home);
+            swtReverseHome.Checked = ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, vivienda.Id_Home);
 
             swtActiveHome.CheckedChange += SwtActiveHome_CheckedChange;
             swtReverseHome.CheckedChange += SwtReverseHome_CheckedChange;
