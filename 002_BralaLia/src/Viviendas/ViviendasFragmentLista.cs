@@ -69,9 +69,8 @@ namespace Bralalia.Viviendas
             catch
             {
                 Toast.MakeText(Activity, GetString(Resource.String.act01005), ToastLength.Long).Show();
-                // On any failure this calls itself again with the same arguments, so a failure
-                // that happens every time (such as a missing layout) repeats without end.
-                return OnCreateView(inflater, container, savedInstanceState);
+                // On any failure the fragment is left without a view.
+                return null;
             }
         }
 
