@@ -31,13 +31,13 @@ namespace Modelo.Alarmas
 
             try
             {
-                // New connection on every call, because instance is never assigned.
-                return instance != null ? instance : new AlarmaDatabase();
+                // One shared connection, created on first use.
+                return instance != null ? instance : (instance = new AlarmaDatabase());
             }
             catch
             {
-                // Endless retry; persistent failure overflows the stack.
-                return GetDatabase();
+                // Construction failed; the error goes to the caller and the next call tries again.
+                throw;
             }
         }
 
