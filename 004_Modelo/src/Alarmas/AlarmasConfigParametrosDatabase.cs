@@ -32,13 +32,13 @@ namespace Modelo.Alarmas
 
             try
             {
-                // Each call builds a new instance and connection.
-                return instance != null ? instance : new AlarmasConfigParametrosDatabase();
+                // Builds the shared instance and connection once and reuses it afterwards.
+                return instance != null ? instance : (instance = new AlarmasConfigParametrosDatabase());
             }
             catch
             {
-                // Recursive retry with no limit.
-                return GetDatabase();
+                // Opening failed; the error goes back to the caller.
+                throw;
             }
         }
 
