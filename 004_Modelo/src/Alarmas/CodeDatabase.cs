@@ -29,13 +29,13 @@ namespace Modelo.Alarmas
         {
             try
             {
-                // A new connection each call, because instance is never set.
-                return instance != null ? instance : new CodeDatabase();
+                // One shared connection, created on the first call.
+                return instance != null ? instance : (instance = new CodeDatabase());
             }
             catch
             {
-                // Unbounded recursion on a constructor that keeps failing.
-                return GetDatabase();
+                // Opening failed; pass the error on to the caller.
+                throw;
             }
         }
 
