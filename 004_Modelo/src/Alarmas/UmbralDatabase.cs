@@ -31,13 +31,13 @@ namespace Modelo.Alarmas
 
             try
             {
-                // Each call makes a fresh connection.
-                return instance != null ? instance : new UmbralDatabase();
+                // The first call creates the shared connection; later calls reuse it.
+                return instance != null ? instance : (instance = new UmbralDatabase());
             }
             catch
             {
-                // Recursive retry with no limit.
-                return GetDatabase();
+                // A constructor failure is passed on to the caller.
+                throw;
             }
         }
 
