@@ -26,7 +26,7 @@ namespace Modelo.Associates
                     instance = new AssociateDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<AssociateTable> GetAll()
@@ -58,13 +58,13 @@ namespace Modelo.Associates
 
         public bool Actualizar(AssociateTable Associate)
         {
-            try { return connection.Update(Associate) > 0; }
+            try { return connection.Execute("UPDATE \"AssociateTable\" SET \"User\" = ? WHERE \"Id_User\" = ? AND \"Id_Home\" = ?", Associate.User, Associate.Id_User, Associate.Id_Home) > 0; }
             catch { return false; }
         }
 
         public bool Eliminar(AssociateTable Associate)
         {
-            try { return connection.Delete(Associate) > 0; }
+            try { return connection.Execute("DELETE FROM \"AssociateTable\" WHERE \"Id_User\" = ? AND \"Id_Home\" = ?", Associate.Id_User, Associate.Id_Home) > 0; }
             catch { return false; }
         }
 
