@@ -39,13 +39,13 @@ namespace Modelo.Connection
 
             try
             {
-                // instance is never set, so each call opens a new connection.
-                return instance != null ? instance : new ConnectionDatabase();
+                // instance is created once and reused on later calls.
+                return instance != null ? instance : (instance = new ConnectionDatabase());
             }
             catch
             {
-                // Retries recursively with no limit if the constructor keeps throwing.
-                return GetDatabase();
+                // A constructor failure is passed on to the caller.
+                throw;
             }
         }
 
