@@ -32,13 +32,13 @@ namespace Modelo.Control_Configuration
             //creacion de la base de datos
             try
             {
-                // A new connection each call, because instance is never set.
-                return instance != null ? instance : new ControlDatabase();
+                // One shared connection, created on first use.
+                return instance != null ? instance : (instance = new ControlDatabase());
             }
             catch
             {
-                // Endless retry on failure, ending in stack overflow.
-                return GetDatabase();
+                // Pass the failure on to the caller.
+                throw;
             }
         }
 
