@@ -22,10 +22,10 @@ namespace Modelo.DeviceWifi
 
         public static DeviceWifiDatabase GetDatabase()
         {
-            // Failed construction is retried by recursion with no limit, and the singleton check
+            // Failed construction is passed on to the caller, and the singleton check
             // is not thread-safe.
             try { if (instance == null) return instance = new DeviceWifiDatabase(); else return instance; }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
         private static object Lock = new object();
 
