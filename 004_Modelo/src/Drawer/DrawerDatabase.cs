@@ -32,13 +32,13 @@ namespace Modelo.Drawer
             //creacion de la base de datos
             try
             {
-                // instance is never set, so each call opens another connection.
-                return instance != null ? instance : new DrawerDatabase();
+                // One shared connection, created on first use.
+                return instance != null ? instance : (instance = new DrawerDatabase());
             }
             catch
             {
-                // Endless retry if construction throws.
-                return GetDatabase();
+                // Construction failures propagate to the caller.
+                throw;
             }
         }
 
