@@ -21,10 +21,10 @@ namespace Modelo.Globals
 
         public static EnvironmentDatabase GetDatabase()
         {
-            // Failed construction is retried by recursion with no limit, and the singleton check
+            // Failed construction is passed on to the caller, and the singleton check
             // is not thread-safe.
             try { if (instance == null) return instance = new EnvironmentDatabase(); else return instance; }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
         private static object Lock = new object();
 
