@@ -100,7 +100,6 @@ namespace Bralalia.Habitaciones
             txtDescripcion = view.FindViewById<EditText>(Resource.Id.txtDescripcion);
 
             // The value is loaded when the view is created, but this code never reads it.
-            // GetAutonumerico throws while there is no room yet (a user's first room).
             if (HabitacionDatabase.GetDatabase().GetAll().Count() > 0)
                 codigo_autonumerico = HabitacionDatabase.GetDatabase().GetAutonumerico();
         }

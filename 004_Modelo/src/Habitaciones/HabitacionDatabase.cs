@@ -27,7 +27,7 @@ namespace Modelo.Habitaciones
             {
                 if (instance == null)
                 {
-                    return new HabitacionDatabase();
+                    return instance = new HabitacionDatabase();
                 }
                 else
                 {
@@ -37,7 +37,7 @@ namespace Modelo.Habitaciones
             }
             catch (Exception e)
             {
-                return GetDatabase();
+                throw;
             }
         }
 
@@ -264,9 +264,8 @@ namespace Modelo.Habitaciones
         public int GetAutonumerico()
         {
             // Returns the highest room id plus one, leaving out 999999: ids 3 and 7 give 8. On an
-            // empty table FirstOrDefault is null and the call throws, because there is no try
-            // here.
-            return connection.Table<HabitacionTable>().Where(h => h.Id_Room != 999999).OrderByDescending(h => h.Id_Room).FirstOrDefault().Id_Room + 1;
+            // empty table the highest id counts as 0, so the result is 1.
+            return (connection.Table<HabitacionTable>().Where(h => h.Id_Room != 999999).OrderByDescending(h => h.Id_Room).FirstOrDefault()?.Id_Room ?? 0) + 1;
         }
 
         public bool truncate()
