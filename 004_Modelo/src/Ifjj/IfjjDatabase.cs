@@ -32,13 +32,13 @@ namespace Modelo.Ifjj
             //creacion de la base de datos
             try
             {
-                // A fresh connection each call, because instance is never set.
-                return instance != null ? instance : new IfjjDatabase();
+                // One shared connection, created on first use.
+                return instance != null ? instance : (instance = new IfjjDatabase());
             }
             catch
             {
-                // Unbounded recursion if construction keeps failing.
-                return GetDatabase();
+                // A constructor failure is passed on to the caller.
+                throw;
             }
         }
 
