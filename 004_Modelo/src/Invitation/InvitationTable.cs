@@ -35,7 +35,7 @@ namespace Modelo.Invitation
                     instance = new InvitationDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public InvitationTable GetAll()
