@@ -29,8 +29,8 @@ namespace Modelo.Notifications
 
         public static NotificationDatabase GetDatabase()
         {
-            // If construction throws, the catch calls this method again with no limit, so a
-            // failure that keeps happening recurses until the stack overflows.
+            // If construction throws, the catch passes the exception on to the caller, and the
+            // next call tries again.
             try
             {
                 // The null check and the assignment are not locked, so two threads arriving
@@ -40,7 +40,7 @@ namespace Modelo.Notifications
                 else
                     return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
         private static object Lock = new object();
 
