@@ -26,7 +26,7 @@ namespace Modelo.Schema
                     instance = new SchemaDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<SchemaTable> GetAll()
