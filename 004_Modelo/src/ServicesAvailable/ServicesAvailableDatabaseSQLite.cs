@@ -26,7 +26,7 @@ namespace Modelo.ServicesAvailable
                     instance = new ServicesAvailableDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<ServiceAvailableTable> GetAll()
@@ -37,7 +37,7 @@ namespace Modelo.ServicesAvailable
 
         public ServiceAvailableTable Get(string Id_Service)
         {
-            try { return connection.Get<ServiceAvailableTable>(Id_Service); }
+            try { return connection.Table<ServiceAvailableTable>().Where(s => s.Id_Service == Id_Service).FirstOrDefault(); }
             catch { return null; }
         }
 
@@ -60,7 +60,8 @@ namespace Modelo.ServicesAvailable
         {
             try
             {
-                connection.Update(ServiceAvailable);
+                connection.Execute("UPDATE ServiceAvailableTable SET Img_Service = ?, Name = ?, Details = ? WHERE Id_Service = ?",
+                    ServiceAvailable.Img_Service, ServiceAvailable.Name, ServiceAvailable.Details, ServiceAvailable.Id_Service);
                 return true;
             }
             catch { return false; }
@@ -68,7 +69,7 @@ namespace Modelo.ServicesAvailable
 
         public bool Eliminar(ServiceAvailableTable ServiceAvailable)
         {
-            try { return connection.Delete(ServiceAvailable) > 0; }
+            try { return connection.Execute("DELETE FROM ServiceAvailableTable WHERE Id_Service = ?", ServiceAvailable.Id_Service) > 0; }
             catch { return false; }
         }
     }
