@@ -24,8 +24,8 @@ namespace Modelo.Servicios
         }
 
         /// <summary>
-        /// The instance field is never set, so every call opens a new connection to the shared
-        /// file.
+        /// The first call opens a connection to the shared file and stores the instance; later
+        /// calls reuse it.
         /// </summary>
         public static ServicioDatabase GetDatabase()
         {
@@ -33,7 +33,8 @@ namespace Modelo.Servicios
             {
                 if (instance == null)
                 {
-                    return new ServicioDatabase();
+                    instance = new ServicioDatabase();
+                    return instance;
                 }
                 else
                 {
@@ -42,7 +43,7 @@ namespace Modelo.Servicios
             }
             catch (Exception e)
             {
-                return GetDatabase();
+                throw;
             }
         }
 
