@@ -39,13 +39,13 @@ namespace Modelo.UpdateActions
 
             try
             {
-                // instance is never assigned, so each call opens a fresh connection.
-                return instance != null ? instance : new UpdateActionsDatabase();
+                // The single connection is created once and then shared.
+                return instance != null ? instance : (instance = new UpdateActionsDatabase());
             }
             catch
             {
-                // Retries without limit; a constructor that keeps failing ends in stack overflow.
-                return GetDatabase();
+                // A constructor failure is passed on to the caller.
+                throw;
             }
         }
 
