@@ -37,15 +37,13 @@ namespace Modelo.Ventanas
             //creacion de la base de datos
             try
             {
-                // The instance field is never assigned, so each call builds a new object with a
-                // new connection.
-                return instance != null ? instance : new VentanaDatabase();
+                // The first call builds the instance; later calls reuse it and its connection.
+                return instance != null ? instance : (instance = new VentanaDatabase());
             }
             catch
             {
-                // A constructor that keeps throwing makes this retry recurse until the stack
-                // overflows.
-                return GetDatabase();
+                // A constructor failure is passed on to the caller.
+                throw;
             }
         }
 
