@@ -27,7 +27,7 @@ namespace Modelo.Viviendas
             {
                 if (instance == null)
                 {
-                    return new ViviendaDatabase();
+                    return instance = new ViviendaDatabase();
                 }
                 else
                 {
@@ -37,7 +37,7 @@ namespace Modelo.Viviendas
             }
             catch (Exception e)
             {
-                return GetDatabase();
+                throw;
             }
         }
 
