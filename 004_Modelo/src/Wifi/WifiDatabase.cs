@@ -27,8 +27,8 @@ namespace Modelo.Wifi
         }
 
         /// <summary>
-        /// The static instance field is never assigned here, so each call returns a fresh
-        /// WifiDatabase with its own connection.
+        /// The first call creates the shared WifiDatabase and later calls return that same
+        /// instance and its connection.
         /// </summary>
         public static WifiDatabase GetDatabase()
         {
@@ -36,7 +36,8 @@ namespace Modelo.Wifi
             {
                 if (instance == null)
                 {
-                    return new WifiDatabase();
+                    instance = new WifiDatabase();
+                    return instance;
                 }
                 else
                 {
@@ -45,7 +46,7 @@ namespace Modelo.Wifi
             }
             catch (Exception e)
             {
-                return GetDatabase();
+                throw;
             }
         }
 
@@ -258,8 +259,8 @@ namespace Modelo.Wifi
         {
             try
             {
-                // Deletes every row with this SSID across all homes, not only the one passed in.
-                connection.Execute("DELETE FROM WifiTable WHERE SSID=?", wifi.SSID);
+                // Deletes the rows with this SSID for the home of the one passed in.
+                connection.Execute("DELETE FROM WifiTable WHERE SSID=? AND Id_Home=?", wifi.SSID, wifi.Id_Home);
                 return true;
             }
             catch (Exception e)
