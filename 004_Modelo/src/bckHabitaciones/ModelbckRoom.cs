@@ -33,7 +33,7 @@ namespace Modelo.bckHabitaciones
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
         public TableQuery<bckHabitacionTable> GetAll()
@@ -123,7 +123,7 @@ namespace Modelo.bckHabitaciones
         {
             try
             {
-                return connection.Get<bckHabitacionTable>(Room_Code);
+                return connection.Table<bckHabitacionTable>().Where(h => h.Id_Room == Room_Code).FirstOrDefault();
             }
             catch
             {
@@ -199,7 +199,7 @@ namespace Modelo.bckHabitaciones
         {
             try
             {
-                connection.Execute("UPDATE HabitacionTable SET Alarm=true WHERE Id_Home=? AND Id_Room=?", Id_Home, Id_Room);
+                connection.Execute("UPDATE bckHabitacionTable SET Alarm=true WHERE Id_Home=? AND Id_Room=?", Id_Home, Id_Room);
                 return true;
             }
             catch
@@ -212,7 +212,7 @@ namespace Modelo.bckHabitaciones
         {
             try
             {
-                connection.Execute("UPDATE HabitacionTable SET Name=?, Description=?, Alarm=? WHERE Id_Home=? AND Id_Room=?", Room.Name, Room.Description, Room.Alarm, Room.Id_Home, Room.Id_Room);
+                connection.Execute("UPDATE bckHabitacionTable SET Name=?, Description=?, Alarm=? WHERE Id_Home=? AND Id_Room=?", Room.Name, Room.Description, Room.Alarm, Room.Id_Home, Room.Id_Room);
                 return true;
             }
             catch
@@ -224,7 +224,7 @@ namespace Modelo.bckHabitaciones
         {
             try
             {
-                connection.Execute("DELETE FROM HabitacionTable WHERE Id_Room=? AND Id_Home=?", Room.Id_Room, Id_Home);
+                connection.Execute("DELETE FROM bckHabitacionTable WHERE Id_Room=? AND Id_Home=?", Room.Id_Room, Id_Home);
                 return true;
             }
             catch
@@ -237,7 +237,7 @@ namespace Modelo.bckHabitaciones
         {
             try
             {
-                connection.Execute("DELETE FROM HabitacionTable WHERE Id_Room=? AND Id_Home=?", Id_Room, Id_Home);
+                connection.Execute("DELETE FROM bckHabitacionTable WHERE Id_Room=? AND Id_Home=?", Id_Room, Id_Home);
                 return true;
             }
             catch
@@ -248,9 +248,8 @@ namespace Modelo.bckHabitaciones
         public int GetAutonumerico()
         {
             // The next code is the highest code other than 999999, plus one. For example, codes 1,
-            // 4 and 999999 give 5. With no such rows, FirstOrDefault is null and this throws,
-            // because there is no catch.
-            return this.connection.Table<bckHabitacionTable>().Where(h => h.Id_Room != 999999).OrderByDescending(h => h.Id_Room).FirstOrDefault().Id_Room + 1;
+            // 4 and 999999 give 5. With no such rows the highest code counts as 0, so the result is 1.
+            return (this.connection.Table<bckHabitacionTable>().Where(h => h.Id_Room != 999999).OrderByDescending(h => h.Id_Room).FirstOrDefault()?.Id_Room ?? 0) + 1;
         }
        
         public bool truncate()
