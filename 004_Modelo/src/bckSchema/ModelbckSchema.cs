@@ -32,7 +32,7 @@ namespace Modelo.bckSchema
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
         public TableQuery<bckSchemaTable> GetAll()
