@@ -32,7 +32,7 @@ namespace Modelo.bckVentanas
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
 
