@@ -35,7 +35,7 @@ namespace Modelo.bckViviendas
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
 
@@ -227,7 +227,7 @@ namespace Modelo.bckViviendas
         {
             try
             {
-                connection.Execute("UPDATE ViviendaTable SET HomeToken=?, HexaToken=? WHERE Id_Home=?", HomeToken, MasterToken, Id_Home);
+                connection.Execute("UPDATE bckViviendaTable SET HomeKey=?, HexaToken=? WHERE Id_Home=?", HomeToken, MasterToken, Id_Home);
                 return true;
             }
             catch
@@ -242,7 +242,7 @@ namespace Modelo.bckViviendas
             {
                 // Only this home is flagged active. Other homes keep their flag, so several can be
                 // active at once.
-                connection.Execute("UPDATE ViviendaTable SET Active=? WHERE Id_Home=?", true, Id_Home);
+                connection.Execute("UPDATE bckViviendaTable SET Active=? WHERE Id_Home=?", true, Id_Home);
                 return true;
             }
             catch
