@@ -14,8 +14,8 @@ namespace Core.Services
     public class Close : Actuator, IDisposable
     {
         /// <summary>
-        /// Only one instance exists. The getter reuses it and refreshes the window and Local, but
-        /// it keeps the home and room ids from the first call.
+        /// Only one instance exists. The getter reuses it and refreshes the window, Local and the
+        /// home and room ids.
         /// </summary>
         private static Close instance;
         private int Code = clsOperations.OP_WINDOW_CLOSE;
@@ -40,6 +40,8 @@ namespace Core.Services
 
             instance.Window = window; //por si hubieran cambios de ajustes
             instance.Local = Local;
+            instance.Id_Home = id_home;
+            instance.Id_Room = id_room;
             return instance;
         }
 

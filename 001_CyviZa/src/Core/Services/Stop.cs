@@ -14,8 +14,8 @@ namespace Core.Services
     public class Stop : Actuator, IDisposable
     {
         /// <summary>
-        /// Only one instance exists. The getter reuses it and refreshes the window and Local, but
-        /// it keeps the home and room ids from the first call.
+        /// Only one instance exists. The getter reuses it and refreshes the window, Local and the
+        /// home and room ids.
         /// </summary>
         private static Stop instance;
         private int Code = clsOperations.OP_STOP;
@@ -36,6 +36,8 @@ namespace Core.Services
             //por si hubieran cambios de ajustes
             instance.Window = window; //por si hubieran cambios de ajustes
             instance.Local = Local;
+            instance.Id_Home = id_home;
+            instance.Id_Room = id_room;
             return instance;
         }
 

@@ -15,8 +15,8 @@ namespace Core.Services
     public class Subir : Actuator, IDisposable
     {
         /// <summary>
-        /// Only one instance exists. The getter reuses it and refreshes the window and Local, but
-        /// it keeps the home and room ids from the first call.
+        /// Only one instance exists. The getter reuses it and refreshes the window, Local and the
+        /// home and room ids.
         /// </summary>
         private static Subir instance;
         private int Code = clsOperations.OP_UP;
@@ -37,6 +37,8 @@ namespace Core.Services
             //por si hubieran cambios de ajustes
             instance.Window = window;
             instance.Local = Local;
+            instance.Id_Home = id_home;
+            instance.Id_Room = id_room;
             return instance;
         }
 
