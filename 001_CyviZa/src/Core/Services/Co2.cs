@@ -129,7 +129,7 @@ namespace Core.Services
 
                 // The client is disposed when the block ends, even if getDo throws.
                 using (CyviZa.Remote_Sensor_Home.clsRemoteSensorHome API = new CyviZa.Remote_Sensor_Home.clsRemoteSensorHome())
-                { data = API.getDo(Environment.clsEnvironment.Id, Environment.clsEnvironment.Pin, Environment.clsEnvironment.Home, Convert.ToString(clsOperations.OP_CO2)); }
+                { data = API.getDo(Environment.clsEnvironment.Id, Environment.clsEnvironment.Pin, Id_Home, Convert.ToString(clsOperations.OP_CO2)); }
 
                 if (data != null) { return data; }
                 return null;

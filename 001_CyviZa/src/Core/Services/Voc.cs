@@ -84,6 +84,7 @@ namespace Core.Services
                     Error_Code = 0;
                     Error_Message = clsErrorCode.getErrorMessage(750);
                     Date = DateTime.Now.ToString();
+                    Ppm = 777;
                     return 777;
                 }
 
@@ -129,7 +130,7 @@ namespace Core.Services
 
                 // The client is disposed when the block ends, even if getDo throws.
                 using (CyviZa.Remote_Sensor_Home.clsRemoteSensorHome API = new CyviZa.Remote_Sensor_Home.clsRemoteSensorHome())
-                { data = API.getDo(Environment.clsEnvironment.Id, Environment.clsEnvironment.Pin, Environment.clsEnvironment.Home, Convert.ToString(clsOperations.OP_VOC)); }
+                { data = API.getDo(Environment.clsEnvironment.Id, Environment.clsEnvironment.Pin, Id_Home, Convert.ToString(clsOperations.OP_VOC)); }
 
                 if (data != null) { return data; }
                 return null;
