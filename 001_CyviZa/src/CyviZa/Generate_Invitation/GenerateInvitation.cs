@@ -82,11 +82,11 @@ namespace CyviZa.Generate_Invitation
 			}
 			catch (WebException e) {
 				// The flag is never reset, so one instance makes at most one retry.
-				if (!Reafirmation) 
+				if (!Reafirmation && e.Status == WebExceptionStatus.ConnectFailure) 
 				{
 					Reafirmation = true;
-					// Retries on any WebException. A POST that reached the server before failing
-					// may be sent again.
+					// Retries only when no connection was made, so the POST never reached the
+					// server.
 					return generateDo (Id_User, Bearer, Id_Home);
 				}
 

@@ -16,7 +16,7 @@ namespace CyviZa.Recovery_Token
         {
             try
             {
-                String URL = "https://www.recovery.example:22222/hope/v1/recovery_token?user=" + User;
+                String URL = "https://www.recovery.example:22222/hope/v1/recovery_token?user=" + Uri.EscapeDataString(User ?? "");
 
                 HttpWebRequest Request = (HttpWebRequest)WebRequest.Create(URL);
                 Request.Method = "POST";

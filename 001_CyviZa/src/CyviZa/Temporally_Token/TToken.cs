@@ -16,7 +16,7 @@ namespace CyviZa.Temporally_Token
         {
             try
             {
-                String URL = "https://www.portal.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/token?user=" + User;
+                String URL = "https://www.portal.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/token?user=" + Uri.EscapeDataString(User ?? "");
                
                 System.Net.ServicePointManager.DefaultConnectionLimit = 120;
 
