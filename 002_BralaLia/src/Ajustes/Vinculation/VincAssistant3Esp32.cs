@@ -323,6 +323,8 @@ namespace Bralalia.Ajustes.Vinculation
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                Dm.SetDialogProgressBar(false, DialogProgressBar);
+                InVincProgress = false;
             }
 
 

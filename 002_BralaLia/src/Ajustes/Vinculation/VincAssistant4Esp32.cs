@@ -225,8 +225,6 @@ namespace Bralalia.Ajustes.Vinculation
                 fragmentManager.PopBackStack("VincAssistant4Esp32", System.Convert.ToInt32(Android.App.PopBackStackFlags.Inclusive));
                 fragmentManager.PopBackStack("Main", System.Convert.ToInt32(Android.App.PopBackStackFlags.Inclusive));
                 AndroidX.Fragment.App.FragmentTransaction fragmentTransaction = fragmentManager.BeginTransaction();
-                // The dialog is hidden only on the success path; if an exception is thrown earlier
-                // it stays visible.
                 Dm.SetDialogProgressBar(false, DialogProgressBar);
                 fragmentTransaction.SetCustomAnimations(Resource.Animation.animation_slide_fade_in, Resource.Animation.animation_slide_fade_out, Resource.Animation.animation_slide_fade_in, Resource.Animation.animation_slide_fade_out);
                 fragmentTransaction.Replace(Resource.Id.FragmentContainer, newFragment);
@@ -239,6 +237,7 @@ namespace Bralalia.Ajustes.Vinculation
             catch (Exception ex)
             {
                 System.Console.WriteLine(ex.ToString());
+                Dm.SetDialogProgressBar(false, DialogProgressBar);
             }
 
         }

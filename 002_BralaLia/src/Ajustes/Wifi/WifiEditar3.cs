@@ -62,6 +62,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch (Exception ex)
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.bg));
                 _progressDialog.SetContentView(Resource.Layout.loading_splash);
                 _progressDialog.SetCancelable(true);
@@ -346,7 +347,6 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch (Exception ex)
             {
-                BtnEye_Click(sender, e);
             }
         }
 
@@ -684,6 +684,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch (Exception ex)
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.bg));
                 _progressDialog.SetContentView(Resource.Layout.loading_splash);
                 _progressDialog.SetCancelable(true);
