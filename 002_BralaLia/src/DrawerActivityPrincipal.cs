@@ -458,7 +458,7 @@ namespace Bralalia
             }
             catch
             {
-                return OnCreateOptionsMenu(menu);
+                return base.OnCreateOptionsMenu(menu);
             }
         }
 
