@@ -225,17 +225,16 @@ namespace Bralalia.Linkers.Room
         #endregion
 
         /// <summary>
-        /// The results of getDataCo2 and getDataVoc are ignored, so this returns true even when one
-        /// or both fetches failed. Callers must inspect the lists instead.
+        /// Returns true when getDataCo2 or getDataVoc succeeded; callers inspect each list.
         /// </summary>
         public static bool ControlCo2_Click(HabitacionTable Room, ref List<double> ListCo2, ref List<double> ListVoc)
         {
             try
             {
-                getDataCo2(Room, ref ListCo2);
-                getDataVoc(Room, ref ListVoc);
+                bool co2Ok = getDataCo2(Room, ref ListCo2);
+                bool vocOk = getDataVoc(Room, ref ListVoc);
 
-                return true;
+                return co2Ok || vocOk;
 
             }
             catch
