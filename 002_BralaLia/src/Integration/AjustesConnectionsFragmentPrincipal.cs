@@ -29,10 +29,6 @@ namespace Bralalia.Integration
 
         public DrawerActivityPrincipal MainActivity;
 
-        /// <summary>
-        /// If anything throws, the method calls itself again; a failure that keeps repeating
-        /// recurses without end.
-        /// </summary>
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
@@ -49,7 +45,7 @@ namespace Bralalia.Integration
 
                 return view;
             }
-            catch { return OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
 
         public override void OnDestroy()
