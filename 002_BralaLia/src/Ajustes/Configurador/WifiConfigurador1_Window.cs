@@ -177,7 +177,7 @@ namespace Bralalia.Ajustes.Configurador
                 HasOptionsMenu = true;//set this to true if the fragment has menu options (delete/search)
                 return rootview;
             }
-            catch { return OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
 
         private void BtnSalir_Click(object sender, EventArgs e)

@@ -122,10 +122,7 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch
             {
-                // On any failure the method calls itself again with the same arguments. If the
-                // failure repeats, such as a missing MainActivity or a bad layout id, the
-                // recursion never ends.
-                return OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 

@@ -119,9 +119,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch
             {
-                // Any exception re-enters OnCreateView with the same arguments, so a failure that
-                // always repeats recurses until the stack overflows.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 
@@ -178,12 +176,7 @@ namespace Bralalia.Ajustes.Wifi
             {
                 passVisible = this.togglePassword(0, Psk, passVisible);
             }
-            catch
-            {
-                // On failure this handler calls itself again with no limit, so a persistent
-                // exception recurses until the stack overflows.
-                this.BtnEye_Click(sender, e);
-            }
+            catch { }
         }
 
         private void BtnEyeRep_Click(object sender, EventArgs e)

@@ -105,9 +105,6 @@ namespace Core.Background.Alarm
                 catch
                 {
                     System.Threading.Thread.Sleep(37000);
-                    // After an error the loop restarts recursively, which adds a stack frame each
-                    // time; when it returns, the outer loop continues.
-                    init();
                 }
             }
 
