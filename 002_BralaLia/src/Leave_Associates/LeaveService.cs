@@ -44,6 +44,7 @@ namespace Bralalia.Leave_Associates
             }
             catch
             {
+                _progressDialog = new ProgressDialog(Ctx);
                 _progressDialog.Window.SetBackgroundDrawable(Ctx.Resources.GetDrawable(Resource.Drawable.dialog));
                 _progressDialog.SetContentView(Resource.Layout.template_progress_activity);
                 _progressDialog.SetCancelable(true);

@@ -43,6 +43,7 @@ namespace Bralalia.Register
             }
             catch
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.dialog));
                 _progressDialog.SetContentView(Resource.Layout.template_progress_activity);
                 _progressDialog.SetCancelable(true);

@@ -56,6 +56,7 @@ namespace Bralalia.Ajustes.Associate
 
 
 
+                _progressDialog = new Android.App.ProgressDialog(Ctx);
                 _progressDialog.Window.SetBackgroundDrawable(Ctx.Resources.GetDrawable(Resource.Drawable.progress_dialog_background));
                 _progressDialog.SetContentView(Resource.Layout.Loading);
                 _progressDialog.SetCancelable(true);

@@ -47,7 +47,7 @@ namespace Bralalia.Ajustes.Configurador
 
         /// <summary>
         /// Shows a progress dialog through DialogManager. The fallback in the catch uses
-        /// _progressDialog, which is never assigned in this class.
+        /// _progressDialog, which it creates first.
         /// </summary>
         protected override void OnPreExecute()
         {
@@ -62,6 +62,7 @@ namespace Bralalia.Ajustes.Configurador
             }
             catch
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.rounded_box));
                 _progressDialog.SetContentView(Resource.Layout.customprogress);
                 _progressDialog.SetCancelable(true);

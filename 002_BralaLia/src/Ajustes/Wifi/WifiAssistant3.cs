@@ -643,8 +643,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch
             {
-                // _progressDialog is never assigned in this class, so this fallback throws in
-                // turn.
+                this._progressDialog = new ProgressDialog(_context);
                 this._progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.bg_round_corners_300_white_90));
                 this._progressDialog.SetContentView(Resource.Layout.progress_dlg_configurador);
                 this._progressDialog.SetCancelable(true);
@@ -840,6 +839,7 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch
             {
+                this._progressDialog = new ProgressDialog(_context);
                 this._progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.bg_round_corners_300_white_90));
                 this._progressDialog.SetContentView(Resource.Layout.progress_dlg_configurador);
                 this._progressDialog.SetCancelable(true);

@@ -78,6 +78,7 @@ namespace Bralalia.Principal.Services
             }
             catch
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(2131165354));
                 _progressDialog.SetContentView(2131427411);
                 _progressDialog.SetCancelable(false);
