@@ -39,9 +39,7 @@ namespace Bralalia.Alarmas
             {
                 base.OnDestroy();
                 SwitchNotificaciones.CheckedChange -= SwitchNotificaciones_CheckedChange;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -58,9 +58,7 @@ namespace Bralalia.Alarmas
                 base.OnDestroy();
                 ImgActivated.Click -= ImgActivated_Click;
                 PanelNotificaciones.Click -= PanelNotificaciones_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

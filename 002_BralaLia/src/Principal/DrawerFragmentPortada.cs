@@ -20,9 +20,7 @@ namespace Bralalia.Principal
             try
             {
                 base.OnDestroy();
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

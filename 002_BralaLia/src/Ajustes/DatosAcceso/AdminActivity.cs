@@ -40,9 +40,7 @@ namespace Bralalia.Ajustes.DatosAcceso
             {
                 base.OnDestroy();
                 BtnSave.Click -= BtnSave_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -33,9 +33,7 @@ namespace Bralalia.Ajustes.ResetHome
             {
                 base.OnDestroy();
                 BtnReset.Click -= BtnReset_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -1209,8 +1209,6 @@ namespace Bralalia.Ajustes.Vinculation
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
-
             try
             {
                 BtnConnectAP.Click -= BtnConnectAP_Click;
@@ -1266,7 +1264,6 @@ namespace Bralalia.Ajustes.Vinculation
             catch { }
 
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 }

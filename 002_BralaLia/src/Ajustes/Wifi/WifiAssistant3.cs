@@ -513,8 +513,6 @@ namespace Bralalia.Ajustes.Wifi
         {
             try
             {
-                base.Dispose(true);
-
                 try
                 {
                     BtnEye.Click -= new EventHandler(BtnEye_Click);
@@ -588,7 +586,6 @@ namespace Bralalia.Ajustes.Wifi
 
                 // Run the garbage collector
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -53,9 +53,7 @@ namespace Bralalia.Ajustes.Wifi
                 base.OnDestroy();
                 BtnScan.Click -= BtnScan_Click;
                 BtnNext.Click -= BtnNext_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -41,9 +41,7 @@ namespace Bralalia.Ajustes.Wifi
                 base.OnDestroy();
                 BtnEdit.Click -= BtnEdit_Click;
                 BtnReset.Click -= BtnReset_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

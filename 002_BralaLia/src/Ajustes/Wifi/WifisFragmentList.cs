@@ -52,9 +52,7 @@ namespace Bralalia.Ajustes.Wifi
                 base.OnDestroy();
                 ListWifis.ItemClick -= ListWifis_ItemClick;
                 BtnAdd.Click -= BtnAdd_Click;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {
