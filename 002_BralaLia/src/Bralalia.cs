@@ -534,6 +534,7 @@ namespace Bralalia {
 					}
 					catch
 					{
+						_progressDialog = new ProgressDialog(_context);
 						_progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.GreenTransparent));
 						_progressDialog.SetContentView(Resource.Layout.progressbar);
 						_progressDialog.SetCancelable(true);
@@ -675,7 +676,7 @@ namespace Bralalia {
 				void BtnEye_Click(object sender, EventArgs e)
 				{
 					try { passVisible = togglePassword(EditTextPass, passVisible); }
-					catch { BtnEye_Click(sender, e); }
+					catch { }
 				}
 
 				private void mButton_Click(object sender, EventArgs e)
@@ -696,7 +697,7 @@ namespace Bralalia {
 						Intent intent = new Intent(this, typeof(UserRegisterActivity));
 						StartActivity(intent);
 					}
-					catch { Register_Click(sender, e); }
+					catch { }
 				}
 				private void init()
 				{
@@ -924,7 +925,7 @@ namespace Bralalia {
 				void BtnEye_Click(object sender, EventArgs e)
 				{
 					try { passVisibleNew = togglePassword(txtPass, passVisibleNew); }
-					catch { BtnEye_Click(sender, e); }
+					catch { }
 				}
 				void BtnEye2_Click(object sender, EventArgs e)
 				{

@@ -82,13 +82,13 @@ namespace Bralalia.Conditions
         }
 
         /// <summary>
-        /// FinishAffinity closes this activity and the ones under it in the task. A failure retries
-        /// by recursion.
+        /// FinishAffinity closes this activity and the ones under it in the task. A failure leaves
+        /// the screen open.
         /// </summary>
         private void BtnNoAcept_Click(object sender, EventArgs e)
         {
             try { FinishAffinity(); }
-            catch { BtnNoAcept_Click(sender, e); }
+            catch { }
         }
 
         private void init()
