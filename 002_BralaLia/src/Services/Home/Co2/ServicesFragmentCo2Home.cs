@@ -65,10 +65,6 @@ namespace Bralalia.Services.Home.Co2
             this.home = home;
         }
 
-        /// <summary>
-        /// The catch calls OnCreateView again, so an inflate or init failure that keeps recurring
-        /// never returns.
-        /// </summary>
         public override View OnCreateView(LayoutInflater inflater
             , ViewGroup container
             , Bundle savedInstanceState)
@@ -88,7 +84,7 @@ namespace Bralalia.Services.Home.Co2
                 return view;
 
             }
-            catch { return this.OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
 
         public override void OnDestroy()
