@@ -63,9 +63,8 @@ namespace Bralalia.Services.Room.Compact.Essential
             }
             catch
             {
-                // On failure this calls itself with the same arguments; if inflating keeps
-                // throwing, the recursion does not end.
-                OnCreateOptionsMenu(menu, inflater);
+                // Falls back to the base menu handling on failure.
+                base.OnCreateOptionsMenu(menu, inflater);
             }
         }
 
