@@ -65,9 +65,7 @@ namespace Bralalia.Viviendas
             }
             catch
             {
-                // On any failure this calls itself again, so a failure that happens every time
-                // repeats without end.
-                return OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 

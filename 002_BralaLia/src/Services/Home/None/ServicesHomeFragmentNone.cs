@@ -17,8 +17,6 @@ namespace Bralalia.Services.Home.None
             , ViewGroup container
             , Bundle savedInstanceState)
         {
-            // The catch calls OnCreateView again, so an inflate failure that keeps recurring never
-            // returns.
             try
             {
                 view = inflater.Inflate(Resource.Layout
@@ -30,7 +28,7 @@ namespace Bralalia.Services.Home.None
 
                 return view;
             }
-            catch { return this.OnCreateView(inflater, container, savedInstanceState); }
+            catch { return base.OnCreateView(inflater, container, savedInstanceState); }
         }
     }
 }

@@ -62,9 +62,7 @@ namespace Bralalia.Services.Room.Light
             }
             catch
             {
-                // On any failure this calls itself again with the same arguments, so a failure
-                // that keeps happening repeats until the stack runs out.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 

@@ -53,7 +53,7 @@ namespace Bralalia.Services.Window.Apertura
             catch (Exception e)
             {
 
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
         /// <summary>

@@ -53,9 +53,7 @@ namespace Bralalia.Services.Window.Cerradura {
                 init(view);
                 return view;
             } catch {
-                // Retries itself with the same arguments and no limit, so a failure that keeps
-                // happening repeats without end.
-                return this.OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 

@@ -92,9 +92,7 @@ namespace Bralalia.Services.Window.Co2
             }
             catch (Exception)
             {
-                // Retries by calling itself, so a failure that keeps happening recurses without
-                // bound.
-                return OnCreateView(inflater, container, savedInstanceState);
+                return base.OnCreateView(inflater, container, savedInstanceState);
             }
         }
 
