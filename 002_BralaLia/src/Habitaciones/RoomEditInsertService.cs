@@ -46,6 +46,7 @@ namespace Bralalia.Habitaciones
             }
             catch
             {
+                this._progressDialog = new Android.App.ProgressDialog(_context);
                 this._progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.cuadrado_redondo_borde_azul2));
                 this._progressDialog.SetContentView(Resource.Layout.dialog_progress_bar);
                 this._progressDialog.SetCancelable(true); // Le digo que se pueda cancelar
