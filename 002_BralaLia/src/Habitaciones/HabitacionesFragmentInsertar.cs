@@ -157,7 +157,6 @@ namespace Bralalia.Habitaciones
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     // Adaptador is never assigned in this class, so this call throws and the try
@@ -183,7 +182,6 @@ namespace Bralalia.Habitaciones
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch

@@ -159,9 +159,7 @@ namespace Bralalia.Ventanas
         {
             try
             {
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -166,9 +166,8 @@ namespace Bralalia.Viviendas
         {
             try
             {
-                // Disposing the base object and then the EditText releases the Java peers. The
+                // Disposing the EditText releases its Java peer. The
                 // field is then set to null so later callbacks fail inside their try blocks.
-                base.Dispose(true);
                 try
                 {
                     txtHomeName.Dispose();
@@ -184,7 +183,6 @@ namespace Bralalia.Viviendas
                 {
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

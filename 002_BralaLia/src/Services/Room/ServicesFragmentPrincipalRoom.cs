@@ -76,9 +76,7 @@ namespace Bralalia.Services.Room
         {
             try
             {
-                this.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch { }
         }

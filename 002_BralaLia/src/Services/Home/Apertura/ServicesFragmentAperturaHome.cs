@@ -51,9 +51,7 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
             {
                 base.OnDestroy();
                 Stop = true;
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -343,7 +343,6 @@ namespace Bralalia.Services.Room.Light
                 // Called from OnDestroy after base.OnDestroy. Each release step sits in its own
                 // catch, so a null view such as lyLight (never assigned here) skips the remaining
                 // Dispose calls without stopping the nulling below.
-                base.Dispose(true);
 
                 try
                 {
@@ -372,7 +371,6 @@ namespace Bralalia.Services.Room.Light
                 catch { }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch
             {

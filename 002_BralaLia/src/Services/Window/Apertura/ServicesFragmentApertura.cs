@@ -312,7 +312,6 @@ namespace Bralalia.Services.Window.Apertura
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     view.Dispose();
@@ -333,7 +332,6 @@ namespace Bralalia.Services.Window.Apertura
 
                 }
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch

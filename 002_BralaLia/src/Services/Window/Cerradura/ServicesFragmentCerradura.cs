@@ -179,7 +179,6 @@ namespace Bralalia.Services.Window.Cerradura {
             try {
                 // Each cleanup block catches its own errors so that the GC calls at the end always
                 // run.
-                base.Dispose(true);
 
                 try {
                     this.SwitchControl.CheckedChange -= SwitchControl_CheckedChange;
@@ -200,7 +199,6 @@ namespace Bralalia.Services.Window.Cerradura {
                 } catch { }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch { }

@@ -362,7 +362,6 @@ namespace Bralalia.Services.Window.Co2
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     // Only the root view is disposed here; the TextView fields are left as they
@@ -382,7 +381,6 @@ namespace Bralalia.Services.Window.Co2
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch (System.Exception)
             {
