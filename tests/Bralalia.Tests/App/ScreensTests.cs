@@ -41,6 +41,7 @@ namespace Bralalia.Tests.App
             Directory.CreateDirectory(dir);
             Apk.DataDir = dir;
             Environment.SetEnvironmentVariable("HOME", dir);
+            PhoneFixture.OpenNewDatabases();
             typeof(SplashActivity).Assembly.GetType("Java.Interop.__TypeRegistrations", true)
                 .GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             Stand.Login(User, Pass);

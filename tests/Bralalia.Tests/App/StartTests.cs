@@ -45,6 +45,7 @@ namespace Bralalia.Tests.App
         {
             Phone.Reset();
             Phone.Install(Path.Combine(Path.GetTempPath(), "bralalia-phone-" + Guid.NewGuid().ToString("N")));
+            OpenNewDatabases();
             typeof(SplashActivity).Assembly.GetType("Java.Interop.__TypeRegistrations", true)
                 .GetMethod("RegisterPackages", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             var terms = ConditionsDatabase.GetDatabase();
@@ -53,6 +54,13 @@ namespace Bralalia.Tests.App
             clsEnvironment.reset();
             clsEnvironment.Ip_Internet = clsEnvironment.Ip_Union = clsEnvironment.Ip_Configurador = "127.0.0.1";
             global::Firebase.Messaging.FirebaseMessagingService.Start();
+        }
+
+        // Each database class keeps the one connection it opened; a new phone's app opens its own.
+        public static void OpenNewDatabases()
+        {
+            foreach (var type in typeof(UsuarioDatabase).Assembly.GetTypes())
+                type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, null);
         }
     }
 
