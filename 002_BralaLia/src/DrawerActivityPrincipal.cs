@@ -1236,7 +1236,6 @@ namespace Bralalia
             }
             catch
             {
-                CargarFragmentPortada();
             }
         }
 
@@ -1428,7 +1427,6 @@ namespace Bralalia
             }
             catch
             {
-                setListDrawer();
             }
         }
 
@@ -1457,7 +1455,6 @@ namespace Bralalia
             }
             catch
             {
-                setDrawerLayout();
             }
         }
 
@@ -1474,7 +1471,6 @@ namespace Bralalia
             }
             catch
             {
-                setToolBar();
             }
         }
 
