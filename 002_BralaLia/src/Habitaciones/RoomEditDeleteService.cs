@@ -44,13 +44,12 @@ namespace Bralalia.Habitaciones
             try
             {
                 Dm = new DialogManager(_context);
-                // If creating the dialog throws, the catch uses _progressDialog. That field is
-                // never assigned, so the catch throws too.
                 DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.material_dialog_login, cancelable: true);
                 Dm.SetDialogProgressBar(true, DialogProgressBar);
             }
             catch
             {
+                this._progressDialog = new Android.App.ProgressDialog(_context);
                 this._progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.cuadrado_redondo_borde_azul2));
                 this._progressDialog.SetContentView(Resource.Layout.dialog_progress_bar);
                 this._progressDialog.SetCancelable(true); // Le digo que se pueda cancelar

@@ -26,8 +26,7 @@ namespace Bralalia.Integration
         }
 
         /// <summary>
-        /// Shows a loading dialog. The fallback branch uses _progressDialog, which is never
-        /// assigned, so that branch throws.
+        /// Shows a loading dialog. The fallback branch creates _progressDialog first.
         /// </summary>
         protected override void OnPreExecute()
         {
@@ -41,6 +40,7 @@ namespace Bralalia.Integration
             }
             catch
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.progress_dialog_drawable));
                 _progressDialog.SetContentView(Resource.Layout.load_progress);
                 _progressDialog.SetCancelable(true);

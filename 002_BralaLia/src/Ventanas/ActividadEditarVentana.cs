@@ -931,8 +931,7 @@ namespace Bralalia.Ventanas
             }
             catch 
             {
-                // _progressDialog is never assigned, so this fallback dereferences null whenever
-                // the DialogManager path fails.
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.boton));
                 _progressDialog.SetContentView(Resource.Layout.progressbar);
             }
@@ -1034,6 +1033,7 @@ namespace Bralalia.Ventanas
             }
             catch 
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.boton));
                 _progressDialog.SetContentView(Resource.Layout.progressbar);
             }
@@ -1145,6 +1145,7 @@ namespace Bralalia.Ventanas
             }
             catch 
             {
+                _progressDialog = new ProgressDialog(_context);
                 _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.boton));
                 _progressDialog.SetContentView(Resource.Layout.progressbar);
                 _progressDialog.SetCancelable(true);
