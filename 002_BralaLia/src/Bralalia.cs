@@ -748,7 +748,6 @@ namespace Bralalia {
 				{
 					try
 					{
-						Dispose(true);
 						try
 						{
 							btnEye.Click -= BtnEye_Click;
@@ -777,7 +776,6 @@ namespace Bralalia {
 						{
 						}
 						GC.Collect();
-						GC.SuppressFinalize(this);
 					}
 					catch { }
 				}
@@ -866,9 +864,7 @@ namespace Bralalia {
 				{
 					try
 					{
-						Dispose(true);
 						GC.Collect();
-						GC.SuppressFinalize(this);
 						// Also asks the Java runtime to collect, in addition to the .NET collector
 						// above.
 						Runtime.GetRuntime().Gc();
@@ -985,7 +981,6 @@ namespace Bralalia {
 				{
 					try
 					{
-						Dispose(true);
 						try
 						{
 							btnEye.Click -= BtnEye_Click;
@@ -1017,7 +1012,6 @@ namespace Bralalia {
 						}
 						catch { }
 						GC.Collect();
-						GC.SuppressFinalize(this);
 					}
 					catch { }
 				}

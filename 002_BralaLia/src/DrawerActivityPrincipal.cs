@@ -1791,15 +1791,6 @@ namespace Bralalia
             drawerToggle = null;
 
             GC.Collect();
-            GC.SuppressFinalize(this);
-
-            try
-            {
-                Dispose(true);
-            }
-            catch
-            {
-            }
 
             try
             {

@@ -35,7 +35,6 @@ namespace Bralalia.Ajustes
         /// </summary>
         public void Dispose()
         {
-            Dispose(true);
             try
             {
                 // desinscribir eventos
@@ -77,7 +76,6 @@ namespace Bralalia.Ajustes
 
             // necesario para liberar la memoria
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
         }
 
         //==============================================================

@@ -134,9 +134,6 @@ namespace Bralalia.Conditions
         /// </summary>
         public void Dispose() {
             try {
-                //Se inicializa el recolector de basura
-                base.Dispose(true);
-
                 //Se quitan los escuchadores de eventos
                 try {                    
                     BtnAcept.Click -= BtnAcept_Click;
@@ -154,7 +151,6 @@ namespace Bralalia.Conditions
                     BtnNoAcept = null;
                 } catch { }
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             } catch { }
         }

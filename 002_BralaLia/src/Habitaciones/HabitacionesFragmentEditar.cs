@@ -321,7 +321,6 @@ namespace Bralalia.Habitaciones
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     // The two try blocks are separate, so a failed Dispose still lets the fields
@@ -349,7 +348,6 @@ namespace Bralalia.Habitaciones
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch

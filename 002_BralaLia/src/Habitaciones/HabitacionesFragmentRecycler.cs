@@ -183,10 +183,7 @@ namespace Bralalia.Habitaciones
         {
             try
             {
-                base.Dispose(true);
-
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -175,8 +175,6 @@ namespace Bralalia.Integration
             //Se inicializa el recolector de basura
             try
             {
-                base.Dispose(true);
-
                 // The views are disposed here and again in the block below; the second dispose is
                 // wrapped so that it does not stop the nulling.
                 try
@@ -201,7 +199,6 @@ namespace Bralalia.Integration
                 catch { }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch { }
         }

@@ -162,9 +162,7 @@ namespace Bralalia.Integration
             //Se inicializa el recolector de basura
             try
             {
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch { }
         }

@@ -825,7 +825,6 @@ namespace Bralalia.Ventanas
            
             try
             {
-                this.Dispose(true);
                 try
                 {
                     lblTitulo.Dispose();
@@ -849,7 +848,6 @@ namespace Bralalia.Ventanas
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch 
             {

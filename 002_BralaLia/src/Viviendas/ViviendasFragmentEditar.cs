@@ -498,7 +498,6 @@ namespace Bralalia.Viviendas
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     swtActiveHome.CheckedChange -= SwtActiveHome_CheckedChange;
@@ -512,7 +511,6 @@ namespace Bralalia.Viviendas
                 txtNombre = null;
                 txtDescripcion = null;
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

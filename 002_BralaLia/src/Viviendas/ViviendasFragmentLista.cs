@@ -151,9 +151,7 @@ namespace Bralalia.Viviendas
         {
             try
             {
-                base.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -189,8 +189,6 @@ namespace Bralalia.Ajustes.Associate
         {
             try
             {
-                base.Dispose(true);
-
 
                 try
                 {
@@ -210,7 +208,6 @@ namespace Bralalia.Ajustes.Associate
                 }
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
 
             }
             catch

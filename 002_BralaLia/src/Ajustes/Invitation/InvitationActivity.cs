@@ -180,8 +180,6 @@ namespace Bralalia.Ajustes.Invitation
             try
             {
 
-                base.Dispose(true);
-
 
 
                 try
@@ -213,7 +211,6 @@ namespace Bralalia.Ajustes.Invitation
 
                 System.GC.Collect();
 
-                System.GC.SuppressFinalize(this);
                 Runtime.GetRuntime().Gc();
 
             }

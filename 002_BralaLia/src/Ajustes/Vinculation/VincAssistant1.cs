@@ -293,7 +293,6 @@ namespace Bralalia.Ajustes.Vinculation
             // The fields are set to null before the Dispose calls that follow, so those calls
             // throw NullReferenceException, which the catch swallows; the same holds for the
             // unsubscribe.
-            Dispose(true);
 
             try
             {
@@ -324,7 +323,6 @@ namespace Bralalia.Ajustes.Vinculation
             catch { }
 
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 

@@ -620,8 +620,6 @@ namespace Bralalia.Ajustes.Vinculation
         #region Destructor
         public void Dispose()
         {
-            base.Dispose(true);
-
             //Desubscribe the event handler
             try
             {
@@ -677,10 +675,8 @@ namespace Bralalia.Ajustes.Vinculation
             {
             }
 
-            // Forces a collection when the fragment is torn down, and suppresses the finalizer
-            // because Dispose has already run.
+            // Forces a collection when the fragment is torn down.
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
         }
         #endregion
     }

@@ -417,7 +417,6 @@ namespace Bralalia.Ajustes.Vinculation
 
             // Because this hides IDisposable.Dispose, it runs only when called on this type, which
             // OnDestroy does.
-            base.Dispose(true);
 
             try {
                 //unsuscribes  the event handlers
@@ -463,7 +462,6 @@ namespace Bralalia.Ajustes.Vinculation
 
             //Free the memory
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
         }
 
         #endregion

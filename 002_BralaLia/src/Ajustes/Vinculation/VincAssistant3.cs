@@ -260,8 +260,6 @@ namespace Bralalia.Ajustes.Vinculation
 
         public void Dispose()
         {
-            Dispose(true);
-
             try
             {
                 // Handlers are removed before the fields are set to null; the Dispose calls that
@@ -302,7 +300,6 @@ namespace Bralalia.Ajustes.Vinculation
             catch { }
 
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 

@@ -385,7 +385,6 @@ namespace Bralalia.Ajustes.Vinculation
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
             try
             {
                 BtnNext.Click -= BtnNext_Click;
@@ -430,7 +429,6 @@ namespace Bralalia.Ajustes.Vinculation
             #endregion
             #region GC
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
             #endregion
         }
     }

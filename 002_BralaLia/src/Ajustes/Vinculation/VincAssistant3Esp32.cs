@@ -917,10 +917,7 @@ namespace Bralalia.Ajustes.Vinculation
 
             try
             {
-                // Limpiamos Fragment
-                base.Dispose(true);
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);  // Sugerencia al GC para la limpieza de los objetos no usados
 
             }
             catch

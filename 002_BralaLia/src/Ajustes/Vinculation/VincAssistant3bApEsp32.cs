@@ -384,7 +384,6 @@ namespace Bralalia.Ajustes.Vinculation
 
             // Only a call on this type reaches this method; OnDestroy makes that call after the
             // wizard flag is cleared.
-            base.Dispose(true);
 
             try
             {
@@ -431,7 +430,6 @@ namespace Bralalia.Ajustes.Vinculation
 
             //Free the memory
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
         }
 
         #endregion

@@ -1320,9 +1320,7 @@ namespace Bralalia.Ajustes.Vinculation
 
             try
             {
-                Dispose(true);
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch { }
         }

@@ -835,13 +835,6 @@ namespace Bralalia.Ajustes.Vinculation
         /********************* POP UP *************************/
         public void Dispose()
         {
-            // Calls the virtual Dispose method, passing true as parameter,
-            // which will call the derived class's Dispose(Boolean) method,
-            // which will first execute its logic before calling the 
-            // base classes Dispose(Boolean) method, which will proceed 
-            // to barrow down, dispose the base class and call the base classes
-            // base(?) class.
-            base.Dispose(true);
             try
             {
                 // UI Actions
@@ -903,7 +896,6 @@ namespace Bralalia.Ajustes.Vinculation
                 // ignored
             }
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 }

@@ -491,7 +491,6 @@ namespace Bralalia.Ajustes.Vinculation
 
         public void Dispose()
         {
-            base.Dispose(true);
             try
             {
                 BtnConnectWifi.Click -= BtnConectWifi_Click;
@@ -521,7 +520,6 @@ namespace Bralalia.Ajustes.Vinculation
             }
             catch { }
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
 
     }

@@ -249,7 +249,6 @@ namespace Bralalia.Ajustes.Vinculation
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
             try
             {
                 BtnExit.Click -= BtnExit_Click;
@@ -286,7 +285,6 @@ namespace Bralalia.Ajustes.Vinculation
             #endregion
             #region GC
             System.GC.Collect();
-            System.GC.SuppressFinalize(this);
             #endregion
         }
     }

@@ -291,8 +291,6 @@ namespace Bralalia.Ajustes.Wifi
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
-
             try
             {
                 BtnNext.Click -= BtnNext_Click;
@@ -329,7 +327,6 @@ namespace Bralalia.Ajustes.Wifi
             catch { }
 
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 }

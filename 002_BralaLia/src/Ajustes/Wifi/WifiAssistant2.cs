@@ -436,8 +436,6 @@ namespace Bralalia.Ajustes.Wifi
 
         public void Dispose()
         {
-            base.Dispose(true);
-
             try
             {
                 // The home count is queried again here, so if a home was added in the meantime,
@@ -485,10 +483,8 @@ namespace Bralalia.Ajustes.Wifi
             }
             catch (Exception) { }
 
-            // A full collection is forced on every destroy; this step runs after
-            // base.Dispose(true).
+            // A full collection is forced on every destroy.
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 }

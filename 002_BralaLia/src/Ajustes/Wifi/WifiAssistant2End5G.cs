@@ -309,8 +309,6 @@ namespace Bralalia.Ajustes.Wifi
         /// </summary>
         public void Dispose()
         {
-            base.Dispose(true);
-
             try
             {                
                 BtnExit.Click -= BtnExit_Click;
@@ -342,7 +340,6 @@ namespace Bralalia.Ajustes.Wifi
             catch { }
 
             GC.Collect();
-            GC.SuppressFinalize(this);
         }
     }
 }

@@ -570,8 +570,6 @@ namespace Bralalia.Ajustes.Wifi
 
             try
             {
-                base.Dispose(true);
-
                 try
                 {
                     btnEye.Click -= BtnEye_Click;                           
@@ -621,7 +619,6 @@ namespace Bralalia.Ajustes.Wifi
 
 
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
             }
             catch (Exception ex)
             {

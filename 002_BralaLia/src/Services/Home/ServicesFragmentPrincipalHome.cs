@@ -152,9 +152,7 @@ namespace Bralalia.Services.Home
         {
             try
             {
-                this.Dispose(true);
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch { }
         }

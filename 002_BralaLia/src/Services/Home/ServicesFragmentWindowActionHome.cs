@@ -312,8 +312,6 @@ namespace Bralalia.Services.Home
             try
             {
 
-                this.Dispose(true);
-
 
 
                 try
@@ -358,7 +356,6 @@ namespace Bralalia.Services.Home
                 catch { }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
 
             }
             catch { }

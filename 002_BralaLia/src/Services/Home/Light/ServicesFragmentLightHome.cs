@@ -299,7 +299,6 @@ namespace Bralalia.Services.Home.Light
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     lyLight.Dispose();
@@ -321,7 +320,6 @@ namespace Bralalia.Services.Home.Light
                 {
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

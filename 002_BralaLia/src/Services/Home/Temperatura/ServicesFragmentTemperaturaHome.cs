@@ -329,7 +329,6 @@ namespace Bralalia.Services.Home.Temperatura
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     Temperatura.Dispose();
@@ -351,7 +350,6 @@ namespace Bralalia.Services.Home.Temperatura
                 {
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -331,7 +331,6 @@ namespace Bralalia.Services.Window.Action
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     // Handlers are unhooked before the buttons are disposed.
@@ -364,7 +363,6 @@ namespace Bralalia.Services.Window.Action
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch (System.Exception)

@@ -242,9 +242,7 @@ namespace Bralalia.Services.Window.Cerradura
         {
             try
             {
-                // Releases the Java peer before handlers and views are dropped; each later step
-                // has its own try so one failure does not skip the rest.
-                Dispose(true);
+                // Each step has its own try so one failure does not skip the rest.
                 try
                 {
                     SwitchControl.CheckedChange -= SwitchControl_CheckedChange;
@@ -276,7 +274,6 @@ namespace Bralalia.Services.Window.Cerradura
 
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch

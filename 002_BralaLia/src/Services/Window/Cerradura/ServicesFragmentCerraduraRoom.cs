@@ -226,9 +226,8 @@ namespace Bralalia.Services.Window.Cerradura {
 
         public void Dispose() {
             try {
-                // The handlers are detached after base.Dispose. Every later step has its own empty
-                // catch, so a null field does not stop the cleanup that follows.
-                base.Dispose(true);
+                // Every step has its own empty catch, so a null field does not stop the cleanup
+                // that follows.
 
                 try {
                     this.SwitchControl.CheckedChange -= SwitchControl_CheckedChange;
@@ -251,7 +250,6 @@ namespace Bralalia.Services.Window.Cerradura {
                 // Runs a managed collection and then asks the Java runtime for a GC, so that the
                 // released peers are collected on both sides.
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch { }

@@ -323,7 +323,6 @@ namespace Bralalia.Services.Window.Light
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     this.view.Dispose();
@@ -347,9 +346,7 @@ namespace Bralalia.Services.Window.Light
                 {
                 }
 
-                // SuppressFinalize is called after base.Dispose(true) has already run.
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch (System.Exception)
             {

@@ -295,7 +295,6 @@ namespace Bralalia.Services.Window.Temperatura
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     this.Temperatura.Dispose();
@@ -323,7 +322,6 @@ namespace Bralalia.Services.Window.Temperatura
                 }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch (System.Exception)
             {

@@ -321,8 +321,6 @@ namespace Bralalia.Services.Home.Compact.Persiana
         {
             try
             {
-                this.Dispose(true);
-
                 try
                 {
                     if (ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, clsEnvironment.Home))
@@ -367,7 +365,6 @@ namespace Bralalia.Services.Home.Compact.Persiana
                 catch { }
 
                 GC.Collect();
-                GC.SuppressFinalize(this);
 
             }
             catch { }

@@ -283,7 +283,6 @@ namespace Bralalia.Services.Home.Essential.Persiana
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     // Checks the database again to unhook the same pairing. If the setting changed
@@ -332,7 +331,6 @@ namespace Bralalia.Services.Home.Essential.Persiana
                 {
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

@@ -300,7 +300,6 @@ namespace Bralalia.Services.Room.Compact.Essential
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     if (ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, clsEnvironment.Home))
@@ -349,7 +348,6 @@ namespace Bralalia.Services.Room.Compact.Essential
 
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }catch
             {
 

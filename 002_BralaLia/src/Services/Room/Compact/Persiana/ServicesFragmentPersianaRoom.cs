@@ -301,7 +301,6 @@ namespace Bralalia.Services.Room.Compact.Persiana
         {
             try
             {
-                base.Dispose(true);
                 try
                 {
                     if (ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, clsEnvironment.Home))
@@ -350,7 +349,6 @@ namespace Bralalia.Services.Room.Compact.Persiana
 
                 }
                 GC.Collect();
-                GC.SuppressFinalize(this);
             }
             catch
             {

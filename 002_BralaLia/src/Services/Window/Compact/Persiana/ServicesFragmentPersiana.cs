@@ -813,8 +813,6 @@ namespace Bralalia.Services.Window.Compact.Persiana
             try
             {
 
-                base.Dispose(true);
-
                 try
                 {
                     // Must evaluate the same condition as init; if the control record changed in
@@ -893,7 +891,6 @@ namespace Bralalia.Services.Window.Compact.Persiana
 
                 }
                 System.GC.Collect();
-                System.GC.SuppressFinalize(this);
                 Java.Lang.Runtime.GetRuntime().Gc();
             }
             catch
