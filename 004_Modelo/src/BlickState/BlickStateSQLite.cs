@@ -26,7 +26,7 @@ namespace Modelo.BlickState
                     instance = new BlickStateDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<BlickStateTable> GetAll()

@@ -23,10 +23,10 @@ namespace Modelo.Calibration
 
         public static CalibrationDatabase GetDatabase()
         {
-            // Failed construction is retried by recursion with no limit, and the singleton check
+            // Failed construction is passed on to the caller, and the singleton check
             // is not thread-safe.
             try { if (instance == null) return instance = new CalibrationDatabase(); else return instance; }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
         private static object Lock = new object();
 

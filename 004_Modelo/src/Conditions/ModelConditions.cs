@@ -31,7 +31,7 @@ namespace Modelo.Conditions
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
 

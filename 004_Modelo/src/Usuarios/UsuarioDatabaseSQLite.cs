@@ -26,7 +26,7 @@ namespace Modelo.Usuarios
                     instance = new UsuarioDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<UsuarioTable> GetAll()
@@ -167,7 +167,7 @@ namespace Modelo.Usuarios
                     instance = new ActiveUserDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<ActiveUserTable> GetAll()

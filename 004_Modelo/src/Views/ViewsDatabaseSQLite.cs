@@ -26,7 +26,7 @@ namespace Modelo.Views
                     instance = new ViewsDatabase();
                 return instance;
             }
-            catch { return GetDatabase(); }
+            catch { throw; }
         }
 
         public TableQuery<ViewsTable> GetAll()

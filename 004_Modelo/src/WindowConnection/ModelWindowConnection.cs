@@ -35,7 +35,7 @@ namespace Modelo.WindowConnection
             }
             catch
             {
-                return GetDatabase();
+                throw;
             }
         }
         public TableQuery<WindowConnectionTable> GetAll()
