@@ -58,22 +58,25 @@ namespace Bralalia.Habitaciones
 
         protected override Java.Lang.Object DoInBackground(params Java.Lang.Object[] @params)
         {
-            // Runs on a worker thread. Toasts are posted through RunOnUiThread, but the adapter
-            // refresh is posted there too; the back-stack pop that follows is called from this thread.
+            // Runs on a worker thread. Toasts, the adapter refresh and the back-stack pop that
+            // follows are posted through RunOnUiThread.
             Delete_Do(_context);
 
             // Una vez realizada la realizacion de la eliminacion de la habitacion, compruebo si hay pila para volver atras
-            var fm = Fragment.FragmentManager; // Instancio una variable fm de tipo FragmentManager "conectado" con el de el Fragment actual
-            var tx = fm.BeginTransaction(); // Tambien posteriormente instancio otra variable tx de tipo FragmentTransaction "conectado" con el di fm
-            // Pops only when there is something on the stack, so the back stack is never
-            // empty-popped. The pop runs whether or not the delete succeeded, because Delete_Do's
-            // result is ignored.
-            if (fm.BackStackEntryCount > 0) // Si la variable fm (el FragmentManager del Fragment actual), lo apilado en la pila es mayor a 0
+            _context.RunOnUiThread(() =>
             {
-                // Enotnces, hago la transaccion en la que retrocedo en la pila de la pantalla, y me meto en el anterior
-                fm.PopBackStack();
-                tx.Commit();
-            }
+                var fm = Fragment.FragmentManager; // Instancio una variable fm de tipo FragmentManager "conectado" con el de el Fragment actual
+                var tx = fm.BeginTransaction(); // Tambien posteriormente instancio otra variable tx de tipo FragmentTransaction "conectado" con el di fm
+                // Pops only when there is something on the stack, so the back stack is never
+                // empty-popped. The pop runs whether or not the delete succeeded, because Delete_Do's
+                // result is ignored.
+                if (fm.BackStackEntryCount > 0) // Si la variable fm (el FragmentManager del Fragment actual), lo apilado en la pila es mayor a 0
+                {
+                    // Enotnces, hago la transaccion en la que retrocedo en la pila de la pantalla, y me meto en el anterior
+                    fm.PopBackStack();
+                    tx.Commit();
+                }
+            });
 
             return true;
         }

@@ -144,15 +144,18 @@ namespace Bralalia.Habitaciones
                 clsEnvironment.LOCK_ECOSYSTEM = true;
 
                 // Una vez realizada la insercion de la habitacion, compruebo si hay pila para volver atras
-                var fm = Fragment.FragmentManager; // Instancio una variable fm de tipo FragmentManager "conectado" con el de el Fragment actual
-                var tx = fm.BeginTransaction(); // Tambien posteriormente instancio otra variable tx de tipo FragmentTransaction "conectado" con el di fm
-                if (fm.BackStackEntryCount > 0) // Si la variable fm (el FragmentManager del Fragment actual), lo apilado en la pila es mayor a 0
+                _context.RunOnUiThread(() =>
                 {
-                    // Enotnces, hago la transaccion en la que retrocedo en la pila de la pantalla, y me meto en el anterior
-                    fm.PopBackStack();
-                    // Commits an empty transaction. The navigation itself is done by PopBackStack.
-                    tx.Commit();
-                }
+                    var fm = Fragment.FragmentManager; // Instancio una variable fm de tipo FragmentManager "conectado" con el de el Fragment actual
+                    var tx = fm.BeginTransaction(); // Tambien posteriormente instancio otra variable tx de tipo FragmentTransaction "conectado" con el di fm
+                    if (fm.BackStackEntryCount > 0) // Si la variable fm (el FragmentManager del Fragment actual), lo apilado en la pila es mayor a 0
+                    {
+                        // Enotnces, hago la transaccion en la que retrocedo en la pila de la pantalla, y me meto en el anterior
+                        fm.PopBackStack();
+                        // Commits an empty transaction. The navigation itself is done by PopBackStack.
+                        tx.Commit();
+                    }
+                });
 
                 return true;
             }

@@ -115,8 +115,7 @@ namespace Bralalia.Habitaciones
                         Toast.MakeText(_context, Fragment.GetString(Resource.String.room_successfully_modified), ToastLength.Long).Show();
                     });
                     List<HabitacionTable> habitacionesList = HabitacionDatabase.GetDatabase().GetAllByVivienda(Fragment.Id_Home, Core.Environment.clsEnvironment.Id).ToList(); //Consultamos los datos nuevos en la BD de la app
-                    // Called from the worker thread, like in the delete service.
-                    Fragment.adapter.UpdateList(habitacionesList); //Refrescamos la vista para mostrar en el Data Grid de la vista los datos nuevos de la habitacion
+                    _context.RunOnUiThread(() => Fragment.adapter.UpdateList(habitacionesList)); //Refrescamos la vista para mostrar en el Data Grid de la vista los datos nuevos de la habitacion
                     return true; //Retornamos que esta todo correcto
                 }
                 else
