@@ -99,10 +99,16 @@ namespace Bralalia.Services.AperturaHomeService.Apertura
                 {
                     Thread.Sleep(3000);
                     if (!UserVisibleHint) continue;
-                    ComunicacionesClase.ComprobarComunicaciones();
-                    if (!ComunicacionesClase.isConexion()) continue;
-                    List<List<TestChildHome>> childItems = parentItems.Select(room => room.SensorPush ? LinkerAperturaHome.init(room) : LinkerAperturaHome.setChildData(room)).ToList();
-                    Activity.RunOnUiThread(() => adapter.UpdateAdapter(parentItems, childItems));
+                    try
+                    {
+                        ComunicacionesClase.ComprobarComunicaciones();
+                        if (!ComunicacionesClase.isConexion()) continue;
+                        List<List<TestChildHome>> childItems = parentItems.Select(room => room.SensorPush ? LinkerAperturaHome.init(room) : LinkerAperturaHome.setChildData(room)).ToList();
+                        Activity.RunOnUiThread(() => adapter.UpdateAdapter(parentItems, childItems));
+                    }
+                    catch
+                    {
+                    }
                 }
             }
             catch
