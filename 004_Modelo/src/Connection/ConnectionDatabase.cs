@@ -66,9 +66,8 @@ namespace Modelo.Connection
         /// <returns></returns>
         public ConnectionTable Get(int Id_Home)
         {
-            // ConnectionTable has no primary key, so this key lookup throws and always returns
-            // null; use Exist or a Where query.
-            try { return connection.Get<ConnectionTable>(Id_Home); }
+            // ConnectionTable has no primary key, so the home is looked up with a Where query.
+            try { return connection.Table<ConnectionTable>().Where(c => c.Id_Home == Id_Home).FirstOrDefault(); }
             catch { return null; }
         }
 
@@ -112,9 +111,9 @@ namespace Modelo.Connection
         {
             try
             {
-                // Update and Delete need a primary key, which this table lacks, so both throw and
-                // return false.
-                return connection.Update(Connection) > 0;
+                // Update and Delete by object need a primary key, which this table lacks, so both
+                // go by Id_Home.
+                return connection.Execute("UPDATE ConnectionTable SET Ssl=? WHERE Id_Home=?", Connection.Ssl, Connection.Id_Home) > 0;
             }
             catch
             {
@@ -131,7 +130,7 @@ namespace Modelo.Connection
         {
             try
             {
-                return connection.Delete(Connection) > 0;
+                return connection.Execute("DELETE FROM ConnectionTable WHERE Id_Home=?", Connection.Id_Home) > 0;
             }
             catch
             {
