@@ -178,13 +178,23 @@ namespace Bralalia.Tests.App
         }
 
         [Fact]
-        public void ReverseSwitchIsKeptForTheActiveHome()
+        public void ReverseSwitchIsKeptForTheHomeBeingEdited()
         {
             Phone.Tap("NavItemHome");
             Phone.LongTap("recView", Row("Casa"));
             Phone.Check("swtReverseHome");
             Assert.True(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, _phone.Home.Id_Home));
             Phone.Check("swtReverseHome");
+            Assert.False(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, _phone.Home.Id_Home));
+
+            // On a home that is not the active one, the switch acts on that home.
+            var other = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Huerto");
+            Phone.Menu("action_update");
+            while (Screen.Dialog != null) Phone.Back();
+            Phone.Tap("NavItemHome");
+            Phone.LongTap("recView", Row("Huerto"));
+            Phone.Check("swtReverseHome");
+            Assert.True(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, other.Id_Home));
             Assert.False(ControlDatabase.GetDatabase().Existe(clsEnvironment.Id, _phone.Home.Id_Home));
         }
 
@@ -274,6 +284,7 @@ namespace Bralalia.Tests.App
         {
             var other = new clsCreateHome().createDo(clsEnvironment.Id, clsEnvironment.Pin, "Playa");
             Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = other.Id_Home, Name = "PlayaWifi", SSID = "PlayaWifi" });
+            Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = other.Id_Home, Name = "CasaWifi", SSID = "CasaWifi" });
             Modelo.Wifi.WifiDatabase.GetDatabase().Insertar(new Modelo.Wifi.WifiTable { Id_Home = _phone.Home.Id_Home, Name = "CasaWifi", SSID = "CasaWifi" });
             Phone.Tap("NavItemAjustes");
             Phone.Tap("panelWifi");
@@ -282,7 +293,7 @@ namespace Bralalia.Tests.App
             Assert.True(Phone.Until(() => Toast(Resource.String.wifi_reset)));
             Assert.Equal(Main.GetString(Resource.String.Wifi_NoConfig), ((Android.Widget.TextView)Phone.View("txtSsidActual")).Text);
             Assert.Empty(Modelo.Wifi.WifiDatabase.GetDatabase().getList(_phone.Home.Id_Home).ToList());
-            Assert.Equal("PlayaWifi", Modelo.Wifi.WifiDatabase.GetDatabase().getList(other.Id_Home).Single().SSID);
+            Assert.Equal(new[] { "CasaWifi", "PlayaWifi" }, Modelo.Wifi.WifiDatabase.GetDatabase().getList(other.Id_Home).Select(w => w.SSID).OrderBy(s => s));
         }
 
         [Fact]
@@ -305,6 +316,24 @@ namespace Bralalia.Tests.App
             Assert.Contains("mnu_delete,", Screen.Describe());
             Phone.Return();
             Assert.True(Phone.Until(() => Screen.Describe().Contains("mnu_delete (disabled)")));
+        }
+
+        [Fact]
+        public void WholeHomeResetGoesOnPastAWindowTheCloudNoLongerHas()
+        {
+            Stand.Join("127.0.0.3", _phone.Home.HomeKey);
+            Stand.Join("127.0.0.2", _phone.Home.HomeKey);
+            Phone.Menu("action_update");
+            var schema = Modelo.Schema.SchemaDatabase.GetDatabase();
+            Assert.True(Phone.Until(() => schema.GetAllByHome(_phone.Home.Id_Home).Count() == 2));
+            var windows = schema.GetAllByHome(_phone.Home.Id_Home).ToList();
+            Assert.True(new CyviZa.Administration.Reset.Reset_Window().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, windows[0].Id_Room, windows[0].Id_Window, Core.Operations.clsOperations.OP_RESET, DateTime.Now.ToString()).Ack);
+            Phone.Tap("NavItemAjustes");
+            Phone.Tap("panelreset");
+            Phone.Tap("btnResetHome");
+            Phone.Tap("positive");
+            Assert.True(Phone.Until(() => Output.Any(l => l == "TOAST: " + Core.Errors.clsErrorCode.getErrorMessage(751))));
+            Assert.Null(VentanaDatabase.GetDatabase().Get(windows[1].Id_Window));
         }
 
         [Fact]

@@ -338,6 +338,20 @@ namespace Bralalia.Tests.App
             Tab("txtServicesTemp");
             Assert.Equal("30.5", Text("txtServicesTemp"));
             Assert.Equal("60", Text("txtServicesHumidity"));
+
+            // The last reading needs no ';' after it.
+            Phone.Push(new Dictionary<string, string> { ["title"] = "sensor", ["body"] = Id(Remote) + ";4,31.5;5,61" });
+            OpenWindow(Remote);
+            Tab("txtServicesTemp");
+            Assert.Equal("31.5", Text("txtServicesTemp"));
+            Assert.Equal("61", Text("txtServicesHumidity"));
+        }
+
+        [Fact]
+        public void PushWithoutTitleIsShownAsANotification()
+        {
+            Phone.Push(new Dictionary<string, string> { ["body"] = "Hola sin titulo" });
+            Assert.Contains(Output.Lines, l => l.StartsWith("NOTIFICATION: ") && l.EndsWith("Hola sin titulo"));
         }
     }
 }

@@ -50,8 +50,13 @@ namespace Bralalia.Tests.App
 
             Phone.Tap("FBWizard");
             Phone.Tap("fragment_help_window_wizard_start_btn_open");
+            // Back from a system screen on the first step, one tap still opens the next step once.
+            Phone.Return();
+            var fm = ((DrawerActivityPrincipal)Screen.Current).SupportFragmentManager;
+            int steps = fm.BackStackEntryCount;
             Phone.Pick("expandableListView", group);
             Phone.Pick("expandableListView", deviceRow);
+            Assert.Equal(steps + 1, fm.BackStackEntryCount);
             Phone.Tap("BtnSetWifi");
             Phone.Tap("btnAddWifi");
             Phone.Tap("btn_next");

@@ -56,6 +56,10 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new clsDeleteWifi().delete(l.Id_User, l.Pin, first.Id_Home, "WifiUno", "11:22:33:44:55:66", "DEV1").Ack);
             Assert.Empty(new clsGetWifis().get(l.Pin, first.Id_Home).Wifi_Data);
+
+            // A network name with characters that a query string reserves is stored whole.
+            Assert.True(new clsAddWifi().add(l.Pin, first.Id_Home, "Casa & Co #2", "11:22:33:44:55:66", "DEV1").Ack);
+            Assert.Equal("Casa & Co #2", new clsGetWifis().get(l.Pin, first.Id_Home).Wifi_Data.Single().Ssid);
         }
 
         [Fact]

@@ -30,6 +30,11 @@ namespace Bralalia.Tests.Cloud
             Assert.False(bad.Ack);
             Assert.Equal(0, bad.Id_User);
             Assert.NotNull(bad.Error.Error_Message);
+
+            // A name and a password with characters that a query string reserves are kept as typed.
+            string other = "ana+" + Stand.NewUser();
+            new clsUserRegister().registerDo(new CyviZa.Temporally_Token.TToken().getToken(other).Remote_Data.Token, "c+la&ve=1");
+            Assert.True(new clsLogin().loginDo(other, "c+la&ve=1").Ack);
         }
 
         [Fact]
