@@ -93,7 +93,7 @@ namespace CyviZa.Create_Room
                         Data.Id_Room = 0;
                         Data.Ack = false;
                         Data.Error = new Error();
-                        Data.Error.Code = 900;
+                        Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
                         Data.Error.Error_Message = clsErrorCode.getErrorMessage(756);
 
                         return Data;

@@ -99,7 +99,7 @@ namespace CyviZa.Delete_Home
 					// Only a connection failure produces the local code 900 result.
 					Data.Ack = false;
 					Data.Error = new Error ();
-					Data.Error.Code = 900;
+					Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
 					Data.Error.Error_Message = clsErrorCode.getErrorMessage (756);
 					return Data;
 				}

@@ -91,7 +91,7 @@ namespace CyviZa.Delete_Room
                         // earlier call on this instance.
                         Data.Ack = false;
                         Data.Error = new Error();
-                        Data.Error.Code = 900;
+                        Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
                         Data.Error.Error_Message = clsErrorCode.getErrorMessage(756);
 
                         return Data;

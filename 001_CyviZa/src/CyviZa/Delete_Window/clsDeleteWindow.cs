@@ -86,7 +86,7 @@ namespace CyviZa.Delete_Window
                         Data.Error = new Error();
                         // Code 900 marks a connection failure for callers, while the message text
                         // comes from entry 756.
-                        Data.Error.Code = 900;
+                        Data.Error.Code = Core.Errors.clsErrorCode.CONNECT_FAILURE;
                         Data.Error.Error_Message = Core.Errors.clsErrorCode.getErrorMessage(756);
                         return Data;
                     }

@@ -67,7 +67,7 @@ namespace CyviZa.Get_Services
                     {
                         Data.Ack = false;
                         Data.Error = new Error();
-                        Data.Error.Code = 900;
+                        Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
                         Data.Error.Error_Message = clsErrorCode.getErrorMessage(756);
                         return Data;
                     }

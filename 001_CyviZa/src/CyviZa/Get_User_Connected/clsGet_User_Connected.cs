@@ -97,7 +97,7 @@ namespace CyviZa.Get_User_Connected
                     // reply set.
                     Data.Ack = false;
                     Data.Error = new Error();
-                    Data.Error.Code = 900;
+                    Data.Error.Code = Core.Errors.clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = Core.Errors.clsErrorCode.getErrorMessage(756);
 
                     return Data;

@@ -90,7 +90,7 @@ namespace CyviZa.Remote_Actuator
                     Data.Error = new Error();
                     // Code 900 is the value this client reports for a connection failure, with
                     // message 756.
-                    Data.Error.Code = 900;
+                    Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = clsErrorCode.getErrorMessage(756);
 
                     return Data;

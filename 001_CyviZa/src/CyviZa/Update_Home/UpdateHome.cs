@@ -108,7 +108,7 @@ namespace CyviZa.Update_Home
 					// both.
 					Data.Ack = false;
 					Data.Error = new Error ();
-					Data.Error.Code = 900;
+					Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
 					Data.Error.Error_Message = clsErrorCode.getErrorMessage (756);
 					return Data;
 				}

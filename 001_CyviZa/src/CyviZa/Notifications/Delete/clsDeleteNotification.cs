@@ -102,7 +102,7 @@ namespace CyviZa.Notifications.Delete
                     Data.Ack = false;
                     Data.Error = new Error();
                     // Code 900 with message 756 marks a lost connection, as in the other clients.
-                    Data.Error.Code = 900;
+                    Data.Error.Code = Core.Errors.clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = Core.Errors.clsErrorCode.getErrorMessage(756);
 
                     return Data;

@@ -107,7 +107,7 @@ namespace CyviZa.Notifications.Refresh
                     Data.Error = new Error();
                     // Code 900 is paired with message 756; callers compare against 900, so keep
                     // both together in every client.
-                    Data.Error.Code = 900;
+                    Data.Error.Code = Core.Errors.clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = Core.Errors.clsErrorCode.getErrorMessage(756);
 
                     return Data;

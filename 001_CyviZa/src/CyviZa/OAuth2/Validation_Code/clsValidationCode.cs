@@ -76,7 +76,7 @@ namespace CyviZa.OAuth2.Validation_Code
                     Data.Id_Home = 0;
                     Data.Ack = false;
                     Data.Error = new Error();
-                    Data.Error.Code = 900;
+                    Data.Error.Code = clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = clsErrorCode.getErrorMessage(756);
 
                     return Data;

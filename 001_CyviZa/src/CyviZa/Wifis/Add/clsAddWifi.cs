@@ -96,7 +96,7 @@ namespace CyviZa.Wifis.Add
 
                     Data.Ack = false;
                     Data.Error = new Error();
-                    Data.Error.Code = 900;
+                    Data.Error.Code = Core.Errors.clsErrorCode.CONNECT_FAILURE;
                     Data.Error.Error_Message = Core.Errors.clsErrorCode.getErrorMessage(756);
 
                     return Data;
