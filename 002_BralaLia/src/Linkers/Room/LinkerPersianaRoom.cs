@@ -191,7 +191,7 @@ namespace Bralalia.Linkers.Room
                     using (clsConnection pingz = new clsConnection())
                     {
 
-                        Addresing Equipo = new Addresing(window.Ip, 9500);
+                        Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
                         sonandot = pingz.ping(Equipo);
 
@@ -266,7 +266,7 @@ namespace Bralalia.Linkers.Room
                     using (clsConnection pingz = new clsConnection())
                     {
 
-                        Addresing Equipo = new Addresing(window.Ip, 9500);
+                        Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
                         sonandot = pingz.ping(Equipo);
 
@@ -335,7 +335,7 @@ namespace Bralalia.Linkers.Room
                 {
                     using (clsConnection pingz = new clsConnection())
                     {
-                        Addresing Equipo = new Addresing(window.Ip, 9500);
+                        Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
                         sonandot = pingz.ping(Equipo);
 

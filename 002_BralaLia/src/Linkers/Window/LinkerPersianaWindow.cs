@@ -302,7 +302,7 @@ namespace Bralalia.Linkers.Window
             {
                 using (Core.Connection.Ping.Free.clsConnection Connection = new Core.Connection.Ping.Free.clsConnection())
                 {
-                    Core.Connection.Ping.Free.Addresing Address = new Core.Connection.Ping.Free.Addresing(ip, 9500);
+                    Core.Connection.Ping.Free.Addresing Address = new Core.Connection.Ping.Free.Addresing(ip, Core.Connection.Globals.Ports.LOCAL);
                     var result = Connection.ping(Address);
                     Connection.closeConnection();
                     return result;

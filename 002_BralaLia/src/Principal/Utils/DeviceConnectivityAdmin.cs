@@ -158,7 +158,7 @@ namespace Bralalia.Principal.Utils
         {
             // Port 9500 is the device port this ping uses. The connection is closed on both
             // outcomes.
-            Addresing addres = new Addresing(VentanaDatabase.GetDatabase().Get(idWindow).Ip, 9500);
+            Addresing addres = new Addresing(VentanaDatabase.GetDatabase().Get(idWindow).Ip, Core.Connection.Globals.Ports.LOCAL);
             clsConnection myconnection = new clsConnection();
             if (myconnection.ping(addres))
             {
