@@ -66,7 +66,7 @@ namespace Bralalia.Linkers.Reset
                 // Uses the first schema entry's room. ElementAt(0) throws if the window has no
                 // schema row.
                 Remote_Data Data
-                    = reset.setDo(clsEnvironment.Id, clsEnvironment.Pin, clsEnvironment.Home, SchemaDatabase.GetDatabase().Get(Id_Window).ElementAt(0).Id_Room, Id_Window, 602, DateTime.Now.ToString());
+                    = reset.setDo(clsEnvironment.Id, clsEnvironment.Pin, clsEnvironment.Home, SchemaDatabase.GetDatabase().Get(Id_Window).ElementAt(0).Id_Room, Id_Window, clsOperations.OP_RESET, DateTime.Now.ToString());
 
                 // Local records are only deleted after the device acknowledges the reset.
                 if (Data != null && Data.Ack)

@@ -23,7 +23,7 @@ namespace Bralalia.Linkers.Window.Editar.Reset
             {
                 using (Reset_Window Reset = new Reset_Window())
                 {
-                    CyviZa.Administration.Reset.Remote_Data Result = Reset.setDo(Core.Environment.clsEnvironment.Id, Core.Environment.clsEnvironment.Pin, Core.Environment.clsEnvironment.Home, SchemaDatabase.GetDatabase().Get(Window.Id_Window).ElementAt(0).Id_Room, Window.Id_Window, 602, DateTime.Now.ToString());
+                    CyviZa.Administration.Reset.Remote_Data Result = Reset.setDo(Core.Environment.clsEnvironment.Id, Core.Environment.clsEnvironment.Pin, Core.Environment.clsEnvironment.Home, SchemaDatabase.GetDatabase().Get(Window.Id_Window).ElementAt(0).Id_Room, Window.Id_Window, Core.Operations.clsOperations.OP_RESET, DateTime.Now.ToString());
 
                     if (Result != null)
                     {
