@@ -148,7 +148,7 @@ namespace Bralalia.Habitaciones
             }
             else
             {
-                Toast.MakeText(activity, clsErrorCode.getMessage(901), ToastLength.Long).Show();
+                Toast.MakeText(activity, clsErrorCode.getMessage(clsErrorCode.HOME_NOT_VALID), ToastLength.Long).Show();
             }
             
         }

@@ -44,7 +44,7 @@ namespace Bralalia.Linkers.Administrador.Invitation
                             // server's code.
                             if (ViviendaDatabase.GetDatabase().Exist(clsEnvironment.Home))
                             {
-                                Error_Message = clsErrorCode.getMessage(901);
+                                Error_Message = clsErrorCode.getMessage(clsErrorCode.HOME_NOT_VALID);
                             }
                             else Error_Message = clsErrorCode.getMessage(Data.Error.Code);
 
