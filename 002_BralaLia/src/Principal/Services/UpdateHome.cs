@@ -49,8 +49,8 @@ namespace Bralalia.Principal.Services
             catch
             {
                 _progressDialog = new ProgressDialog(_context);
-                _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(2131165354));
-                _progressDialog.SetContentView(2131427411);
+                _progressDialog.Window.SetBackgroundDrawable(_context.Resources.GetDrawable(Resource.Drawable.progress_dialog_background));
+                _progressDialog.SetContentView(Resource.Layout.progress);
                 _progressDialog.SetCancelable(false);
             }
         }
