@@ -1664,7 +1664,7 @@ namespace Bralalia
                 if (LinkerDeleteUser.delete_Do()) //Realiza el proceso de eliminación del usuario en nuestro Ecosistema.
                 {
                     UsuarioTable userTable = new UsuarioTable(); //Elimina registro de usuario en BBDD local.
-                    userTable.Active = 1;
+                    userTable.Active = UsuarioTable.ACTIVE;
                     userTable.Id_User = clsEnvironment.Id;
                     userTable.Pin = clsEnvironment.Pin;
                     userTable.Puk = clsEnvironment.Puk;

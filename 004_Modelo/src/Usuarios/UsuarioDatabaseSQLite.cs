@@ -45,7 +45,7 @@ namespace Modelo.Usuarios
         {
             try
             {
-                TableQuery<UsuarioTable> user = connection.Table<UsuarioTable>().Where(u => u.Active == 1);
+                TableQuery<UsuarioTable> user = connection.Table<UsuarioTable>().Where(u => u.Active == UsuarioTable.ACTIVE);
                 return user.Count() > 0 ? user.ElementAt(0) : null;
             }
             catch { return null; }

@@ -98,7 +98,7 @@ namespace Bralalia.Linkers.Login  {
                 Pin = Pin,
                 Expire_in = Expires_in,
                 Puk = Puk,
-                Active = 1
+                Active = UsuarioTable.ACTIVE
             };
         }
     }
