@@ -546,7 +546,7 @@ namespace Bralalia.Ajustes.Vinculation
         {
             // A return value of 1 is treated as "connected". Any other value shows the prompt to
             // join the device network.
-            if (Bralalia.Comunicaciones.ComunicacionesClase.ComprobarComunicaciones() == 1)
+            if (Bralalia.Comunicaciones.ComunicacionesClase.ComprobarComunicaciones() == Bralalia.Comunicaciones.ComunicacionesClase.CONEXION_TIPO_WIFI)
             {
                 // The device hotspot is recognised only by the exact, case-sensitive SSID
                 // "BDSmart". Any other SSID keeps the pairing button disabled.
