@@ -13,6 +13,7 @@ using Bralalia.Tests.Cloud;
 using Core.Background.Alarm;
 using Core.Communications.Vinculation;
 using Core.Environment;
+using Core.Operations;
 using CyviZa.Associate_User;
 using CyviZa.Create_Home;
 using CyviZa.Generate_Invitation;
@@ -130,7 +131,7 @@ namespace Bralalia.Tests.App
             for (int i = 0; i < 3; i++) Phone.Return();
             Phone.Wait(1);
             Assert.Equal(1, Android.App.Service.LiveThreads(typeof(AlarmService)));
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, 53, null, "hoy");
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, room.Windows.Single().Window.Id_Window, clsOperations.OP_WINDOW_OPEN, null, "hoy");
             Assert.True(Phone.Until(() => Output.Any(l => l.StartsWith("NOTIFICATION: Alerta Activada: Casa")), 40));
 
             Phone.Tap("imgActivated");
@@ -282,7 +283,7 @@ namespace Bralalia.Tests.App
             // reports once its first delay (97 s) is over.
             var room = Stand.Building(_phone.Home.Id_Home).Rooms.Single().Room;
             string window = room.Windows.Single().Window.Id_Window;
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, window, 54, null, "hoy");
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room.Id_Room, window, clsOperations.OP_WINDOW_CLOSE, null, "hoy");
             string date = new CyviZa.Window_Connected.Window_Connected().getDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, 0, null).Window_Data.Single().Date;
             Assert.NotEqual(date, WindowConnectionDatabase.GetDatabase().Get(window).Date);
             Assert.True(Phone.Until(() => WindowConnectionDatabase.GetDatabase().Get(window).Date == date, 100));

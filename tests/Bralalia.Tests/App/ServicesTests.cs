@@ -4,6 +4,7 @@ using System.Linq;
 using Bralalia.Tests.Cloud;
 using Core.Communications.Vinculation;
 using Core.Environment;
+using Core.Operations;
 using Modelo.Calibration;
 using Modelo.Usuarios;
 using StandIn;
@@ -173,7 +174,7 @@ namespace Bralalia.Tests.App
             // The local window, closed, in a room of its own.
             int patio = new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, "Patio", "").Id_Room;
             Assert.True(new CyviZa.Associate_Room.clsAssociateRoom().associateDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local)).Ack);
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local), 54, null, DateTime.Now.ToString());
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local), clsOperations.OP_WINDOW_CLOSE, null, DateTime.Now.ToString());
             try
             {
                 Phone.Menu("action_update");
@@ -219,7 +220,7 @@ namespace Bralalia.Tests.App
         [Fact]
         public void OpeningStateShownOnWindowRoomAndHome()
         {
-            Assert.True(new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 53, null, DateTime.Now.ToString()).Ack);
+            Assert.True(new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), clsOperations.OP_WINDOW_OPEN, null, DateTime.Now.ToString()).Ack);
             string name = Name(Local);
             OpenWindow(Local);
             Tab("Window");
@@ -230,7 +231,7 @@ namespace Bralalia.Tests.App
             OpenHome();
             Tab("btnImagenVentana");
             Assert.True(Phone.Until(() => RowImg("isFragment_apertura_home_list", "btnImagenVentana", name) == "window1_open", 10));
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 54, null, DateTime.Now.ToString());
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), clsOperations.OP_WINDOW_CLOSE, null, DateTime.Now.ToString());
         }
 
         // Turns the lock tab's switch on and presses the lock.
@@ -246,7 +247,7 @@ namespace Bralalia.Tests.App
         {
             // Remote offers S8 in devices.json; Local offers it for this test.
             var room = RoomId;
-            void OpenBoth() { foreach (string ip in new[] { Local, Remote }) new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(ip), 53, null, DateTime.Now.ToString()); }
+            void OpenBoth() { foreach (string ip in new[] { Local, Remote }) new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(ip), clsOperations.OP_WINDOW_OPEN, null, DateTime.Now.ToString()); }
             Assert.True(new CyviZa.Set_Services.clsSetServices().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Local), "S8").Ack);
             try
             {
@@ -282,12 +283,12 @@ namespace Bralalia.Tests.App
             string name = Name(Local);
             OpenHome();
             Tab("btnImagenVentana");
-            foreach (var (op, img) in new[] { (54, "window1_close"), (53, "window1_open") })
+            foreach (var (op, img) in new[] { (clsOperations.OP_WINDOW_CLOSE, "window1_close"), (clsOperations.OP_WINDOW_OPEN, "window1_open") })
             {
                 new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), op, null, DateTime.Now.ToString());
                 Assert.True(Phone.Until(() => RowImg("isFragment_apertura_home_list", "btnImagenVentana", name) == img, 12), img);
             }
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), 54, null, DateTime.Now.ToString());
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, RoomId, Id(Local), clsOperations.OP_WINDOW_CLOSE, null, DateTime.Now.ToString());
         }
 
         [Fact]

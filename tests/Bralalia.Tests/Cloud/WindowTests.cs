@@ -1,5 +1,6 @@
 using System.Linq;
 using Core.Environment;
+using Core.Operations;
 using CyviZa.Associate_Room;
 using CyviZa.Create_Room;
 using CyviZa.Delete_Service;
@@ -40,19 +41,19 @@ namespace Bralalia.Tests.Cloud
             var (l, h, r, w) = Setup();
             Assert.Equal(Ip, Stand.Building(h).Rooms[0].Room.Windows[0].Window.Ip);
 
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, w, 7, null, "hoy");
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, w, clsOperations.OP_UP, null, "hoy");
             var win = new clsRemoteSensorWindow().getDo(l.Id_User, l.Pin, h, r, w, "6");
             Assert.Equal(100, win.Sensor_Data.Single().Sensors.Single().Value);
 
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, null, 8, null, "hoy");
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, r, null, clsOperations.OP_DOWN, null, "hoy");
             var room = new clsRemoteSensorRoom().getDo(l.Id_User, l.Pin, h, r, "6,4");
-            Assert.Equal(0, room.Sensor_Data.Single().Sensors.First(s => s.Op == 6).Value);
+            Assert.Equal(0, room.Sensor_Data.Single().Sensors.First(s => s.Op == clsOperations.OP_POSITION_BLIND).Value);
             Assert.Equal(2, room.Sensor_Data.Single().Sensors.Length);
 
-            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, 0, null, 53, null, "hoy");
+            new CyviZa.Remote_Actuator.Remote_Actuator().setDo(l.Id_User, l.Pin, h, 0, null, clsOperations.OP_WINDOW_OPEN, null, "hoy");
             Assert.Equal(1, new clsRemoteSensorHome().getDo(l.Id_User, l.Pin, h, "2").Sensor_Data.Single().Sensors.Single().Value);
-            Assert.Equal(1, new clsRemoteSensor().getDo(l.Id_User, l.Pin, h, 2, w).Value);
-            var multi = new clsRemoteMultisensor().getDo(l.Id_User, l.Pin, h, 2, w + ",NOEXISTE");
+            Assert.Equal(1, new clsRemoteSensor().getDo(l.Id_User, l.Pin, h, clsOperations.OP_APERTURA, w).Value);
+            var multi = new clsRemoteMultisensor().getDo(l.Id_User, l.Pin, h, clsOperations.OP_APERTURA, w + ",NOEXISTE");
             Assert.Equal(1, multi.Windows_Success_Data.Single().Value);
             Assert.Equal("NOEXISTE", multi.Windows_Failure_Data.Single().Id_Window);
             Assert.Equal(1.0, (double)Stand.Device(Ip)["State"]["2"]);

@@ -12,7 +12,7 @@ namespace Bralalia.Tests.CoreLib
 
             Assert.Equal(text, clsErrorCode.getErrorMessage(756));
             // The REST clients report a connect failure as Error.Code 900; the app shows it with getMessage.
-            Assert.Equal(text, clsErrorCode.getMessage(900));
+            Assert.Equal(text, clsErrorCode.getMessage(clsErrorCode.CONNECT_FAILURE));
         }
     }
 }
