@@ -528,7 +528,7 @@ namespace Bralalia {
 					cbCredenciales = _context.FindViewById<CheckBox>(Resource.Id.checkBoxCredenciales);
 					try
 					{
-						Dm = new DialogManager(_context as Activity);
+						Dm = new DialogManager(_context);
 						DialogProgressBar = Dm.CreateDialogProgressBar(Resource.Layout.progressbar, true);
 						Dm.SetDialogProgressBar(true, DialogProgressBar);
 					}

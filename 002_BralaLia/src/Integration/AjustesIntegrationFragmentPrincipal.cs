@@ -85,7 +85,7 @@ namespace Bralalia.Integration
                     // page is current.
                     AjustesIntegrationFragmentVCode frag = adapter.GetItem(0) as AjustesIntegrationFragmentVCode;
 
-                    View currentView = ((ViewGroup)viewPager).GetChildAt(0);
+                    View currentView = viewPager.GetChildAt(0);
                     frag.GenerateCode(this.Activity, currentView);
                 }
                 catch (Exception ex) { Console.WriteLine(ex.ToString()); }

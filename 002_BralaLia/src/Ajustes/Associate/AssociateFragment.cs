@@ -50,7 +50,7 @@ namespace Bralalia.Ajustes.Associate
 
 
                 init(rootview);
-                ((Android.App.Activity)Activity).Title = GetString(Resource.String.title_configurator);
+                Activity.Title = GetString(Resource.String.title_configurator);
 
                 InitBottomToolBar(Resource.Menu.bottom_toolbar_simple);
 
@@ -155,8 +155,8 @@ namespace Bralalia.Ajustes.Associate
             try
             {
 
-                txtInvitation = (EditText)view.FindViewById<EditText>(Resource.Id.txtInvitation);
-                txtUser = (EditText)view.FindViewById<EditText>(Resource.Id.txtUser);
+                txtInvitation = view.FindViewById<EditText>(Resource.Id.txtInvitation);
+                txtUser = view.FindViewById<EditText>(Resource.Id.txtUser);
 
 
             }

@@ -50,7 +50,7 @@ namespace Bralalia.Ajustes.Invitation
                 view = inflater.Inflate(Resource.Layout.invitation_activity, container, false);
                 Init(view);
 
-                ((Android.App.Activity)Activity).Title = GetString(Resource.String.title_invitation);
+                Activity.Title = GetString(Resource.String.title_invitation);
 
                 InitBottomToolBar(Resource.Menu.bottom_toolbar_simple);
 

@@ -215,7 +215,7 @@ namespace Bralalia.Ajustes.Vinculation
         }
         private void OnContentAttachedToWindow(object sender, View.ViewAttachedToWindowEventArgs args)
         {
-            View Sender = (View)args.AttachedView;
+            View Sender = args.AttachedView;
             Sender.ViewAttachedToWindow -= OnContentAttachedToWindow;
             // The handler is detached first, so it runs once per attach and does not add a new
             // layout listener each time.

@@ -186,7 +186,7 @@ namespace Bralalia.Ajustes.Vinculation
         }
         private void OnContentAttachedToWindow(object sender, View.ViewAttachedToWindowEventArgs args)
         {
-            View Sender = (View)args.AttachedView;
+            View Sender = args.AttachedView;
             Sender.ViewAttachedToWindow -= OnContentAttachedToWindow;
             // The handler unsubscribes itself, so each attach adds only one layout listener.
             Sender.ViewTreeObserver.GlobalLayout += OnContentContainerLayout;

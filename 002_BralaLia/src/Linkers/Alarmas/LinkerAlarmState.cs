@@ -65,7 +65,7 @@ namespace Bralalia.Linkers.Alarmas
                                     // TAMPERING_VALUE is stored instead.
                                     if (Umbral_Table.Code_Type == UmbralTable.TAMPERING)
                                     {
-                                        Umbral_Table.Value = (Int32)UmbralTable.TAMPERING_VALUE;
+                                        Umbral_Table.Value = UmbralTable.TAMPERING_VALUE;
                                     }
                                     else
                                     {

@@ -85,7 +85,7 @@ namespace Bralalia.Linkers.Refresh_Token
                         user.Pin = Data.Pin;
                         user.Expire_in = Data.Expires_in;
                         user.Puk = clsEnvironment.Puk;
-                        user.Active = (int)UsuarioTable.ACTIVE;
+                        user.Active = UsuarioTable.ACTIVE;
                         GetDatabase().Actualizar(user);
                         // The in-memory PIN changes only after the database write, so an exception
                         // during the write leaves the old PIN in use.

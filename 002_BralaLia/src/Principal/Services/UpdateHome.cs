@@ -191,7 +191,7 @@ namespace Bralalia.Principal.Services
             {
                 _context.RunOnUiThread(() =>
                 {
-                    ((ImageView)MainActivity.BtnWizard).SetImageResource(Resource.Drawable.ic_wizard);
+                    MainActivity.BtnWizard.SetImageResource(Resource.Drawable.ic_wizard);
                     MainActivity.LoadDialogFragmentWizard();
                 });
             }
@@ -199,7 +199,7 @@ namespace Bralalia.Principal.Services
             {
                 _context.RunOnUiThread(() =>
                 {
-                    ((ImageView)MainActivity.BtnWizard).SetImageResource(Resource.Drawable.ic_play_wizard);
+                    MainActivity.BtnWizard.SetImageResource(Resource.Drawable.ic_play_wizard);
                 });
             }
         }

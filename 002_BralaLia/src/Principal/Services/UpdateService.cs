@@ -270,7 +270,7 @@ namespace Bralalia.Principal.Services
             {
                 _context.RunOnUiThread(() =>
                 {                    
-                    ((ImageView)MainActivity.BtnWizard).SetImageResource(Resource.Drawable.ic_wizard);
+                    MainActivity.BtnWizard.SetImageResource(Resource.Drawable.ic_wizard);
                     MainActivity.LoadDialogFragmentWizard();
                 });
             }
@@ -278,7 +278,7 @@ namespace Bralalia.Principal.Services
             {                
                 _context.RunOnUiThread(() =>
                 {
-                    ((ImageView)MainActivity.BtnWizard).SetImageResource(Resource.Drawable.ic_play_wizard);
+                    MainActivity.BtnWizard.SetImageResource(Resource.Drawable.ic_play_wizard);
                 });
             }
         }

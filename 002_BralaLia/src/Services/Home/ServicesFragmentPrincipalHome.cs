@@ -47,7 +47,7 @@ namespace Bralalia.Services.Home
                 InicializarTabs(view);
 
 
-                ((Activity)this.Activity).Title = this.home.Name;
+                this.Activity.Title = this.home.Name;
 
                 return view;
             }

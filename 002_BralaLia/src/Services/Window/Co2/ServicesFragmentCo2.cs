@@ -156,8 +156,8 @@ namespace Bralalia.Services.Window.Co2
                                 // active window loops again with no sleep and queries immediately.
                                 if (LinkerCo2.Co2_Click(ventana, true))
                                 {
-                                    ((Android.App.Activity)Activity).RunOnUiThread(() => { txtCo2.Text = System.Convert.ToString(LinkerCo2.Value); selectColor(LinkerCo2.Value); });
-                                    ((Android.App.Activity)Activity).RunOnUiThread(() => { txtCo2Voc.Text = System.Convert.ToString(LinkerCo2.Voc_Value); selectVocColor(LinkerCo2.Voc_Value); });
+                                    Activity.RunOnUiThread(() => { txtCo2.Text = System.Convert.ToString(LinkerCo2.Value); selectColor(LinkerCo2.Value); });
+                                    Activity.RunOnUiThread(() => { txtCo2Voc.Text = System.Convert.ToString(LinkerCo2.Voc_Value); selectVocColor(LinkerCo2.Voc_Value); });
                                     Java.Lang.Thread.Sleep(30000);
                                 }
                             }

@@ -163,7 +163,7 @@ namespace Bralalia.Services.Window.Light
                             {
                                 if (LinkerLight.Light_Click(ventana, true))
                                 {
-                                    ((Android.App.Activity)Activity).RunOnUiThread(() => { txtLight.Text = System.Convert.ToString(LinkerLight.Value); selectColor(LinkerLight.Value); });
+                                    Activity.RunOnUiThread(() => { txtLight.Text = System.Convert.ToString(LinkerLight.Value); selectColor(LinkerLight.Value); });
                                 }
                             }
                             // Sleeps 7 s whether or not the read succeeded, so at most one query

@@ -151,7 +151,7 @@ namespace Bralalia.Services.Window.Temperatura
                             {
                                 if (LinkerTemperaturaWindow.ControlTemperatura_Click(ventana, true))
                                 {
-                                    ((Android.App.Activity)Activity).RunOnUiThread(() => { setValues(); });
+                                    Activity.RunOnUiThread(() => { setValues(); });
                                     // 30 s after a successful read, 5 s after a failed one.
                                     System.Threading.Thread.Sleep(30000);
                                 }
