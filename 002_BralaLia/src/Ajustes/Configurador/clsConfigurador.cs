@@ -451,8 +451,7 @@ namespace Bralalia.Ajustes.Configurador
         }
         public static WifiManager GetWifiManager()
         {
-            WifiManager wifi = (WifiManager)ctx.GetSystemService(Context.WifiService);
-            return wifi;
+            return (WifiManager)ctx.GetSystemService(Context.WifiService);
         }
 
         /// <summary>

@@ -234,8 +234,7 @@ namespace Bralalia.Ajustes.Vinculation
             LlyButtons.GetLocalVisibleRect(LinearbtnVisible);
             int LinearbtnHeight = LinearbtnVisible.Height();
 
-            int result = LayoutHeight - LinearInfoHeight - LinearbtnHeight;
-            return result;
+            return LayoutHeight - LinearInfoHeight - LinearbtnHeight;
         }
 
         #region Help dialog

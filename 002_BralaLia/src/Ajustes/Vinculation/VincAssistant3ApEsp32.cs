@@ -345,8 +345,7 @@ namespace Bralalia.Ajustes.Vinculation
             LlyButtons.GetLocalVisibleRect(rect3);
             var RlButtons = rect3.Height();
 
-            int result = RlParentHeight - RlHeader - RlButtons;
-            return result;
+            return RlParentHeight - RlHeader - RlButtons;
         }
         /// <summary>
         /// menuId 0 leaves the toolbar untouched. The menu is inflated only while no help item

@@ -425,8 +425,7 @@ namespace Bralalia.Ajustes.Vinculation
             // Each rectangle covers only the visible part of its view. A view partly off screen
             // therefore counts less, and the result can be zero or negative if info and buttons
             // fill the parent.
-            int heightLly = heightMain - heightInfo - heightBtn;
-            return heightLly;
+            return heightMain - heightInfo - heightBtn;
         }
 
         public async Task SetActiveDevices()

@@ -538,8 +538,7 @@ namespace Bralalia.Ajustes.Vinculation
             LlyButtons.GetLocalVisibleRect(relButon);
             int llybuttonHeight = relButon.Height();
 
-            int height = actionHeight- lyInfoheight - llybuttonHeight;
-            return height;
+            return actionHeight- lyInfoheight - llybuttonHeight;
         }
 
         public void CheckBDSmartConnection()
@@ -711,8 +710,7 @@ namespace Bralalia.Ajustes.Vinculation
             Android.Net.Wifi.WifiManager wf = (Android.Net.Wifi.WifiManager)Activity.GetSystemService(Context.WifiService);
             // FormatIpAddress expects the int IPv4 in the little-endian order that WifiManager
             // returns.
-            string MyIPWifi = Android.Text.Format.Formatter.FormatIpAddress(wf.ConnectionInfo.IpAddress);
-            return MyIPWifi;
+            return Android.Text.Format.Formatter.FormatIpAddress(wf.ConnectionInfo.IpAddress);
         }
         
         void InitBottomToolBar(int menuId = 0)

@@ -208,8 +208,7 @@ namespace Bralalia.Ajustes.Vinculation
             LlyButtons.GetLocalVisibleRect(rect3);
             var RlButtons = rect3.Height();
 
-            int result = RlParentHeight - RlHeader - RlButtons;
-            return result;
+            return RlParentHeight - RlHeader - RlButtons;
         }
         /// <summary>
         /// Reset and ClearAnimation let the slide start again from the beginning when the screen

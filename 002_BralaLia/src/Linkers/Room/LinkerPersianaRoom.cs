@@ -153,18 +153,15 @@ namespace Bralalia.Linkers.Room
                 {
                     // The lambda captures Window from the foreach. Since C# 5 each iteration has
                     // its own variable, so each task gets its own window.
-                    System.Threading.Tasks.Task Downz = new System.Threading.Tasks.Task(() => runDown(id_room, Window, Connections[Window.Id_Window]));
-                    Downz.Start();
+                    new System.Threading.Tasks.Task(() => runDown(id_room, Window, Connections[Window.Id_Window])).Start();
                 }
                 else if (Op == clsOperations.OP_STOP)
                 {
-                    System.Threading.Tasks.Task Stopz = new System.Threading.Tasks.Task(() => runStop(id_room, Window, Connections[Window.Id_Window]));
-                    Stopz.Start();
+                    new System.Threading.Tasks.Task(() => runStop(id_room, Window, Connections[Window.Id_Window])).Start();
                 }
                 else if (Op == clsOperations.OP_UP)
                 {
-                    System.Threading.Tasks.Task Upz = new System.Threading.Tasks.Task(() => runUp(id_room, Window, Connections[Window.Id_Window]));
-                    Upz.Start();
+                    new System.Threading.Tasks.Task(() => runUp(id_room, Window, Connections[Window.Id_Window])).Start();
                 }
 
             }

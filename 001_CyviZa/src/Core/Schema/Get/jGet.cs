@@ -41,8 +41,7 @@ namespace Core.Schema.Get
         {
             try
             {
-                ServerResp device_get = JsonConvert.DeserializeObject<ServerResp>(DataClient[0]);
-                return device_get;
+                return JsonConvert.DeserializeObject<ServerResp>(DataClient[0]);
             }catch
             {
                 return null;

@@ -21,8 +21,7 @@ namespace Core.Services.JSON.Remote.Actuator
             RReq.Operation_Data.Op = Op;
             RReq.Remote_Data.Id_Window = Id_Window;
 
-            string serialize = JsonConvert.SerializeObject(RReq);
-            return serialize;
+            return JsonConvert.SerializeObject(RReq);
         }
 
         /// <summary>

@@ -18,8 +18,7 @@ namespace Core.Services.JSON.Remote.State
             RReq.Operation_Data.Op = Op;
             RReq.Remote_Data.Id_Request = Id_Request;
 
-            string serialize = JsonConvert.SerializeObject(RReq);
-            return serialize;
+            return JsonConvert.SerializeObject(RReq);
         }
 
         /// <summary>
