@@ -49,12 +49,12 @@ namespace Bralalia.Ajustes.Configurador
         private void BtnUnion_Click(object sender, EventArgs e)
         {
             // Runs startUnion on the UI thread and reports the result only with a Toast. The toast
-            // names Windoring, while the request is sent to ConnectedWindow.
+            // names AddedWindow, while the request is sent to ConnectedWindow.
             if (LinkerUnion.startUnion(clsConfigurador.ConnectedWindow, clsConfigurador.Ssid, clsConfigurador.Psk))
             {
-                Toast.MakeText(Activity, "Se ha enviado una Petición de Unión a  " + System.Convert.ToString(clsConfigurador.Windoring), ToastLength.Long).Show();
+                Toast.MakeText(Activity, "Se ha enviado una Petición de Unión a  " + System.Convert.ToString(clsConfigurador.AddedWindow), ToastLength.Long).Show();
             }
-            else { Toast.MakeText(Activity, "Error en Petición de Unión a  " + System.Convert.ToString(clsConfigurador.Windoring), ToastLength.Long).Show(); }
+            else { Toast.MakeText(Activity, "Error en Petición de Unión a  " + System.Convert.ToString(clsConfigurador.AddedWindow), ToastLength.Long).Show(); }
         }
         private void BtnOtherWindow_Click(object sender, EventArgs e)
         {
@@ -145,7 +145,7 @@ namespace Bralalia.Ajustes.Configurador
 
                 if (LinkerUnion.startUnion(clsConfigurador.ConnectedWindow, clsConfigurador.Ssid, clsConfigurador.Psk))
                 {
-                    string Message = "Se ha enviado una Petición de Unión a  " + System.Convert.ToString(clsConfigurador.Windoring);
+                    string Message = "Se ha enviado una Petición de Unión a  " + System.Convert.ToString(clsConfigurador.AddedWindow);
 
                     // add message Message Linker
                     _context.RunOnUiThread(() =>
@@ -160,7 +160,7 @@ namespace Bralalia.Ajustes.Configurador
                     _context.RunOnUiThread(() =>
                     {
                         Fragment.Message.SetHighlightColor(Android.Graphics.Color.Black);
-                        // The failure text names the SSID, while the success text names Windoring.
+                        // The failure text names the SSID, while the success text names AddedWindow.
                         Fragment.Message.Text = "No se ha Enviado la Petición de Unión a " + System.Convert.ToString(clsConfigurador.Ssid);
 
                     });

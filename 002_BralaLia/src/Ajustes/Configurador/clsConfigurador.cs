@@ -44,7 +44,7 @@ namespace Bralalia.Ajustes.Configurador
         public static bool Connected = false;
 
         public static bool DualWifi;
-        public static string Windoring = null;
+        public static string AddedWindow = null;
         public static string ConnectedWindow;
 
         /// <summary>
@@ -906,7 +906,7 @@ namespace Bralalia.Ajustes.Configurador
                 sSid = sSid.Trim();
                 sSid = sSid.Replace("\"", "");
 
-                Windoring = sSid;
+                AddedWindow = sSid;
                 addWindows(sSid);
                 Detectados.Add(sSid);
                 return true;
