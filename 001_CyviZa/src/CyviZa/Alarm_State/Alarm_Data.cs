@@ -3,7 +3,7 @@ using System;
 namespace CyviZa.Alarm_State
 {
     //----------------------------------------------------------
-    public class Alarmi
+    public class Alarm
     {
         public Int32 Type_Alarm = 0;
         public Int32 Umbral = 0;
@@ -11,7 +11,7 @@ namespace CyviZa.Alarm_State
     //---------------------------------------
     public class Alarms
     {
-        public Alarmi Alarm = null;
+        public Alarm Alarm = null;
     }
     //---------------------------------------
     public class Alarm_Data
