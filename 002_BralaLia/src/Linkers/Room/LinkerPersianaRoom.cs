@@ -178,7 +178,7 @@ namespace Bralalia.Linkers.Room
         /// </summary>
         private static void runUp(int id_room, VentanaTable window, bool connection)
         {
-            bool sonandot = true;
+            bool reachable = true;
 
             if (!connection)
             {
@@ -190,7 +190,7 @@ namespace Bralalia.Linkers.Room
 
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        sonandot = pingz.ping(Equipo);
+                        reachable = pingz.ping(Equipo);
 
                        pingz.closeConnection();
                     }
@@ -198,13 +198,13 @@ namespace Bralalia.Linkers.Room
                 }
                 catch
                 {
-                    sonandot = false;
+                    reachable = false;
                 }
             }
 
             // If the window does not answer the ping, it still counts in Exito, so an unreachable
             // window does not make the room action fail.
-            if (sonandot)
+            if (reachable)
             {
                 using (Core.Services.Subir _Subir = new Core.Services.Subir(Core.Environment.clsEnvironment.Home, id_room, window, true))
                 {
@@ -253,7 +253,7 @@ namespace Bralalia.Linkers.Room
         /// </summary>
         private static void runDown(int id_room, VentanaTable window, bool connection)
         {
-            bool sonandot = true;
+            bool reachable = true;
 
             if (!connection)
             {
@@ -265,7 +265,7 @@ namespace Bralalia.Linkers.Room
 
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        sonandot = pingz.ping(Equipo);
+                        reachable = pingz.ping(Equipo);
 
                         pingz.closeConnection();
                     }                    
@@ -273,11 +273,11 @@ namespace Bralalia.Linkers.Room
                 }
                 catch
                 {
-                    sonandot = false;
+                    reachable = false;
                 }
             }
 
-            if (sonandot)
+            if (reachable)
             {
                 using (Core.Services.Bajar _Bajar = new Core.Services.Bajar(Core.Environment.clsEnvironment.Home, id_room, window, true))
                 {
@@ -323,7 +323,7 @@ namespace Bralalia.Linkers.Room
         /// </summary>
         private static void runStop(int id_room, VentanaTable window, bool connection)
         {
-            bool sonandot = true;
+            bool reachable = true;
 
             if (!connection)
             {
@@ -334,19 +334,19 @@ namespace Bralalia.Linkers.Room
                     {
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        sonandot = pingz.ping(Equipo);
+                        reachable = pingz.ping(Equipo);
 
                         pingz.closeConnection();
                     }                    
                 }
                 catch
                 {
-                    sonandot = false;
+                    reachable = false;
                 }
 
             }
 
-            if (sonandot)
+            if (reachable)
             {
                 using (Core.Services.Stop _Stop = new Core.Services.Stop(Core.Environment.clsEnvironment.Home, id_room, window, true))
                 {
