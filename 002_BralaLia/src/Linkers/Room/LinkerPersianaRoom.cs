@@ -185,14 +185,14 @@ namespace Bralalia.Linkers.Room
 
                 try
                 {
-                    using (clsConnection pingz = new clsConnection())
+                    using (clsConnection windowConnection = new clsConnection())
                     {
 
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        reachable = pingz.ping(Equipo);
+                        reachable = windowConnection.ping(Equipo);
 
-                       pingz.closeConnection();
+                       windowConnection.closeConnection();
                     }
                 
                 }
@@ -260,14 +260,14 @@ namespace Bralalia.Linkers.Room
 
                 try
                 {
-                    using (clsConnection pingz = new clsConnection())
+                    using (clsConnection windowConnection = new clsConnection())
                     {
 
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        reachable = pingz.ping(Equipo);
+                        reachable = windowConnection.ping(Equipo);
 
-                        pingz.closeConnection();
+                        windowConnection.closeConnection();
                     }                    
 
                 }
@@ -330,13 +330,13 @@ namespace Bralalia.Linkers.Room
 
                 try
                 {
-                    using (clsConnection pingz = new clsConnection())
+                    using (clsConnection windowConnection = new clsConnection())
                     {
                         Addresing Equipo = new Addresing(window.Ip, Core.Connection.Globals.Ports.LOCAL);
 
-                        reachable = pingz.ping(Equipo);
+                        reachable = windowConnection.ping(Equipo);
 
-                        pingz.closeConnection();
+                        windowConnection.closeConnection();
                     }                    
                 }
                 catch
