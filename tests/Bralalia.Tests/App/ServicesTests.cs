@@ -41,7 +41,7 @@ namespace Bralalia.Tests.App
         }
     }
 
-    // Jobs 24-33: the service screens of a window, a room and a home drive the device stand-ins
+    // The service screens of a window, a room and a home drive the device stand-ins
     // (state read back from GET /standin/devices) and show their readings.
     [Collection("Server")]
     public class ServicesTests : IClassFixture<ServicesPhone>
