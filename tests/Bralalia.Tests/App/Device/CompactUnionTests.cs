@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bralalia.Tests.Device
 {
-    // The Compact device's configuration is app code (002), so this test joins with the app (App/**).
+    // The Compact device's configuration is app code (Bralalia), so this test joins with the app (App/**).
     // Its V1 and SSL paths run through the wizard (VinculationTests).
     [Collection("Server")]
     public class CompactUnionTests
