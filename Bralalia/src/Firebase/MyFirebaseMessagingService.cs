@@ -68,7 +68,7 @@ namespace Bralalia.Firebase
                 data = message.Data;
                 if (data.Count > 0)
                 {
-                    if (!data.TryGetValue("title", out title)) { title = ""; }
+                    data.TryGetValue("title", out title);
                     data.TryGetValue("body", out body);
                 }
                 else
@@ -82,7 +82,7 @@ namespace Bralalia.Firebase
                 body = message.GetNotification().Body;
                 title = message.GetNotification().Title;
             }
-            // A notification without a title is handled as one with an empty title.
+            // A message without a title, data or notification, is handled as one with an empty title.
             title ??= "";
 
             Console.WriteLine("El Título de la notificación es: {0}", title);
