@@ -134,8 +134,11 @@ namespace Bralalia.Comunicaciones
 
         /// <summary>
         /// Returns CONEXION_TIPO_WIFI (1), CONEXION_TIPO_3G (0) or CONEXION_TIPO_SIN_CONEXION (-1),
-        /// and stores the same value in CONEXION_ACTUAL.
+        /// and stores the same value in CONEXION_ACTUAL. The resume's load and the connection
+        /// monitors call it at once from other threads, so calls run one at a time and none reads
+        /// the fields that another has just reset to null.
         /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
         public static int ComprobarComunicaciones()
         {
             //Comprobar red AP Paridad y set SSID
