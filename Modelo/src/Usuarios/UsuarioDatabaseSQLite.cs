@@ -2,6 +2,7 @@ using SQLite;
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 
 namespace Modelo.Usuarios
 {
@@ -96,7 +97,7 @@ namespace Modelo.Usuarios
 
         public int Login(string usuario, string password)
         {
-            try { return connection.Table<UsuarioTable>().Where(u => u.User == usuario && u.Pass == password).ElementAt(0).Id_User; }
+            try { return connection.Table<UsuarioTable>().Where(u => u.User == usuario).ToList().First(u => UsuarioTable.CheckPass(u.Pass, password)).Id_User; }
             catch { return 0; }
         }
 
@@ -142,8 +143,22 @@ namespace Modelo.Usuarios
         public string Expire_in { get; set; }
         public string Puk { get; set; }
         public string User { get; set; }
+        // A salted PBKDF2 hash of the password ("salt:hash", base64), never the password itself.
         public string Pass { get; set; }
         public int Active { get; set; }
+
+        public static string HashPass(string pass)
+        {
+            byte[] salt = RandomNumberGenerator.GetBytes(16);
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(pass, salt, 100000, HashAlgorithmName.SHA256, 32));
+        }
+
+        public static bool CheckPass(string stored, string pass)
+        {
+            string[] parts = stored.Split(':');
+            return parts.Length == 2 && CryptographicOperations.FixedTimeEquals(Convert.FromBase64String(parts[1]),
+                Rfc2898DeriveBytes.Pbkdf2(pass, Convert.FromBase64String(parts[0]), 100000, HashAlgorithmName.SHA256, 32));
+        }
     }
 
     public class ActiveUserDatabase

@@ -121,6 +121,8 @@ namespace Bralalia.Tests.App
             Phone.Type("txtPassword2", "Secreta1");
             Phone.Tap("btnRegister");
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
+            // The phone keeps the password only as a hash.
+            Assert.DoesNotContain("Secreta1", UsuarioDatabase.GetDatabase().Get(user).Pass);
 
             // Signed out (after closing any prompt), the same user signs in again and gets the
             // main screen with its drawer.
@@ -131,6 +133,9 @@ namespace Bralalia.Tests.App
             Assert.True(Phone.Until(() => Screen.Current is DrawerActivityPrincipal));
             Assert.IsType<AndroidX.DrawerLayout.Widget.DrawerLayout>(Phone.View("OpenHomeDrawerLayout"));
             Assert.Equal(user, UsuarioDatabase.GetDatabase().getActive().User);
+            Assert.DoesNotContain("Secreta1", UsuarioDatabase.GetDatabase().getActive().Pass);
+            Assert.Equal(UsuarioDatabase.GetDatabase().getActive().Id_User, UsuarioDatabase.GetDatabase().Login(user, "Secreta1"));
+            Assert.Equal(0, UsuarioDatabase.GetDatabase().Login(user, "Otra1"));
         }
     }
 }

@@ -94,7 +94,7 @@ namespace Bralalia.Linkers.Login  {
             return new UsuarioTable {
                 Id_User = Id,
                 User = Username,
-                Pass = Password,
+                Pass = UsuarioTable.HashPass(Password),
                 Pin = Pin,
                 Expire_in = Expires_in,
                 Puk = Puk,

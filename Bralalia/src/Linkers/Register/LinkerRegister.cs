@@ -35,14 +35,14 @@ namespace Bralalia.Linkers.Register {
                             if (Server.Id_User > 0) {
                                 Usuario.Id_User = Server.Id_User;
                                 Usuario.User = Email;
-                                Usuario.Pass = Pass;
+                                Usuario.Pass = UsuarioTable.HashPass(Pass);
                                 Usuario.Pin = Server.Pin.Trim();
                                 Usuario.Expire_in = Server.Expires_in.Trim();
                                 Usuario.Puk = Server.Puk.Trim();
 
                                 Id_User = Server.Id_User;
                                 Mail = Email;
-                                Psk = Pass;
+                                Psk = Usuario.Pass;
                                 Pin = Server.Pin.Trim();
                                 Expire_in = Server.Expires_in.Trim();
                                 Puk = Server.Puk.Trim();

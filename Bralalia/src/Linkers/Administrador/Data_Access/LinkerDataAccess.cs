@@ -12,7 +12,7 @@ namespace Bralalia.Linkers.Administrador.Data_Access
         public static string Error_Message;
         /// <summary>
         /// Changes the account password on the server. The trimmed value is sent and, only after
-        /// the server acknowledges it, stored in memory and in the local user table.
+        /// the server acknowledges it, its hash is stored in memory and in the local user table.
         /// </summary>
         public static bool EjecutarLogin(string NewPassword)
         {
@@ -27,10 +27,10 @@ namespace Bralalia.Linkers.Administrador.Data_Access
                     {
                         if (Data.Ack)
                         {
-                            // The same trimmed string is used in all three places, so the stored
-                            // password matches the one the server accepted.
-                            clsEnvironment.Pass = NewPassword.Trim();
-                            Modelo.Usuarios.UsuarioDatabase.GetDatabase().updatePass(NewPassword.Trim(), clsEnvironment.Id);
+                            // The trimmed string the server accepted is kept only as its hash, in
+                            // memory and in the local user table.
+                            clsEnvironment.Pass = Modelo.Usuarios.UsuarioTable.HashPass(NewPassword.Trim());
+                            Modelo.Usuarios.UsuarioDatabase.GetDatabase().updatePass(clsEnvironment.Pass, clsEnvironment.Id);
 
                             return true;
                         }
