@@ -117,8 +117,7 @@ namespace Core.Communications.Vinculation
             try
             {
                 clsVinculation Vinculation = new clsVinculation(ip_base);
-                // multicast returns once all ping threads are started, not when they finish; the
-                // last hosts may still be pending, so Count can miss late answers.
+                // multicast returns once all ping threads have finished, so the list is complete.
                 Vinculation.multicast();
 
                 if (Vinculation.Ips.Count() > 0)

@@ -23,11 +23,12 @@ namespace Core.Communications.Vinculation
         /// <summary>
         /// Ip_Base must end with the separator, for example "192.168.1." gives .2 to .253. One
         /// thread is started every 100 ms, so the loop takes about 25 s, and each probe waits up to
-        /// 3 s.
+        /// 3 s; it returns once every probe has finished.
         /// </summary>
         public bool multicast()
         {
             Ips.Clear();
+            List<Thread> threads = new List<Thread>();
 
             for (int i = 2; i < 254; i++)
             {
@@ -36,10 +37,12 @@ namespace Core.Communications.Vinculation
                 Thread XThread = new Thread(() => ping(ip));
                 XThread.IsBackground = true;
                 XThread.Start();
+                threads.Add(XThread);
 
                 Thread.Sleep(100);
             }
 
+            threads.ForEach(t => t.Join());
             return true;
         }
         private void ping(String ip)
@@ -51,8 +54,8 @@ namespace Core.Communications.Vinculation
 
             if (ping)
             {
-                // Called from many threads at once on a plain List without a lock.
-                Ips.Add(ip);
+                // Called from many threads at once.
+                lock (Ips) Ips.Add(ip);
             }
 
             Connection.closeConnection();
