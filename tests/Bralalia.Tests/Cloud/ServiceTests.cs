@@ -1,4 +1,5 @@
 using System.Linq;
+using Core.Environment;
 using CyviZa.Notifications.Delete;
 using CyviZa.Notifications.Refresh;
 using CyviZa.Notifications.Register;
@@ -74,6 +75,16 @@ namespace Bralalia.Tests.Cloud
 
             Assert.True(new CyviZa.User_Disconnected.User_Disconnected().setDo(l.Id_User, l.Pin, h.Id_Home, "13/12/2026 11:00:00").Ack);
             Assert.False(new CyviZa.Get_User_Connected.Get_User_Connected().getDo(l.Id_User, l.Pin, h.Id_Home).Active);
+
+            // Both calls go to the port that clsEnvironment names, as the connection does; nothing answers there here.
+            int port = clsEnvironment.Port;
+            clsEnvironment.Port = 1;
+            try
+            {
+                Assert.NotEqual(true, new CyviZa.User_Disconnected.User_Disconnected().setDo(l.Id_User, l.Pin, h.Id_Home, "13/12/2026 12:00:00")?.Ack);
+                Assert.NotEqual(true, new CyviZa.Get_User_Connected.Get_User_Connected().getDo(l.Id_User, l.Pin, h.Id_Home)?.Ack);
+            }
+            finally { clsEnvironment.Port = port; }
         }
     }
 }

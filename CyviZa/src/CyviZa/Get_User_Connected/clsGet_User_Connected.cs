@@ -24,10 +24,9 @@ namespace CyviZa.Get_User_Connected
             try
             {
 
-                // Port and version are fixed here rather than taken from clsEnvironment, so the
-                // other clients' settings do not apply to this call.
-                string url = "https://api.service.example:" + 22222 +
-                             "/hope/v3/homes/" + Convert.ToString(Id_Home) + "/user_states";
+                // Port and version come from clsEnvironment, as in the other clients.
+                string url = "https://api.service.example:" + Core.Environment.clsEnvironment.Port +
+                             "/hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/user_states";
 
 
                 HttpWebRequest _HttpWebRequest = WebRequest.Create(url) as HttpWebRequest;

@@ -21,7 +21,7 @@ namespace CyviZa.Refresh_Token
             {
                 //-------------------------------------------------------------------------
                 //Ready the values for send:
-                string url = "https://api.devicecloud.example:22222/hope/v3/users/refresh";
+                string url = "https://api.devicecloud.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/users/refresh";
 
                 System.Net.HttpWebRequest request = System.Net.WebRequest.Create(url) as System.Net.HttpWebRequest;
                 System.Net.ServicePointManager.DefaultConnectionLimit = 120;

@@ -25,9 +25,7 @@ namespace CyviZa.Remote_Multisensor
         {
             try
             {
-                // Port and version are fixed in this URL, unlike the other clients that read them
-                // from clsEnvironment.
-                var ruta = "https://api.home-service.example:22222/hope/v3/homes/" + Convert.ToString(Id_Home) + "/windows/" + Id_Windows + "/requests/multisensors?op=" + Convert.ToString(Op);
+                var ruta = "https://api.home-service.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/windows/" + Id_Windows + "/requests/multisensors?op=" + Convert.ToString(Op);
                 var request = WebRequest.Create(ruta) as HttpWebRequest;
 
                 // Process-wide setting shared with every other request in the application.

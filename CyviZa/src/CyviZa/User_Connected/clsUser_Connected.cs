@@ -24,8 +24,7 @@ namespace CyviZa.User_Connected
             try
             {
                 
-                // Unlike the disconnection call, port and version come from clsEnvironment; the
-                // path is singular "connection".
+                // Port and version come from clsEnvironment; the path is singular "connection".
                 string url = "https://api.service.example:" + Core.Environment.clsEnvironment.Port + 
                     "/" + "hope"+"/"+  Core.Environment.clsEnvironment.Version +"/homes/" + Convert.ToString(Id_Home) + "/connection?date="+Date;
 

@@ -24,10 +24,9 @@ namespace CyviZa.User_Disconnected
             try
             {
 
-                // Port and API version are fixed here rather than read from clsEnvironment as in
-                // the other clients, so environment changes do not reach this call.
-                string url = "https://api.service.example:" + 22222 +
-                              "/hope/v3/homes/" + Convert.ToString(Id_Home) + "/disconnections?date="+Date;
+                // Port and API version come from clsEnvironment, as in the connection call.
+                string url = "https://api.service.example:" + Core.Environment.clsEnvironment.Port +
+                              "/hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/disconnections?date="+Date;
                     
 
                 HttpWebRequest _HttpWebRequest = WebRequest.Create(url) as HttpWebRequest;

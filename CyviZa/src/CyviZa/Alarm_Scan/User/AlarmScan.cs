@@ -27,7 +27,7 @@ namespace CyviZa.Alarm_Scan.User
             {
                 lock (Lock)
                 {
-                    String URL = "https://www.portal.example:22222/hope/v3/homes/" + Convert.ToString(Id_Home) + "/alarms/alerts";
+                    String URL = "https://www.portal.example:" + Core.Environment.clsEnvironment.Port + "/hope/" + Core.Environment.clsEnvironment.Version + "/homes/" + Convert.ToString(Id_Home) + "/alarms/alerts";
 
                     Alerts = null;
 
