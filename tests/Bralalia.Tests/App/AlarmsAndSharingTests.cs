@@ -287,6 +287,9 @@ namespace Bralalia.Tests.App
             string date = new CyviZa.Window_Connected.Window_Connected().getDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, 0, null).Window_Data.Single().Date;
             Assert.NotEqual(date, WindowConnectionDatabase.GetDatabase().Get(window).Date);
             Assert.True(Phone.Until(() => WindowConnectionDatabase.GetDatabase().Get(window).Date == date, 100));
+
+            // A reply that the server refuses (a wrong Pin) is a failure, not a sync.
+            Assert.False(Bralalia.Linkers.HomeActive.LinkerHomeActive.getActive(clsEnvironment.Id, "otro-pin", _phone.Home.Id_Home));
         }
 
         [Fact]

@@ -18,8 +18,8 @@ namespace Bralalia.Linkers.HomeActive
         /// <returns></returns>
         public static Boolean getActive(int Id_User, String Pin, int Id_Home)
         {
-            // Only an exception makes this return false. A null or refused reply still returns
-            // true and leaves the local state unchanged.
+            // A null or refused reply, or an exception, returns false and leaves the local state
+            // unchanged.
             try
             {
                 // One table object is reused for every window, and all its fields are reassigned
@@ -42,6 +42,16 @@ namespace Bralalia.Linkers.HomeActive
                                 WindowConnectionDatabase.GetDatabase().Actualizar(Table);
                             }
                         }
+                        else
+                        {
+                            Error_Message = clsErrorCode.getMessage(data.Error.Code);
+                            return false;
+                        }
+                    }
+                    else
+                    {
+                        Error_Message = clsErrorCode.getErrorMessage(clsErrorCode.WINDOW_ACTIVE_ERROR);
+                        return false;
                     }
                 }
 
