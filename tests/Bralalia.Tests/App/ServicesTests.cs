@@ -72,6 +72,7 @@ namespace Bralalia.Tests.App
 
         static string Id(string ip) => (string)Stand.Device(ip)["Id"];
         static double State(string ip, int op) => (double)Stand.Device(ip)["State"][op.ToString()];
+        static double Stored(string ip) => Modelo.BlickState.BlickStateDatabase.GetDatabase().GetValue(Id(ip), clsOperations.OP_OSCILO_STATE);
         static bool Toast(int text) => Output.Any(l => l == "TOAST: " + Apk.String(text));
         static bool NoToast() => !Output.Any(l => l.StartsWith("TOAST:"));
         static string Text(string id) => ((Android.Widget.TextView)Phone.View(id)).Text;
@@ -171,6 +172,15 @@ namespace Bralalia.Tests.App
         {
             var room = RoomId;
             Assert.True(new CyviZa.Set_Services.clsSetServices().setDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, room, Id(Remote), "S5").Ack);
+            // The room's screen stores the new state of each window of the room.
+            Phone.Menu("action_update");
+            OpenRoom();
+            Tab("open_oscilo");
+            foreach (var (button, value) in new[] { ("open_oscilo", 1.0), ("close_oscilo", 0.0) })
+            {
+                Phone.Tap(button);
+                Assert.Equal((value, value), (Stored(Remote), Stored(Local)));
+            }
             // The local window, closed, in a room of its own.
             int patio = new CyviZa.Create_Room.clsCreateRoom().createDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, "Patio", "").Id_Room;
             Assert.True(new CyviZa.Associate_Room.clsAssociateRoom().associateDo(clsEnvironment.Id, clsEnvironment.Pin, _phone.Home.Id_Home, patio, Id(Local)).Ack);

@@ -111,14 +111,14 @@ namespace Bralalia.Linkers.Room
         }
 
         /// <summary>
-        /// The return inside the loop means only the first window in the room's schema gets an
-        /// OP_OSCILO_STATE row. A room with no windows returns true and leaves Static_State
-        /// unchanged.
+        /// Each window in the room's schema gets an OP_OSCILO_STATE row; false if any write fails.
+        /// A room with no windows returns true and leaves Static_State unchanged.
         /// </summary>
         private static bool updateState(int id_room, int value)
         {
             try
             {
+                bool stored = true;
                 foreach (SchemaTable schema in SchemaDatabase.GetDatabase().GetAllByHabitacion(id_room))
                 {
                     BlickStateTable blickInsert = new BlickStateTable();
@@ -127,10 +127,10 @@ namespace Bralalia.Linkers.Room
                     blickInsert.Value = value;
                     blickInsert.Date = DateTime.Now.ToString();
                     Static_State = value;
-                    return BlickStateDatabase.GetDatabase().setBlickState(blickInsert);
+                    if (!BlickStateDatabase.GetDatabase().setBlickState(blickInsert)) stored = false;
                 }
 
-                return true;
+                return stored;
 
             }
             catch
