@@ -338,8 +338,18 @@ namespace Bralalia.Tests.App
             Readings(new[] { "txtServicesTemp", "txtServicesHumidity" }, new[] { "txtTemperatura", "txtHumedad" }, new[] { "tv_temperatura_sala", "tv_humedad_sala" }, 4, 5);
 
         [Fact]
-        public void Co2AndVocShownOnWindowRoomAndHome() =>
+        public void Co2AndVocShownOnWindowRoomAndHome()
+        {
             Readings(new[] { "txtServicesCo2", "txtServicesCo2Voc" }, new[] { "txtCo2", "tvVoc" }, new[] { "txtMostrarCo2", "txtMostrarCo2Voc" }, 58, 59);
+
+            // The window's VOC bands, from the best to the worst.
+            var co2 = new Bralalia.Services.Window.Co2.ServicesFragmentCo2 { tvVocStateBar = new Android.Widget.TextView(Screen.Current) };
+            foreach (var (voc, label) in new[] { (100, Resource.String.servicesVoc_excelente), (200, Resource.String.servicesVoc_bueno), (400, Resource.String.servicesVoc_aceptable), (500, Resource.String.servicesVoc_contaminado) })
+            {
+                co2.selectVocColor(voc);
+                Assert.Equal(Apk.String(label), co2.tvVocStateBar.Text);
+            }
+        }
 
         [Fact]
         public void SensorPushIsShownOnTheWindow()

@@ -290,12 +290,12 @@ namespace Bralalia.Services.Window.Co2
                 if (Value > 150 && Value <= 300)
                 {
                     tvVocStateBar.SetBackgroundResource(Resource.Color.yellow_light);
-                    tvVocStateBar.Text = Resources.GetString(Resource.String.servicesVoc_aceptable);
+                    tvVocStateBar.Text = Resources.GetString(Resource.String.servicesVoc_bueno);
                 }
                 if (Value > 300 && Value <= 450)
                 {
                     tvVocStateBar.SetBackgroundResource(Resource.Color.orange);
-                    tvVocStateBar.Text = Resources.GetString(Resource.String.servicesVoc_bueno);
+                    tvVocStateBar.Text = Resources.GetString(Resource.String.servicesVoc_aceptable);
                 }
                 if (Value > 450)
                 {
