@@ -433,11 +433,11 @@ namespace Bralalia.Ajustes.Vinculation
 
         /// <summary>
         /// Waits up to 50 seconds for a registration count in shared preferences and advances to
-        /// step 5 if one arrives. Otherwise it checks for internet: with none, it either toggles
-        /// Wi-Fi on older Android or asks the user to reconnect; with internet, it waits another 20
-        /// seconds before giving up with a "not received" message.
+        /// step 5 if one arrives. Otherwise it checks for internet: with none, it toggles Wi-Fi
+        /// once on older Android and tries again, else asks the user to reconnect; with internet,
+        /// it waits another 20 seconds before giving up with a "not received" message.
         /// </summary>
-        public async Task FinishVinculation()
+        public async Task FinishVinculation(bool WifiToggled = false)
         {
             this.Activity.RunOnUiThread(() =>
             {
@@ -475,10 +475,9 @@ namespace Bralalia.Ajustes.Vinculation
                 if (!await CheckInternetConnectionState())
                 {
                     // API level 29 is where SetWifiEnabled stops working for ordinary apps. Below
-                    // 29, Wi-Fi is cycled off for 2 seconds and back on, and the method then calls
-                    // itself. That recursion has no bound while internet and registration keep
-                    // failing.
-                    if ((int)Build.VERSION.SdkInt < 29)
+                    // 29, Wi-Fi is cycled off for 2 seconds and back on, once, and the method then
+                    // calls itself; if that fails too, the user is asked to reconnect.
+                    if ((int)Build.VERSION.SdkInt < 29 && !WifiToggled)
                     {
                         WifiManager Wm = (WifiManager)Context.GetSystemService(Context.WifiService);
                         Wm.SetWifiEnabled(false);
@@ -490,7 +489,7 @@ namespace Bralalia.Ajustes.Vinculation
                             Dm.SetDialogProgressBar(false, DialogProgressBar);
                         });
 
-                        await FinishVinculation();
+                        await FinishVinculation(true);
                     }
                     else
                     {
@@ -499,10 +498,10 @@ namespace Bralalia.Ajustes.Vinculation
                             Dm.SetDialogProgressBar(false, DialogProgressBar);
                         });
 
-                        // On API 29 and later the app cannot switch Wi-Fi itself, so the user is
-                        // sent to pick the home network by hand. ConnectToWifi sets
-                        // InNotificationChecking, which makes the next OnResume run
-                        // CheckNotification.
+                        // On API 29 and later the app cannot switch Wi-Fi itself (and below it the
+                        // one toggle did not help), so the user is sent to pick the home network
+                        // by hand. ConnectToWifi sets InNotificationChecking, which makes the next
+                        // OnResume run CheckNotification.
                         await ConnectToWifi(
                             clsVAssistant.GetWifi().SSID,
                             clsVAssistant.GetWifi().Pass);
