@@ -24,5 +24,18 @@ namespace Bralalia.Tests.Device
             Assert.Equal(clsErrorCode.getErrorMessage(clsErrorCode.HTTP_PM), LinkerUnion.Error_Message);
             Assert.NotEqual("Otra wifi", (string)Stand.Device(Ip)["Ssid"]);
         }
+
+        [Fact]
+        public void ADeviceThatRefusesTheTokensIsNotConfigured()
+        {
+            Stand.Login();
+            Stand.Home();
+            clsEnvironment.Ip_Union = "127.0.0.1";
+            LinkerUnion.Error_Message = null;
+
+            using (new Bralalia.Tests.CoreLib.Loopback(Core.Connection.Globals.Ports.LOCAL, "{\"Device_Data\":{\"Ack\":false}}\r\n"))
+                Assert.False(LinkerUnion.startUnion("BralaLia Compact", "Otra wifi", "otra clave"));
+            Assert.Equal(clsErrorCode.getErrorMessage(clsErrorCode.HTTP_COMMUNICATION_ERROR), LinkerUnion.Error_Message);
+        }
     }
 }

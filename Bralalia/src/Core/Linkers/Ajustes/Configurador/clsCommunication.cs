@@ -64,12 +64,11 @@ namespace Core.Linkers.Ajustes.Configurador
 
                     ConnectionV1.send(Encoding.UTF8.GetBytes(request));
 
-                    // The device's ack is discarded, so true only means the exchange finished
-                    // without an exception.
-                    Converter.unzip(ConnectionV1.listen());
+                    // True only when the device acknowledges the tokens.
+                    bool Ack = Converter.unzip(ConnectionV1.listen());
                     ConnectionV1.closeConnection();
 
-                    return true;
+                    return Ack;
 
                 }
                 else return false;
@@ -99,12 +98,12 @@ namespace Core.Linkers.Ajustes.Configurador
 
                 ConnectionV2.send(Encoding.UTF8.GetBytes(request));
 
-                Converter.unzip(ConnectionV2.listen());
+                bool Ack = Converter.unzip(ConnectionV2.listen());
                 ConnectionV2.closeConnection();
 
-                // Pauses half a second after closing before reporting success.
+                // Pauses half a second after closing before reporting the device's ack.
                 System.Threading.Thread.Sleep(500);
-                return true;
+                return Ack;
             }
             catch
             { return false; }
