@@ -259,7 +259,7 @@ namespace Bralalia.Ajustes.Wifi
                 // Short pause so the progress dialog is on screen before the save starts.
                 await Task.Delay(500);
 
-                // Nothing is saved, and the progress dialog stays open, when setPsk rejects the
+                // Nothing is saved, and the progress dialog is closed, when setPsk rejects the
                 // text.
                 if (clsEditWifi.setPsk(Psk.Text))
                 {
@@ -298,8 +298,6 @@ namespace Bralalia.Ajustes.Wifi
                         FragmentManager.PopBackStack("WifiAssistant2", Convert.ToInt32(PopBackStackFlags.Inclusive));
                         FragmentManager.PopBackStack("WifiAssistant3", Convert.ToInt32(PopBackStackFlags.Inclusive));
 
-                        // The progress dialog is closed only on the success path. When the insert
-                        // fails, only a toast is shown.
                         this.Dm.SetDialogProgressBar(false, DialogProgressBar);
 
                         if (this.Vinculation == 1)
@@ -327,8 +325,13 @@ namespace Bralalia.Ajustes.Wifi
                     }
                     else
                     {
+                        this.Dm.SetDialogProgressBar(false, DialogProgressBar);
                         Toast.MakeText(Activity, clsErrorCode.getErrorMessage(760), ToastLength.Long).Show();
                     }
+                }
+                else
+                {
+                    this.Dm.SetDialogProgressBar(false, DialogProgressBar);
                 }
             }
             
