@@ -223,9 +223,8 @@ namespace Modelo.Viviendas
         {
             try
             {
-                // The MasterToken argument goes into HexaToken. The HomeToken column has no
-                // property on ViviendaTable, so it must already exist in the file.
-                connection.Execute("UPDATE ViviendaTable SET HomeToken=?, HexaToken=? WHERE Id_Home=?", HomeToken,MasterToken,Id_Home);
+                // The HomeToken argument goes into HomeKey and the MasterToken into HexaToken.
+                connection.Execute("UPDATE ViviendaTable SET HomeKey=?, HexaToken=? WHERE Id_Home=?", HomeToken,MasterToken,Id_Home);
                 return true;
             }
             catch (Exception e)
