@@ -8,6 +8,7 @@ using Core.Environment;
 using Core.Errors;
 using Modelo.Control_Configuration;
 using Modelo.Habitaciones;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Room
 {
@@ -32,10 +33,14 @@ namespace Bralalia.Services.Room
         public ServicesFragmentWindowActionRoom(HabitacionTable habitacion)
         {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
+            habitacion ??= JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
             View view = inflater.Inflate(Resource.Layout.S17_Oscilobatiente, container, false);
             // With a control record for the current Id and Home, open and close are swapped, as on
             // the home's screen.

@@ -16,6 +16,7 @@ using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Room;
 using Bralalia.Services.Room.Test.Utils;
 using Modelo.Habitaciones;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Room.Apertura
 {
@@ -57,12 +58,16 @@ namespace Bralalia.Services.Room.Apertura
         public ServicesFragmentAperturaRoom(HabitacionTable habitacion)
         {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
             {
+                habitacion ??= JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
                 view = inflater.Inflate(Resource.Layout.apertura_room, container, false);
                 this.init(view);
                 // Set after init, which already started the poller; this order only matters to the

@@ -12,6 +12,7 @@ using AndroidX.Fragment.App;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Room;
 using Modelo.Habitaciones;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Room.Light
 {
@@ -50,12 +51,16 @@ namespace Bralalia.Services.Room.Light
         public ServicesFragmentLightRoom(HabitacionTable habitacion)
         {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
             {
+                habitacion ??= JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
                 view = inflater.Inflate(Resource.Layout.light_room, container, false);
                 init(view);
                 return view;

@@ -11,6 +11,7 @@ using AndroidX.Fragment.App;
 using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Room;
 using Modelo.Habitaciones;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Room.Temperatura
 {
@@ -46,12 +47,16 @@ namespace Bralalia.Services.Room.Temperatura
         public ServicesFragmentTemperaturaRoom(HabitacionTable habitacion)
         {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             try
             {
+                habitacion ??= JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
                 view = inflater.Inflate(Resource.Layout.temperatura_room, container, false);
                 init(view);
                 return view;

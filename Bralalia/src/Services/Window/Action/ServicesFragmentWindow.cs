@@ -10,6 +10,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using System;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Action
 {
@@ -75,6 +76,9 @@ namespace Bralalia.Services.Window.Action
         public ServicesFragmentWindow(VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
 
         #endregion
@@ -89,6 +93,7 @@ namespace Bralalia.Services.Window.Action
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 this.view = inflater.Inflate(Resource.Layout.servicesfragment_window, container, false);
 
                 Init(view);

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using Modelo.WindowConnection;
 using Modelo.Servicios;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Apertura
 {
@@ -40,11 +41,15 @@ namespace Bralalia.Services.Window.Apertura
         public ServicesFragmentApertura(Modelo.Ventanas.VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Android.OS.Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Android.OS.Bundle savedInstanceState)
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<Modelo.Ventanas.VentanaTable>(Arguments.GetString("ventana"));
                 view = inflater.Inflate(Resource.Layout.apertura_control, container, false);
                 this.init(view);
                 return view;

@@ -15,6 +15,7 @@ using Bralalia.Comunicaciones;
 using Bralalia.Linkers.Lock;
 using Core.Errors;
 using Modelo.DeviceWifi;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Cerradura {
     /// <summary>
@@ -45,10 +46,14 @@ namespace Bralalia.Services.Window.Cerradura {
 
         public ServicesFragmentCerradura(VentanaTable ventana) {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
             try {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 view = inflater.Inflate(Resource.Layout.fragment_control_open_lock, container, false);
                 init(view);
                 return view;

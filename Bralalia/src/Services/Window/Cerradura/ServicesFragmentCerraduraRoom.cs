@@ -20,6 +20,7 @@ using Modelo.Ventanas;
 using Modelo.Habitaciones;
 using Modelo.Schema;
 using Modelo.Servicios;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Cerradura {
     /// <summary>
@@ -52,10 +53,14 @@ namespace Bralalia.Services.Window.Cerradura {
 
         public ServicesFragmentCerraduraRoom(HabitacionTable habitacion) {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) {
             try {
+                habitacion ??= JsonConvert.DeserializeObject<HabitacionTable>(Arguments.GetString("habitacion"));
                 view = inflater.Inflate(Resource.Layout.fragment_control_open_lock, container, false);
                 init(view);
                 return view;

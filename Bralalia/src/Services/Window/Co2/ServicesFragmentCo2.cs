@@ -8,6 +8,7 @@ using Core.Environment;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Co2
 {
@@ -72,6 +73,9 @@ namespace Bralalia.Services.Window.Co2
         public ServicesFragmentCo2(VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
 
         #endregion
@@ -86,6 +90,7 @@ namespace Bralalia.Services.Window.Co2
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 this.view = inflater.Inflate(Resource.Layout.servicesfragment_co2, container, false);
                 init(view);
                 return view;

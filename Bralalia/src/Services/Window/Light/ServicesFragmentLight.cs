@@ -8,6 +8,7 @@ using Core.Environment;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Newtonsoft.Json;
 
 
 namespace Bralalia.Services.Window.Light
@@ -74,6 +75,9 @@ namespace Bralalia.Services.Window.Light
         public ServicesFragmentLight(VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
 
         #endregion
@@ -88,6 +92,7 @@ namespace Bralalia.Services.Window.Light
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 this.view = inflater.Inflate(Resource.Layout.servicesfragment_light, container, false);
                 init(view);
                 return view;

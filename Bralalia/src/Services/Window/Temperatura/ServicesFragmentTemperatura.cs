@@ -7,6 +7,7 @@ using Modelo.WindowConnection;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Temperatura
 {
@@ -66,6 +67,9 @@ namespace Bralalia.Services.Window.Temperatura
         public ServicesFragmentTemperatura(VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
 
         #endregion
@@ -80,6 +84,7 @@ namespace Bralalia.Services.Window.Temperatura
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 this.view = inflater.Inflate(Resource.Layout.servicesfragment_temperatura, container, false);
 
                 init(view);

@@ -17,6 +17,7 @@ using Android.Views;
 using Android.Widget;
 using Android.App;
 using Android.Content;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Room.Compact.Essential
 {
@@ -53,6 +54,9 @@ namespace Bralalia.Services.Room.Compact.Essential
         public ServicesFragmentPersianaRoom(Modelo.Habitaciones.HabitacionTable habitacion)
         {
             this.habitacion = habitacion;
+            // Also kept in Arguments, so a fragment that the system recreates finds its room again.
+            Arguments = new Bundle();
+            Arguments.PutString("habitacion", JsonConvert.SerializeObject(habitacion));
         }
         #region Override
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
@@ -102,6 +106,7 @@ namespace Bralalia.Services.Room.Compact.Essential
         {
             try
             {
+                habitacion ??= JsonConvert.DeserializeObject<Modelo.Habitaciones.HabitacionTable>(Arguments.GetString("habitacion"));
                 Inflater = inflater;
                 Container = container;
                 SavedInstanceState = savedInstanceState;

@@ -20,6 +20,7 @@ using Modelo.Ventanas;
 using Modelo.Control_Configuration;
 using Modelo.Views;
 using Core.Errors;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Compact.Persiana
 {
@@ -70,6 +71,9 @@ namespace Bralalia.Services.Window.Compact.Persiana
         public ServicesFragmentPersiana(Modelo.Ventanas.VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
         /// <summary>
         /// Background polling loop, run on a worker task from init. It stays in the outer loop
@@ -184,6 +188,7 @@ namespace Bralalia.Services.Window.Compact.Persiana
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<Modelo.Ventanas.VentanaTable>(Arguments.GetString("ventana"));
                 this.Inflater = inflater;
                 this.Container = container;
                 this.SavedInstanceState = savedInstanceState;

@@ -23,6 +23,7 @@ using System.Threading;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
 using System.Timers;
+using Newtonsoft.Json;
 
 namespace Bralalia.Services.Window.Essential.Persiana
 {
@@ -59,6 +60,9 @@ namespace Bralalia.Services.Window.Essential.Persiana
         public ServicesFragmentPersiana(VentanaTable ventana)
         {
             this.ventana = ventana;
+            // Also kept in Arguments, so a fragment that the system recreates finds its window again.
+            Arguments = new Bundle();
+            Arguments.PutString("ventana", JsonConvert.SerializeObject(ventana));
         }
         public override void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
         {
@@ -94,6 +98,7 @@ namespace Bralalia.Services.Window.Essential.Persiana
         {
             try
             {
+                ventana ??= JsonConvert.DeserializeObject<VentanaTable>(Arguments.GetString("ventana"));
                 Inflater = inflater;
                 Container = container;
                 SavedInstanceState = savedInstanceState;
