@@ -150,15 +150,16 @@ namespace Modelo.Usuarios
         public static string HashPass(string pass)
         {
             byte[] salt = RandomNumberGenerator.GetBytes(16);
-            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(pass, salt, 100000, HashAlgorithmName.SHA256, 32));
+            return Convert.ToBase64String(salt) + ":" + Convert.ToBase64String(Derive(pass, salt));
         }
 
         public static bool CheckPass(string stored, string pass)
         {
             string[] parts = stored.Split(':');
-            return parts.Length == 2 && CryptographicOperations.FixedTimeEquals(Convert.FromBase64String(parts[1]),
-                Rfc2898DeriveBytes.Pbkdf2(pass, Convert.FromBase64String(parts[0]), 100000, HashAlgorithmName.SHA256, 32));
+            return parts.Length == 2 && CryptographicOperations.FixedTimeEquals(Convert.FromBase64String(parts[1]), Derive(pass, Convert.FromBase64String(parts[0])));
         }
+
+        static byte[] Derive(string pass, byte[] salt) => Rfc2898DeriveBytes.Pbkdf2(pass, salt, 100000, HashAlgorithmName.SHA256, 32);
     }
 
     public class ActiveUserDatabase
